@@ -286,7 +286,7 @@ public class AtmoController : MonoBehaviour
         }
     }
 
-    public void PlayMainTheme(bool forceRestart)
+    public void PlayMainTheme(bool forceRestart = false)
     {
         StartCoroutine(PlayMainThemeRoutine(forceRestart));
     }

@@ -108,7 +108,7 @@ public abstract class DragTool : MonoBehaviour
         _currentDragInstance = null;
     }
 
-    public void AbortDrag(float delay)
+    public void AbortDrag(float delay = 0f)
     {
         if (m_DraggingIcon != null)
             Destroy(m_DraggingIcon, delay);

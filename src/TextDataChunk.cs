@@ -88,7 +88,7 @@ public class TextDataChunk : DataChunk
             // The default colour is taken from the component's colour at first use and cached, so
             // later changes to the component colour are not picked up.
             if (string.IsNullOrEmpty(_defaultTextColor))
-                _defaultTextColor = ((Color32)TextComponent.color).ColorToHex();
+                _defaultTextColor = ColorExtension.ColorToHex((Color32)TextComponent.color);
             
             return _defaultTextColor;
         }

@@ -549,7 +549,7 @@ public class UpdateDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
         }
         else if (_document._documentType == Document.DocumentType.Mail || _document._documentType == Document.DocumentType.Chat)
         {
-            Orwell.Applications.Listener listener = ApplicationManager.Listener;
+            Listener listener = ApplicationManager.Listener;
 
             if (listener == null)
             {

@@ -1,0 +1,6 @@
+/// <summary>
+/// An element of imported content laid out into a document: a text paragraph, an image or a drop slot.
+/// </summary>
+public interface IInteractiveElement
+{
+}

@@ -1,0 +1,7 @@
+namespace Orwell.Applications.Listener
+{
+    public enum CommunicationType
+    {
+        Mail
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Orwell.Applications.Presenter
+{
+    public class InsiderDocumentBookmarkPresenter : BookmarkPresenter
+    {
+        public List<string> GetInsiderDocIdsOfCurrentBookmarksSortedBySiblingIndex()
+        {
+            throw new System.NotImplementedException();
+        }
+    }
+}

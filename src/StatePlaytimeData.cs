@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class StatePlaytimeData
+{
+	public bool WasExecuted { get; set; }
+}
