@@ -1,5 +1,8 @@
+using TMPro;
+
 /// <summary>
-/// Names the asset bundles of the online presences: the folder of the bundles and each presence's bundle number.
+/// Names the asset bundles of the online presences: the folder of the bundles, and for each presence
+/// a number that its bundle file is named by, so that the files don't show whose images they hold.
 /// </summary>
 public static class AssetBundleMapper
 {
@@ -7,6 +10,6 @@ public static class AssetBundleMapper
 
     public static int GetSymbolicBundleName(string onlinePresenceId)
     {
-        throw new System.NotImplementedException();
+        return TMP_TextUtilities.GetSimpleHashCode(onlinePresenceId) & int.MaxValue;
     }
 }

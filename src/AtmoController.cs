@@ -96,8 +96,6 @@ public class AtmoController : MonoBehaviour
             return;
         }
 
-        SetVolumeSetting(SettingsHandler.GetSavedMusicVolume());
-
         // prepare audio sources
         int i = 0;
         if (_atmoSources.Length < 2 ||
@@ -112,6 +110,8 @@ public class AtmoController : MonoBehaviour
                 _atmoSources[i] = go.AddComponent<AudioSource>();
             }
         }
+
+        SetVolumeSetting(SettingsHandler.GetSavedMusicVolume());
 
         _atmoFadeMod = 0f;
         UpdateAtmoVolume();

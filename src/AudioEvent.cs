@@ -5,8 +5,6 @@ public enum AudioEvent
 {
     IngameMenuClose,
     IngameMenuOpen,
-    UIInGameMenuClose,
-    UIInGameMenuOpen,
     ListenerNewCall,
     ListenerNewChat,
     ListenerNewChatMessage,

@@ -5,11 +5,21 @@ using UnityEngine;
 /// </summary>
 public class ContentImportPrefabs : MonoBehaviour
 {
+    static ContentImportPrefabs _instance;
+
     public GameObject _dummyElementContainer;
     public GameObject _dummyImagePrefab;
     public GameObject _dummyTextTMPImportPrefab;
     public GameObject _newObjectiveIngameMenuEntry;
     public GameObject _completedObjectiveIngameMenuEntry;
 
-    public static ContentImportPrefabs Instance { get { throw new System.NotImplementedException(); } }
+    public static ContentImportPrefabs Instance
+    {
+        get
+        {
+            if (_instance == null)
+                _instance = FindObjectOfType<ContentImportPrefabs>();
+            return _instance;
+        }
+    }
 }

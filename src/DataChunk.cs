@@ -1,13 +1,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Orwell.Saving;
 
 /// <summary>
-/// A piece of evidence in a document (a text or an image) that the player discovers, drags onto a
-/// profile, ignores, or sees conflict with other chunks. Every copy of a chunk id registers with Cosmos.
+/// A piece of evidence in a document (a text or an image) that the flow unlocks, the player discovers
+/// by seeing it, drags onto a profile or ignores, and that may conflict with other chunks. Every copy
+/// of a chunk id registers with Cosmos when it is initialised.
 /// </summary>
 [Serializable]
 public abstract class DataChunk : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler,
@@ -15,6 +18,7 @@ public abstract class DataChunk : MonoBehaviour, IPointerEnterHandler, IPointerE
 {
     public const string NORMAL_COLOR_HEX = "2FB4E9";
     public const string IGNORE_COLOR_HEX = "8A8A8A";
+    const string CONFLICT_COLOR_HEX = "E94F9B";
     public const float DISCOVERY_ANIMATION_TIME = 0.15f;
 
     [SerializeField]
@@ -24,175 +28,324 @@ public abstract class DataChunk : MonoBehaviour, IPointerEnterHandler, IPointerE
     protected bool _colorsDirty;
     protected bool _isHoveringTextOrImageArea;
 
-    public string Id { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public NewDataChunkState ChunkState { get { throw new NotImplementedException(); } }
-    public bool ChunkStateUnlocked { get { throw new NotImplementedException(); } }
-    public Document Document { get { throw new NotImplementedException(); } }
-    public bool WasDiscovered { get { throw new NotImplementedException(); } }
-    public bool WasSubmitted { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool WasInsertedIntoProfile { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool IsIgnored { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool HasExpired { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool InactiveDueToInsertingOtherConflictingChunk { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool AlreadyHasMorePreciseData { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+    NewDataChunkState _chunkState;
+    Document _document;
+    bool _wasDiscovered;
+    bool _interactionsBlocked;
+    bool _wasSubmitted;
+    bool _wasInsertedIntoProfile;
+    bool _isIgnored;
+    bool _hasExpired;
+    bool _inactiveDueToConflict;
+    bool _alreadyHasMorePreciseData;
 
+    public string Id { get { return _id; } set { _id = value; } }
+    public NewDataChunkState ChunkState { get { return _chunkState; } }
+    public bool ChunkStateUnlocked { get { return _chunkState != null; } }
+    public bool WasDiscovered { get { return _wasDiscovered; } }
+
+    public Document Document
+    {
+        get
+        {
+            if (_document == null)
+            {
+                Document[] documents = GetComponentsInParent<Document>(true);
+                if (documents.Length > 0)
+                    _document = documents[0];
+            }
+            return _document;
+        }
+    }
+
+    public bool WasSubmitted
+    {
+        get { return _wasSubmitted; }
+        set
+        {
+            _wasSubmitted = value;
+            if (value && IsRecordingSession())
+                SaveGameManager.Instance.AddSubmittedChunkToSession(Id);
+            ChangeState(d => d.UpdateUnprocessedChunkCount());
+        }
+    }
+
+    public bool WasInsertedIntoProfile
+    {
+        get { return _wasInsertedIntoProfile; }
+        set { _wasInsertedIntoProfile = value; ChangeState(d => d.UpdateUnprocessedChunkCount()); }
+    }
+
+    public bool IsIgnored
+    {
+        get { return _isIgnored; }
+        set { _isIgnored = value; ChangeState(d => d.UpdateIgnoredChunkCount()); }
+    }
+
+    public bool HasExpired
+    {
+        get { return _hasExpired; }
+        set { _hasExpired = value; ChangeState(d => d.UpdateUnprocessedChunkCount()); }
+    }
+
+    public bool InactiveDueToInsertingOtherConflictingChunk
+    {
+        get { return _inactiveDueToConflict; }
+        set { _inactiveDueToConflict = value; ChangeState(d => d.UpdateUnprocessedChunkCount()); }
+    }
+
+    public bool AlreadyHasMorePreciseData
+    {
+        get { return _alreadyHasMorePreciseData; }
+        set { _alreadyHasMorePreciseData = value; ChangeState(d => d.UpdateUnprocessedChunkCount()); }
+    }
+
+    /// <summary>
+    /// Unlocked, discovered, and neither used nor made void: the player still has to deal with it.
+    /// </summary>
+    public bool IsUnprocessed
+    {
+        get
+        {
+            return _chunkUIUnlocked && _wasDiscovered && !_isIgnored && !_wasSubmitted && !_wasInsertedIntoProfile
+                && !_hasExpired && !_inactiveDueToConflict && !_alreadyHasMorePreciseData;
+        }
+    }
+
+    void ChangeState(Action<Document> updateCount)
+    {
+        _colorsDirty = true;
+        if (Document != null)
+            updateCount(Document);
+    }
+
+    static bool IsRecordingSession()
+    {
+        SaveGameManager manager = SaveGameManager.Instance;
+        return manager != null && manager.CurrentSession != null && !manager.UpdatingGameFromSaveGame;
+    }
+
+    /// <summary>
+    /// Registers the chunk with Cosmos; a chunk that the flow has not unlocked starts locked.
+    /// </summary>
     public virtual void Initialize()
     {
-        throw new NotImplementedException();
+        Cosmos.GetInstance().Add(this);
+        if (!_chunkUIUnlocked)
+            Lock();
     }
 
+    /// <summary>
+    /// An unlocked chunk is discovered once it is shown, that is once its object is active.
+    /// </summary>
     protected virtual void Update()
     {
-        throw new NotImplementedException();
+        if (_chunkUIUnlocked && !_wasDiscovered && !(SaveGameManager.Instance != null && SaveGameManager.Instance.UpdatingGameFromSaveGame))
+            FlagChunkAsDiscovered();
+        UpdateColors();
     }
 
-    public virtual List<ChunkFlashAnimation> GetFlashAnimator()
-    {
-        throw new NotImplementedException();
-    }
+    public abstract List<ChunkFlashAnimation> GetFlashAnimator();
 
-    protected virtual void ShowDiscoveryAnimation()
-    {
-        throw new NotImplementedException();
-    }
+    protected abstract void ShowDiscoveryAnimation();
 
-    protected virtual IEnumerator ShowOpenInToolAnimation()
-    {
-        throw new NotImplementedException();
-    }
+    protected abstract IEnumerator ShowOpenInToolAnimation();
 
     public virtual void FlagChunkAsDiscovered(bool unblockInteractions = true)
     {
-        throw new NotImplementedException();
+        _interactionsBlocked = !unblockInteractions;
+        _colorsDirty = true;
+        if (_wasDiscovered)
+            return;
+
+        _wasDiscovered = true;
+        ShowDiscoveryAnimation();
+        if (IsRecordingSession())
+            SaveGameManager.Instance.AddDiscoveredChunkToSessionChunks(Id);
+        if (Document != null)
+        {
+            Document.UpdateUndiscoveredChunkAndUnvisitedLinkCount();
+            Document.UpdateUnprocessedChunkCount();
+        }
     }
 
-    public virtual RectTransform GetChunkRect()
-    {
-        throw new NotImplementedException();
-    }
+    public abstract RectTransform GetChunkRect();
 
-    public virtual Vector2[] GetChunkBounds()
-    {
-        throw new NotImplementedException();
-    }
+    public abstract Vector2[] GetChunkBounds();
 
-    protected virtual bool IsThereAnotherUnlockedChunkUI()
-    {
-        throw new NotImplementedException();
-    }
+    protected abstract bool IsThereAnotherUnlockedChunkUI();
 
-    public virtual void UpdateColors(bool force = false)
-    {
-        throw new NotImplementedException();
-    }
+    public abstract void UpdateColors(bool force = false);
 
     public void ForceUpdateColors()
     {
-        throw new NotImplementedException();
+        UpdateColors(true);
     }
 
+    /// <summary>
+    /// The colours of the chunk's boxes: its own colour while it can be used, the ignore colour while
+    /// ignored, the conflict colour while it conflicts, and grey once it was used or made void.
+    /// </summary>
     protected ColorBlock GetColorBlock()
     {
-        throw new NotImplementedException();
+        string hex = NORMAL_COLOR_HEX;
+        if (_wasInsertedIntoProfile || _inactiveDueToConflict || _alreadyHasMorePreciseData || _hasExpired)
+            hex = "D0D0D0";
+        else if (_isIgnored)
+            hex = IGNORE_COLOR_HEX;
+        else if (HasConflictingDataChunks())
+            hex = CONFLICT_COLOR_HEX;
+
+        Color color = HexToColor(hex);
+        ColorBlock colors = ColorBlock.defaultColorBlock;
+        colors.normalColor = color;
+        colors.highlightedColor = Color.Lerp(color, Color.white, 0.3f);
+        colors.pressedColor = Color.Lerp(color, Color.black, 0.2f);
+        return colors;
     }
 
+    static Color HexToColor(string hex)
+    {
+        int rgb = Convert.ToInt32(hex, 16);
+        return new Color32((byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb, 255);
+    }
+
+    /// <summary>
+    /// Shows the chunk as plain text until the flow unlocks it with its state.
+    /// </summary>
     public virtual void Lock()
     {
-        throw new NotImplementedException();
+        _chunkUIUnlocked = false;
+        _colorsDirty = true;
+        UpdateDocumentCounts();
     }
 
     public virtual void Unlock(NewDataChunkState state)
     {
-        throw new NotImplementedException();
+        _chunkState = state;
+        _chunkUIUnlocked = true;
+        _colorsDirty = true;
+        UpdateDocumentCounts();
     }
 
-    protected virtual bool IsChunkHovered()
+    void UpdateDocumentCounts()
     {
-        throw new NotImplementedException();
+        if (Document == null)
+            return;
+        Document.UpdateUndiscoveredChunkAndUnvisitedLinkCount();
+        Document.UpdateUnprocessedChunkCount();
+        Document.UpdateIgnoredChunkCount();
     }
 
-    public virtual void Highlight(bool b)
-    {
-        throw new NotImplementedException();
-    }
+    protected abstract bool IsChunkHovered();
+
+    public abstract void Highlight(bool b);
 
     public bool HasConflictingDataChunks()
     {
-        throw new NotImplementedException();
+        return _chunkState != null && _chunkState.ConflictingDataChunks != null && _chunkState.ConflictingDataChunks.Count > 0;
     }
 
+    /// <summary>
+    /// Whether the player has found a chunk that this one conflicts with.
+    /// </summary>
     public bool HasConflictingCounterpieceFound()
     {
-        throw new NotImplementedException();
+        if (!HasConflictingDataChunks())
+            return false;
+        foreach (string conflictingId in _chunkState.ConflictingDataChunks)
+        {
+            List<DataChunk> chunks = Cosmos.GetInstance().GetDataChunks(conflictingId);
+            if (chunks != null && chunks.Any(c => c != null && c._chunkUIUnlocked && c.WasDiscovered))
+                return true;
+        }
+        return false;
     }
 
     public bool CanBeIgnoredOrUnIngnored()
     {
-        throw new NotImplementedException();
+        return _chunkUIUnlocked && _wasDiscovered && !_wasInsertedIntoProfile && !_hasExpired
+            && !_inactiveDueToConflict && !_alreadyHasMorePreciseData;
     }
 
     public void ToggleChunkIgnore()
     {
-        throw new NotImplementedException();
+        Cosmos.GetInstance().ToggleIgnoreChunks(this, Id);
     }
 
+    /// <summary>
+    /// No state of the flow adds bookmarks for a submitted chunk, so none follow its submission.
+    /// </summary>
     public void GetNumberOfUnlockingBookmarks(ref int followingBookmarkCount, ref int bookmarksUnlockedImmediately)
     {
-        throw new NotImplementedException();
+        followingBookmarkCount = 0;
+        bookmarksUnlockedImmediately = 0;
     }
 
-    protected virtual void PointerExitEvent(PointerEventData eventData)
+    bool CanBeUsed()
     {
-        throw new NotImplementedException();
+        return _chunkUIUnlocked && _wasDiscovered && !_interactionsBlocked;
     }
 
-    protected virtual void PointerDownEvent(PointerEventData eventData)
-    {
-        throw new NotImplementedException();
-    }
+    protected abstract void PointerExitEvent(PointerEventData eventData);
 
-    protected virtual void PointerUpEvent(PointerEventData eventData)
-    {
-        throw new NotImplementedException();
-    }
+    protected abstract void PointerDownEvent(PointerEventData eventData);
+
+    protected abstract void PointerUpEvent(PointerEventData eventData);
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        _isHoveringTextOrImageArea = true;
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        _isHoveringTextOrImageArea = false;
+        PointerExitEvent(eventData);
     }
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        if (CanBeUsed() && IsChunkHovered())
+            PointerDownEvent(eventData);
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        if (CanBeUsed())
+            PointerUpEvent(eventData);
     }
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        if (CanBeUsed() && IsChunkHovered())
+            StartCoroutine(ShowOpenInToolAnimation());
     }
 
+    /// <summary>
+    /// A used or void chunk stays where it is; the others are dragged with the scene's chunk drag tool.
+    /// </summary>
     public void OnBeginDrag(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        if (!CanBeUsed() || !IsChunkHovered() || _wasInsertedIntoProfile || _isIgnored || _hasExpired
+            || _inactiveDueToConflict || _alreadyHasMorePreciseData)
+            return;
+        DragChunkTool tool = FindObjectOfType<DragChunkTool>();
+        if (tool != null)
+            tool.BeginDrag(this, eventData);
     }
 
     public void OnDrag(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        DragChunkTool tool = FindObjectOfType<DragChunkTool>();
+        if (tool != null && tool.DataChunkDragged == this)
+            tool.Drag(eventData);
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        throw new NotImplementedException();
+        DragChunkTool tool = FindObjectOfType<DragChunkTool>();
+        if (tool != null && tool.DataChunkDragged == this)
+            tool.EndDrag(eventData);
     }
 }

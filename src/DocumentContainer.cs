@@ -12,6 +12,6 @@ public class DocumentContainer : MonoBehaviour
 
     public List<Document> GetDocuments()
     {
-        throw new NotImplementedException();
+        return _documents;
     }
 }

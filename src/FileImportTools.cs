@@ -60,9 +60,9 @@ public static class FileImportTools {
 
         foreach (XmlNode node in xmlDoc.DocumentElement.ChildNodes) {
             string fileConatent;
+            textContent = null;
 
-            // textContent is not reset for each node. An image tag or an unknown tag therefore
-            // adds the previous node's part again, or logs an error if this is the first node.
+            // An image tag or an unknown tag gives no part, and logs a warning.
             switch (node.NodeType) {
             case XmlNodeType.Text:
             case XmlNodeType.Comment:
@@ -608,6 +608,19 @@ public static class FileImportTools {
     }
 
     private static void AddDropSlot(GameObject go, Text referenceUpdateTextTypingLabel, Transform errorLabel, string dropSlotId) {
+        bool wasActive = go.activeSelf;
+        go.SetActive(false); // UpdateDrop registers under its id when it wakes
+        UpdateDrop drop = go.AddComponent<UpdateDrop>();
+        drop._dropId = dropSlotId;
+        drop._updateTextLabel = referenceUpdateTextTypingLabel;
+        drop._errorLabelObject = errorLabel != null ? errorLabel.gameObject : null;
+        drop._loadingAnimation = go.GetComponentInChildren<DropSlotCircleAnimation>(true);
+        drop.SetDocument();
+        go.SetActive(wasActive);
+
+        Outline outline = go.AddComponent<Outline>();
+        outline.effectColor = UPDATE_DROP_OUTLINE_COLOR;
+        outline.effectDistance = new Vector2(UPDATE_DROP_OUTLINE_WIDTH, UPDATE_DROP_OUTLINE_WIDTH);
     }
     #endregion
 

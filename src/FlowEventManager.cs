@@ -1,19 +1,39 @@
+using TMPro;
 using UnityEngine;
 
+/// <summary>
+/// Counts the flow events the player has handled and shows the count in the game's header.
+/// </summary>
 public class FlowEventManager : MonoBehaviour
 {
+	private static FlowEventManager _instance;
+
+	public GameObject _counter;
+	public TextMeshProUGUI _counterLabel;
+
+	private int _handledEvents;
+
 	public static FlowEventManager GetInstance()
 	{
-		throw new System.NotImplementedException();
+		return _instance;
 	}
 
-	public void HandleEvent(bool b)
+	void Awake()
 	{
-		throw new System.NotImplementedException();
+		_instance = this;
+	}
+
+	public void HandleEvent(bool handled)
+	{
+		if (handled)
+		{
+			_handledEvents++;
+			_counterLabel.text = _handledEvents.ToString();
+		}
 	}
 
 	public void ShowCounterInUI(bool show)
 	{
-		throw new System.NotImplementedException();
+		_counter.SetActive(show);
 	}
 }

@@ -1,7 +1,10 @@
-using System;
+using UnityEngine;
 
-[Serializable]
-public class FlowStateConnection
+/// <summary>
+/// A connection between two states. It is an asset of its own, so that the state it leaves and
+/// the state it enters share it.
+/// </summary>
+public class FlowStateConnection : ScriptableObject
 {
 	public enum DirectionType
 	{

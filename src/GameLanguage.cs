@@ -48,6 +48,7 @@ public class GameLanguage : MonoBehaviour
 	{
         // The enum name in lower case, "de" or "en", is what gets passed to the language manager.
         string lang = Language.ToString().ToLower();
+		LanguageManager.Instance.OnChangeLanguage += OnChangeLanguage;
 		LanguageManager.Instance.ChangeLanguage(lang);
 	}
 

@@ -13,18 +13,42 @@ public class GameSceneLoader : MonoBehaviour
     public static AsyncOperation LoadingGameSceneOperation { get; private set; }
     public static AsyncOperation LoadingIntroSceneOperation { get; private set; }
 
+    private void Awake()
+    {
+        Instance = this;
+        LoadingIntroSceneOperation = LoadInBackground(GameSceneManager.GameScenes.Intro);
+        LoadingGameSceneOperation = LoadInBackground(GameSceneManager.GameScenes.Game);
+    }
+
+    private static AsyncOperation LoadInBackground(GameSceneManager.GameScenes scene)
+    {
+        AsyncOperation operation = SceneManager.LoadSceneAsync(GameSceneManager.GetSceneName(scene), LoadSceneMode.Additive);
+        operation.allowSceneActivation = false;
+        return operation;
+    }
+
     public void ActivateGameScene()
     {
-        throw new System.NotImplementedException();
+        LoadingGameSceneOperation.allowSceneActivation = true;
     }
 
     public void ActivateIntroScene()
     {
-        throw new System.NotImplementedException();
+        LoadingIntroSceneOperation.allowSceneActivation = true;
     }
 
+    /// <summary>
+    /// Makes the intro the active scene once it is loaded, which starts its IntroPlayer, and
+    /// unloads the main menu.
+    /// </summary>
     public IEnumerator WaitForIntroSceneLoadedAndUpdated()
     {
-        throw new System.NotImplementedException();
+        while (!LoadingIntroSceneOperation.isDone)
+        {
+            yield return null;
+        }
+
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(GameSceneManager.GetSceneName(GameSceneManager.GameScenes.Intro)));
+        GameSceneManager.UnloadScene(GameSceneManager.GameScenes.MainMenu);
     }
 }

@@ -1,5 +1,8 @@
 using UnityEngine.SceneManagement;
 
+/// <summary>
+/// Names the game's scenes: each scene is named as its enum value.
+/// </summary>
 public static class GameSceneManager
 {
     public enum GameScenes
@@ -13,11 +16,11 @@ public static class GameSceneManager
 
     public static string GetSceneName(GameScenes scene)
     {
-        throw new System.NotImplementedException();
+        return scene.ToString();
     }
 
     public static void UnloadScene(GameScenes scene)
     {
-        throw new System.NotImplementedException();
+        SceneManager.UnloadSceneAsync(GetSceneName(scene));
     }
 }

@@ -10,6 +10,6 @@ public class ImageAsset : MonoBehaviour
 
     public void Show(Sprite sprite)
     {
-        throw new System.NotImplementedException();
+        GetComponent<Image>().sprite = sprite;
     }
 }

@@ -12,11 +12,11 @@ public class ImageParagraph : IInteractiveElement
 
     public bool CanBeDragged()
     {
-        throw new NotImplementedException();
+        return !string.IsNullOrEmpty(DataChunkId);
     }
 
     public bool CanBeClicked()
     {
-        throw new NotImplementedException();
+        return !string.IsNullOrEmpty(LinkTargetDocumentId);
     }
 }

@@ -149,7 +149,7 @@ public class IngameMenuTool : MonoBehaviour
         _additionalIngameMenuOverlay.ShowOverlay(show);
         _isOpen = show;
 
-        AudioPlayer.PlaySoundForEvent(show ? AudioEvent.UIInGameMenuOpen : AudioEvent.UIInGameMenuClose);
+        AudioPlayer.PlaySoundForEvent(show ? AudioEvent.IngameMenuOpen : AudioEvent.IngameMenuClose);
     }
 
     public void ToogleShow()

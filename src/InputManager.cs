@@ -4,6 +4,6 @@ public static class InputManager
 {
     public static bool GetESCKeyDown()
     {
-        throw new System.NotImplementedException();
+        return Input.GetKeyDown(KeyCode.Escape);
     }
 }

@@ -4,10 +4,15 @@ using Orwell.Applications.Presenter;
 using Orwell.Documents;
 
 /// <summary>
-/// The listener app: the chats and mails of the persons, each opening its messages.
+/// The listener app: the chats and mails of the persons, each mail opening in the content tab,
+/// with the counts of the mail's chunks on its bookmark.
 /// </summary>
 public class Listener : App
 {
+    private const int UNPROCESSED_COUNT = 0;
+    private const int ACTIVE_COUNT = 1;
+    private const int IGNORED_COUNT = 2;
+
     public ChatBookmarkPresenter _chatBookmarkPresenter;
     public MailPresenter _mailPresenter;
 
@@ -16,51 +21,46 @@ public class Listener : App
 
     protected override void SetWindowTarget()
     {
-        throw new System.NotImplementedException();
+        Window = WindowTarget.Right;
     }
 
     protected override void SetAppType()
     {
-        throw new System.NotImplementedException();
+        Type = AppType.Listener;
     }
 
     public void OpenMail(Mail mail)
     {
-        throw new System.NotImplementedException();
+        _mailPresenter.ShowMail(mail);
+        MarkBookmarkAsSeen(mail._id);
+        OpenTab(Tab.Content);
     }
 
     public void MarkBookmarkAsSeen(string bookmarkId)
     {
-        throw new System.NotImplementedException();
+        MarkBookmarkAsSeen(_chatBookmarkPresenter, bookmarkId);
     }
 
     public void UpdateUnprocessedChunkCount(long mailId)
     {
-        throw new System.NotImplementedException();
+        Mail mail = Cosmos.GetInstance().GetMail(mailId);
+        _chatBookmarkPresenter.SetCount(mail._id, UNPROCESSED_COUNT, mail.GetUnprocessedChunkCount());
     }
 
     public void UpdateActiveChunkCount(long mailId)
     {
-        throw new System.NotImplementedException();
+        Mail mail = Cosmos.GetInstance().GetMail(mailId);
+        _chatBookmarkPresenter.SetCount(mail._id, ACTIVE_COUNT, mail.GetUndiscoveredChunkAndUnvisitedLinkCount());
     }
 
     public void UpdateIgnoredChunkCount(long mailId)
     {
-        throw new System.NotImplementedException();
-    }
-
-    public void RemoveFromUI()
-    {
-        throw new System.NotImplementedException();
-    }
-
-    public override void ResetApp()
-    {
-        throw new System.NotImplementedException();
+        Mail mail = Cosmos.GetInstance().GetMail(mailId);
+        _chatBookmarkPresenter.SetCount(mail._id, IGNORED_COUNT, mail.GetIgnoredChunkCount());
     }
 
     public override bool DocumentOrPersonCurrentlyVisible(Document document, Person person = null)
     {
-        throw new System.NotImplementedException();
+        return document != null && IsTabInView(Tab.Content) && _mailPresenter.CurrentDocument == document;
     }
 }

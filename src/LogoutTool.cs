@@ -54,6 +54,7 @@ public class LogoutTool : MonoBehaviour
 		HookUpOpenDebriefingButtonAction ();
 		HookUpContinueButtonAction();
 		HookUpToMainMenuButton();
+		ClearDebriefing();
 		
 		HideGameUILogout ();
 		// Everything starts hidden until ShowGameUILogout and OpenDebriefingWindow are called.
@@ -265,6 +266,7 @@ public class LogoutTool : MonoBehaviour
 		{
     		yield return new WaitForSeconds(_fadeShowDuration + _fadeOutDuration);
 		}
+		ClearDebriefing();
 		Demiurge.GetInstance().ContinueWithNextFlow();
 		if (!silent)
 		{

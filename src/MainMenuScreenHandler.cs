@@ -1,8 +1,11 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 /// <summary>
-/// Switches the main menu between its views, fading the open one out and the new one in.
+/// Switches the main menu between its views: the open one fades out (or hides) and the new one fades
+/// in (or shows), while the buttons below CreateProfile_Master ignore clicks.
 /// </summary>
 public class MainMenuScreenHandler : MonoBehaviour
 {
@@ -23,18 +26,116 @@ public class MainMenuScreenHandler : MonoBehaviour
 
     public static MainMenuScreenHandler Instance { get; private set; }
 
+    public FadeInOutAnimator ProfileView;
+    public FadeInOutAnimator CreateProfile_Step1;
+    public FadeInOutAnimator CreateProfile_Step2;
+    public FadeInOutAnimator CreateProfile_Step3;
+    public FadeInOutAnimator CreateProfile_Complete_Loading;
+    public FadeInOutAnimator Settings;
+
+    /// <summary>
+    /// The parent of the menu views; active while any view is open.
+    /// </summary>
     public GameObject CreateProfile_Master;
     public GameObject CreateProfile_Complete;
 
     public MainMenuViewChangedEvent OnMainMenuViewChanged = new MainMenuViewChangedEvent();
 
+    public MainMenuView CurrentlyOpenView { get; private set; }
+
+    private Button[] mCreateProfileMasterButtons;
+
+    private void Awake()
+    {
+        if (Instance == null)
+        {
+            Instance = this;
+        }
+        mCreateProfileMasterButtons = CreateProfile_Master.GetComponentsInChildren<Button>(true);
+    }
+
+    private void OnDestroy()
+    {
+        if (Instance == this)
+        {
+            Instance = null;
+        }
+    }
+
     public void OpenMenu(MainMenuView view, bool animate = false, bool animateClosing = false)
     {
-        throw new System.NotImplementedException();
+        MainMenuView previousView = CurrentlyOpenView;
+        CurrentlyOpenView = view;
+        ActivateAllCreateProfileMasterButtons(false);
+        CreateProfile_Master.SetActive(view != MainMenuView.None);
+
+        FadeInOutAnimator previous = GetViewAnimator(previousView);
+        FadeInOutAnimator next = GetViewAnimator(view);
+        if (previous != null && previous != next)
+        {
+            StartCoroutine(CloseView(previous, animateClosing));
+        }
+        if (next != null)
+        {
+            next.gameObject.SetActive(true);
+        }
+        StartCoroutine(OpenView(next, animate, animateClosing ? DEFAULT_TRANSITION_TIME : 0f));
+
+        OnMainMenuViewChanged.Invoke(view);
+    }
+
+    private IEnumerator CloseView(FadeInOutAnimator view, bool animate)
+    {
+        if (animate)
+        {
+            yield return StartCoroutine(view.FadeAllAtOnce(false, DEFAULT_TRANSITION_TIME));
+        }
+        // A view opened again meanwhile stays.
+        if (view != GetViewAnimator(CurrentlyOpenView))
+        {
+            view.gameObject.SetActive(false);
+        }
+    }
+
+    private IEnumerator OpenView(FadeInOutAnimator view, bool animate, float delay)
+    {
+        if (view != null)
+        {
+            yield return StartCoroutine(view.FadeAllAtOnce(true, animate ? DEFAULT_TRANSITION_TIME : 0f, delay));
+        }
+        else if (delay > 0f)
+        {
+            yield return new WaitForSeconds(delay);
+        }
+        ActivateAllCreateProfileMasterButtons(true);
+    }
+
+    private FadeInOutAnimator GetViewAnimator(MainMenuView view)
+    {
+        switch (view)
+        {
+            case MainMenuView.ProfileView:
+                return ProfileView;
+            case MainMenuView.CreateProfile_Step1:
+                return CreateProfile_Step1;
+            case MainMenuView.CreateProfile_Step2:
+                return CreateProfile_Step2;
+            case MainMenuView.CreateProfile_Step3:
+                return CreateProfile_Step3;
+            case MainMenuView.CreateProfile_Complete_Loading:
+                return CreateProfile_Complete_Loading;
+            case MainMenuView.Settings:
+                return Settings;
+            default:
+                return null;
+        }
     }
 
     public void ActivateAllCreateProfileMasterButtons(bool active)
     {
-        throw new System.NotImplementedException();
+        for (int i = 0; i < mCreateProfileMasterButtons.Length; i++)
+        {
+            mCreateProfileMasterButtons[i].interactable = active;
+        }
     }
 }

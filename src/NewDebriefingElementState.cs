@@ -1,17 +1,28 @@
 using System;
+using Orwell.Applications;
 
 /// <summary>
-/// Adds an entry to the day's debriefing.
+/// Adds an entry to the day's debriefing: about a person, or a global one with a headline.
 /// </summary>
 [Serializable]
 public class NewDebriefingElementState : FlowState
 {
-	public string PersonId { get { throw new NotImplementedException(); } }
-	public string Text { get { throw new NotImplementedException(); } }
-	public string GlobalHeadlineText { get { throw new NotImplementedException(); } }
+	public string _personId;
+	public string _text;
+	public string _globalHeadlineText;
+
+	public string PersonId { get { return _personId; } }
+	public string Text { get { return _text; } }
+	public string GlobalHeadlineText { get { return _globalHeadlineText; } }
 
 	public override bool WaitsForUserInteraction()
 	{
-		throw new NotImplementedException();
+		return false;
+	}
+
+	public override void Execute()
+	{
+		base.Execute();
+		ApplicationManager.LogoutTool.AddElement(this);
 	}
 }

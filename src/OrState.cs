@@ -8,11 +8,22 @@ public class OrState : FlowState
 {
 	public override bool WaitsForUserInteraction()
 	{
-		throw new NotImplementedException();
+		return false;
 	}
 
 	public override bool CanBeExecuted()
 	{
-		throw new NotImplementedException();
+		if (_connectionsIn == null || _connectionsIn.Count == 0)
+		{
+			return true;
+		}
+		foreach (FlowStateConnection con in _connectionsIn)
+		{
+			if (con.WasTraversed)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A person of the game world with the profile data known about it, per category.
+/// A person of the game world with the profile data known about it, per category. The newest entry
+/// of a category comes first. Adding or removing data marks its category dirty until the profiler
+/// has shown it.
 /// </summary>
 [Serializable]
 public class Person
@@ -35,59 +37,118 @@ public class Person
 
         public DataEntry(string text, long updateStateId)
         {
-            throw new NotImplementedException();
+            Text = text;
+            this.updateStateId = updateStateId;
         }
     }
+
+    [SerializeField]
+    string _id;
+    [SerializeField]
+    string _realName;
+    [SerializeField]
+    string _displayName;
+    [SerializeField]
+    string _fileNumber;
+    [SerializeField]
+    bool _isTarget;
+
+    List<DataEntry>[] _data;
+    bool[] _categoryIsDirty;
 
     public Person(string id, string realName, string displayName, string fileNumber, string portrait, string dateOfBirth,
         string residence, string occupation, string relationship, bool isTarget)
     {
-        throw new NotImplementedException();
+        _id = id;
+        _realName = realName;
+        _displayName = displayName;
+        _fileNumber = fileNumber;
+        _isTarget = isTarget;
+
+        int count = Enum.GetNames(typeof(BaseData)).Length;
+        _data = new List<DataEntry>[count];
+        for (int i = 0; i < count; i++)
+            _data[i] = new List<DataEntry>();
+        _categoryIsDirty = new bool[count];
+
+        AddInitialData(BaseData.Portrait, portrait);
+        AddInitialData(BaseData.DateOfBirth, dateOfBirth);
+        AddInitialData(BaseData.Residence, residence);
+        AddInitialData(BaseData.Occupation, occupation);
+        AddInitialData(BaseData.Relationship, relationship);
     }
 
-    public string Id { get { throw new NotImplementedException(); } }
-    public string RealName { get { throw new NotImplementedException(); } }
-    public string DisplayName { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public string FileNumber { get { throw new NotImplementedException(); } }
-    public bool IsTarget { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool IsUnlocked { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool WasViewedInProfiler { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public Sprite DefaultPortraitPath { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public Sprite DefaultPortraitRelationshipBookmark { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-    public bool[] CategoryIsDirty { get { throw new NotImplementedException(); } }
+    public string Id { get { return _id; } }
+    public string RealName { get { return _realName; } }
+    public string DisplayName { get { return _displayName; } set { _displayName = value; } }
+    public string FileNumber { get { return _fileNumber; } }
+    public bool IsTarget { get { return _isTarget; } set { _isTarget = value; } }
+    public bool IsUnlocked { get; set; }
+    public bool WasViewedInProfiler { get; set; }
+    public Sprite DefaultPortraitPath { get; set; }
+    public Sprite DefaultPortraitRelationshipBookmark { get; set; }
+    public bool[] CategoryIsDirty { get { return _categoryIsDirty; } }
+
+    void AddInitialData(BaseData category, string text)
+    {
+        if (!string.IsNullOrEmpty(text))
+            AddData(category, text);
+    }
 
     public List<DataEntry> GetData(BaseData category)
     {
-        throw new NotImplementedException();
+        return _data[(int)category];
     }
 
     public void AddData(BaseData category, DataEntry entry)
     {
-        throw new NotImplementedException();
+        _data[(int)category].Insert(0, entry);
+        _categoryIsDirty[(int)category] = true;
     }
 
     public void AddData(BaseData category, string text)
     {
-        throw new NotImplementedException();
+        AddData(category, new DataEntry(text, 0L));
     }
 
     public void RemoveData(BaseData category, long updateStateId)
     {
-        throw new NotImplementedException();
+        if (_data[(int)category].RemoveAll(e => e.updateStateId == updateStateId) > 0)
+            _categoryIsDirty[(int)category] = true;
     }
 
+    /// <summary>
+    /// Takes over the data entries of the origin person that this person lacks.
+    /// </summary>
     public void MergePersons(Person origin)
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < _data.Length; i++)
+        {
+            foreach (DataEntry entry in origin._data[i])
+            {
+                if (_data[i].Exists(e => e.Text == entry.Text))
+                    continue;
+                _data[i].Add(entry);
+                _categoryIsDirty[i] = true;
+            }
+        }
     }
 
+    /// <summary>
+    /// The newest name found for this person, or an empty string.
+    /// </summary>
     public string GetNameData()
     {
-        throw new NotImplementedException();
+        List<DataEntry> names = GetData(BaseData.Name);
+        return names.Count > 0 ? names[0].Text : string.Empty;
     }
 
+    /// <summary>
+    /// The name the player knows: the newest name found, else the display name.
+    /// </summary>
     public string GetKnownName()
     {
-        throw new NotImplementedException();
+        string name = GetNameData();
+        return string.IsNullOrEmpty(name) ? _displayName : name;
     }
 }

@@ -187,12 +187,10 @@ public class RecruiterSelectionWindow : MonoBehaviour
 
     public string GetSelectedRecruiterName()
     {
-        if(SelectedRecruiter == null) {
+        if(!HasRecruiterSelected()) {
             return string.Empty;
         }
 
-        // If the anonymous slot is selected, its index equals the list count, which is out of
-        // range here.
         return _recruiterSaveGames[SelectedRecruiter.EpisodeIndex].PlayerName;
     }
 

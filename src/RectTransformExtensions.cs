@@ -10,7 +10,8 @@ public static class RectTransformExtensions
         Vector2 size = rectTransform.rect.size;
         Vector2 deltaPivot = rectTransform.pivot - pivot;
         Vector3 scale = rectTransform.localScale;
+        Vector3 position = rectTransform.localPosition;
         rectTransform.pivot = pivot;
-        rectTransform.localPosition -= new Vector3(deltaPivot.x * size.x * scale.x, deltaPivot.y * size.y * scale.y);
+        rectTransform.localPosition = position - new Vector3(deltaPivot.x * size.x * scale.x, deltaPivot.y * size.y * scale.y);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -5,13 +6,36 @@ using UnityEngine;
 /// </summary>
 public class ScaleImageAnimation : MonoBehaviour
 {
+    public float _maxScale = 1.2f;
+    public float _pulseDuration = 0.6f;
+
+    private Coroutine _pulse;
+
     public void LaunchAnimation()
     {
-        throw new System.NotImplementedException();
+        StopAnimation();
+        _pulse = StartCoroutine(Pulse());
     }
 
     public void StopAnimation()
     {
-        throw new System.NotImplementedException();
+        if (_pulse != null)
+        {
+            StopCoroutine(_pulse);
+            _pulse = null;
+        }
+        transform.localScale = Vector3.one;
+    }
+
+    private IEnumerator Pulse()
+    {
+        float time = 0f;
+        while (true)
+        {
+            time += Time.deltaTime;
+            float scale = Mathf.Lerp(1f, _maxScale, Mathf.PingPong(time / _pulseDuration, 1f));
+            transform.localScale = new Vector3(scale, scale, 1f);
+            yield return null;
+        }
     }
 }

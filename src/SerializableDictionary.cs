@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using UnityEngine;
 
 /// <summary>
@@ -14,13 +15,24 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IS
     [SerializeField]
     List<TValue> _values = new List<TValue>();
 
+    public SerializableDictionary()
+    {
+    }
+
+    protected SerializableDictionary(SerializationInfo info, StreamingContext context) : base(info, context)
+    {
+    }
+
     public void OnBeforeSerialize()
     {
-        throw new NotImplementedException();
+        _keys = new List<TKey>(Keys);
+        _values = new List<TValue>(Values);
     }
 
     public void OnAfterDeserialize()
     {
-        throw new NotImplementedException();
+        Clear();
+        for (int i = 0; i < Math.Min(_keys.Count, _values.Count); i++)
+            this[_keys[i]] = _values[i];
     }
 }

@@ -10,15 +10,23 @@ public class SteamStatsAndAchievements
         ACH_DAY5_COMPLETE
     }
 
+    /// <summary>
+    /// Stat that each player's client counts profiles in; its global total counts all players'.
+    /// </summary>
+    private const string REGISTERED_PROFILES_STAT = "STAT_REGISTERED_PROFILES";
+
     public static readonly SteamStatsAndAchievements Instance = new SteamStatsAndAchievements();
 
     public bool IsAchievementAccomplished(Achievement achievement)
     {
-        throw new System.NotImplementedException();
+        bool achieved;
+        return SteamUserStats.GetAchievement(achievement.ToString(), out achieved) && achieved;
     }
 
     public long GetTotalRegisteredProfilesAmount()
     {
-        throw new System.NotImplementedException();
+        long amount;
+        SteamUserStats.GetGlobalStat(REGISTERED_PROFILES_STAT, out amount);
+        return amount;
     }
 }

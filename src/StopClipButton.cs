@@ -7,8 +7,20 @@ using UnityEngine.UI;
 [RequireComponent(typeof(Button))]
 public class StopClipButton : MonoBehaviour
 {
+    private void Start()
+    {
+        GetComponent<Button>().onClick.AddListener(StopMusic);
+        ActivateButton(false);
+    }
+
     public void ActivateButton(bool enabled)
     {
-        throw new System.NotImplementedException();
+        GetComponent<Button>().interactable = enabled;
+    }
+
+    private void StopMusic()
+    {
+        AtmoController.GetInstance().StopCurrentDocumentMusic();
+        GetComponentInParent<Document>()._playClipButton.ResetButton();
     }
 }

@@ -9,6 +9,6 @@ public class TickerTool : MonoBehaviour
 
     public void HideTicker()
     {
-        throw new System.NotImplementedException();
+        _ticker.SetActive(false);
     }
 }

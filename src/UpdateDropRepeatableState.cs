@@ -1,18 +1,43 @@
 using System;
 
 /// <summary>
-/// Registers an update for a drop slot and waits until an update is dropped there.
+/// Registers an update with the drop slots of its id and waits until an update is dropped there.
+/// A state without a correct update profile is the slot's answer to a wrong update.
 /// </summary>
 [Serializable]
 public class UpdateDropRepeatableState : FlowState
 {
-	public string DropId { get { throw new NotImplementedException(); } }
-	public long CorrectUpdateProfile { get { throw new NotImplementedException(); } }
-	public bool CorrectUpdateDropped { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
-	public bool DontRepeat { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+	public string _dropId;
+	public long _correctUpdateProfile;
+
+	private bool _correctUpdateDropped;
+	private bool _dontRepeat;
+
+	public string DropId { get { return _dropId; } }
+	public long CorrectUpdateProfile { get { return _correctUpdateProfile; } }
+	public bool CorrectUpdateDropped { get { return _correctUpdateDropped; } set { _correctUpdateDropped = value; } }
+	public bool DontRepeat { get { return _dontRepeat; } set { _dontRepeat = value; } }
 
 	public override bool WaitsForUserInteraction()
 	{
-		throw new NotImplementedException();
+		return true;
+	}
+
+	public override void OnEnable()
+	{
+		base.OnEnable();
+		_correctUpdateDropped = false;
+		_dontRepeat = false;
+	}
+
+	public override void Execute()
+	{
+		base.Execute();
+		UpdateDrop.RegisterDropState(this, _correctUpdateProfile != 0);
+	}
+
+	protected override bool EvaluateConditions()
+	{
+		return _correctUpdateDropped;
 	}
 }

@@ -21,6 +21,9 @@ public abstract class EngineTest : IDisposable
         Directory.CreateDirectory(Folder);
         HostSettings.UseFolder(Folder);
         HostSettings.DataPath = Path.Combine(Folder, "data");
+        // the save code keeps profiles below the user's documents folder
+        Environment.SetEnvironmentVariable("HOME", Folder);
+        Directory.CreateDirectory(Path.Combine(Folder, "Documents"));
         Debug.WriteToConsole = false;
         Debug.Messages.Clear();
     }

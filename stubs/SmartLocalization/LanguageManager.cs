@@ -10,8 +10,13 @@ using UnityEngine;
 
 namespace SmartLocalization
 {
+    public delegate void ChangeLanguageEventHandler(LanguageManager thisLanguageManager);
+
     public class LanguageManager
     {
+        /// <summary>Raised after a language has been loaded.</summary>
+        public event ChangeLanguageEventHandler OnChangeLanguage;
+
         private static LanguageManager _instance;
         private readonly Dictionary<string, string> _texts = new Dictionary<string, string>();
 
@@ -36,6 +41,7 @@ namespace SmartLocalization
                 if (line.Length == 0 || line[0] == '#' || split < 0) continue;
                 _texts[line.Substring(0, split).Trim()] = line.Substring(split + 1).Replace("\\n", "\n");
             }
+            OnChangeLanguage?.Invoke(this);
         }
 
         /// <summary>The text of the key in the loaded language; null if it has none.</summary>

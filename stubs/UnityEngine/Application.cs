@@ -10,6 +10,16 @@ namespace UnityEngine
         public static string persistentDataPath { get { return HostSettings.PersistentDataPath; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
+
+        /// <summary>Raised when the player quits; the host ends its loop.</summary>
+        public static event System.Action quitting;
+        public static bool HasQuit { get; private set; }
+
+        public static void Quit()
+        {
+            HasQuit = true;
+            quitting?.Invoke();
+        }
     }
 
     public static class Screen
@@ -43,9 +53,15 @@ namespace UnityEngine
 
     public enum CursorLockMode { None, Locked, Confined }
 
+    public enum CursorMode { Auto, ForceSoftware }
+
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+        /// <summary>The cursor image last set, for the host to read.</summary>
+        public static Texture2D texture { get; private set; }
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; }
     }
 }

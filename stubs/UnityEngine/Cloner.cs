@@ -106,6 +106,29 @@ namespace UnityEngine
             return t.IsSerializable && !t.IsAbstract && !t.IsInterface && !typeof(IDictionary).IsAssignableFrom(t);
         }
 
+        /// <summary>Fills what the engine's serializer never leaves null in a new script: serialized
+        /// strings, lists, arrays, events and [Serializable] objects.</summary>
+        internal static void InitializeSerializedFields(object o, int depth = 0)
+        {
+            for (Type t = o.GetType(); t != null && t.Assembly != EngineAssembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsNotSerialized || f.IsInitOnly || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(o) != null) continue;
+                    Type ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+                    else if (depth < 7 && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && Serializable(ft) && !typeof(Delegate).IsAssignableFrom(ft)
+                        && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    {
+                        value = Activator.CreateInstance(ft, true);
+                        InitializeSerializedFields(value, depth + 1);
+                    }
+                    if (value != null) f.SetValue(o, value);
+                }
+        }
+
         private static void CopyFields(object source, object target, Dictionary<object, object> map, int depth)
         {
             foreach (FieldInfo f in SerializedFields(source.GetType()))

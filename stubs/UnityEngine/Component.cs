@@ -118,6 +118,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.InitializeSerializedFields(so);
             so.name = "";
             Engine.RegisterScriptable(so);
             Engine.CallMessage(so, "Awake", null);

@@ -196,7 +196,7 @@ namespace UnityEngine
         {
             foreach (Behaviour b in _behaviours.ToList())
             {
-                if (b._started || !b._live || !IsAlive(b)) continue;
+                if (b._started || !b._live || !IsAlive(b) || PendingDestroy(b)) continue;
                 b._started = true;
                 object result = CallMessage(b, "Start", null);
                 if (result is IEnumerator routine && b is MonoBehaviour mb) StartCoroutine(mb, routine);
@@ -349,6 +349,14 @@ namespace UnityEngine
         }
 
         // ---- destroying ----
+
+        // an object destroyed without delay gets no Start: it is gone at the end of the frame
+        private static bool PendingDestroy(Behaviour b)
+        {
+            foreach (var pending in _pendingDestroys)
+                if (pending.Value <= Time.time && (pending.Key == b || pending.Key is GameObject g && b.transform.IsChildOf(g.transform))) return true;
+            return false;
+        }
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {

@@ -62,6 +62,7 @@ namespace UnityEngine
                 foreach (Type needed in req.Types)
                     if (GetComponent(needed) == null) AddComponent(needed);
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.InitializeSerializedFields(c);
             c.Attach(this);
             _components.Add(c);
             Engine.ComponentAdded(c);

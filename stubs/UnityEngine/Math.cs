@@ -91,8 +91,8 @@ namespace UnityEngine
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
-            Vector3 n = axis.normalized; double h = angle * Mathf.Deg2Rad / 2; float s = (float)Math.Sin(h);
-            return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
+            Vector3 n = axis.normalized; double h = angle * Math.PI / 360.0; double s = Math.Sin(h);
+            return new Quaternion((float)(n.x * s), (float)(n.y * s), (float)(n.z * s), (float)Math.Cos(h));
         }
 
         public static Quaternion Euler(float x, float y, float z)
@@ -105,11 +105,12 @@ namespace UnityEngine
         {
             get
             {
-                // inverse of Euler's Z, then X, then Y order
-                float sinX = 2f * (w * x - y * z);
-                float ex = Math.Abs(sinX) >= 1f ? 90f * Math.Sign(sinX) : (float)(Math.Asin(sinX) * Mathf.Rad2Deg);
-                float ey = (float)(Math.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y)) * Mathf.Rad2Deg);
-                float ez = (float)(Math.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg);
+                // inverse of Euler's Z, then X, then Y order, in double so that whole angles read back whole
+                double qx = x, qy = y, qz = z, qw = w;
+                double sinX = 2.0 * (qw * qx - qy * qz);
+                float ex = (float)(Math.Abs(sinX) >= 1.0 ? 90.0 * Math.Sign(sinX) : Math.Asin(sinX) * 180.0 / Math.PI);
+                float ey = (float)(Math.Atan2(2.0 * (qw * qy + qx * qz), 1.0 - 2.0 * (qx * qx + qy * qy)) * 180.0 / Math.PI);
+                float ez = (float)(Math.Atan2(2.0 * (qw * qz + qx * qy), 1.0 - 2.0 * (qx * qx + qz * qz)) * 180.0 / Math.PI);
                 return new Vector3(Mathf.Repeat(ex, 360f), Mathf.Repeat(ey, 360f), Mathf.Repeat(ez, 360f));
             }
             set { this = Euler(value); }

@@ -5,7 +5,7 @@ namespace Orwell.Applications
 {
     /// <summary>
     /// Base of the desktop apps: a window shown through its presenter, an icon with a notification
-    /// badge, and tabs.
+    /// badge, and tabs. ApplicationManager opens and closes the apps.
     /// </summary>
     public abstract class App : MonoBehaviour
     {
@@ -31,6 +31,7 @@ namespace Orwell.Applications
         }
 
         public AppIconPresenter _appIconPresenter;
+        [SerializeField] private bool _isUnlocked = true;
         protected WindowPresenter _appPresenter;
         protected internal bool _currentlyOpened;
         protected bool _hasNotificationBeforeUnlocking;
@@ -38,15 +39,28 @@ namespace Orwell.Applications
         public WindowTarget Window { get; protected set; }
         public AppType Type { get; protected set; }
 
+        /// <summary>
+        /// A notification that came while the app was locked shows on its icon once it is unlocked.
+        /// </summary>
         public bool IsUnlocked
         {
-            get { throw new System.NotImplementedException(); }
-            set { throw new System.NotImplementedException(); }
+            get { return _isUnlocked; }
+            set
+            {
+                _isUnlocked = value;
+                if (_isUnlocked && _hasNotificationBeforeUnlocking && HasIconPresenter())
+                {
+                    _appIconPresenter.ShowNotificationIcon();
+                    _hasNotificationBeforeUnlocking = false;
+                }
+            }
         }
 
         protected void Awake()
         {
-            throw new System.NotImplementedException();
+            SetWindowTarget();
+            SetAppType();
+            _appPresenter = GetComponent<WindowPresenter>();
         }
 
         protected abstract void SetWindowTarget();
@@ -55,57 +69,121 @@ namespace Orwell.Applications
 
         public virtual void Open()
         {
-            throw new System.NotImplementedException();
+            _currentlyOpened = true;
+            _appPresenter.ShowWindow(true);
         }
 
         public virtual void Close()
         {
-            throw new System.NotImplementedException();
+            _currentlyOpened = false;
+            _appPresenter.ShowWindow(false);
         }
 
         public virtual void ResetApp()
         {
-            throw new System.NotImplementedException();
+            CloseAllButFirstTab();
         }
 
         public virtual bool DocumentOrPersonCurrentlyVisible(Document document, Person person = null)
         {
-            throw new System.NotImplementedException();
+            return false;
         }
 
         public virtual void SetOrwellServerConnection(bool isOnline)
         {
-            throw new System.NotImplementedException();
+        }
+
+        protected bool IsTabInView(Tab tab)
+        {
+            return _currentlyOpened && ((TabbedWindowPresenter)_appPresenter).IsOpened((int)tab);
         }
 
         public void OpenTab(Tab tab)
         {
-            throw new System.NotImplementedException();
+            ((TabbedWindowPresenter)_appPresenter).ShowTabContent((int)tab, true, true);
         }
 
+        /// <summary>
+        /// Hides the content of every tab but the first, and shows the first.
+        /// </summary>
         protected void CloseAllButFirstTab()
         {
-            throw new System.NotImplementedException();
+            TabbedWindowPresenter presenter = (TabbedWindowPresenter)_appPresenter;
+            for (int i = 1; i < presenter._tabs.transform.childCount; i++)
+            {
+                presenter._tabs.transform.GetChild(i).gameObject.SetActive(false);
+            }
+            presenter.ShowTabContent(0, false, false);
         }
 
         protected bool HasIconPresenter()
         {
-            throw new System.NotImplementedException();
+            return _appIconPresenter != null;
         }
 
+        /// <summary>
+        /// Shows the notification of the tab and plays the blaze of the app's icon.
+        /// </summary>
         protected void PlayNewEventInTabAndIconAnimation(int tabIndex)
         {
-            throw new System.NotImplementedException();
+            ((TabbedWindowPresenter)_appPresenter).ShowTabNotificationIcon(tabIndex, true);
+            if (HasIconPresenter() && IsUnlocked)
+            {
+                _appIconPresenter.PlayNewEventAnimation();
+            }
+        }
+
+        /// <summary>
+        /// Notifies a new event on the tab and on the icon; a locked app keeps the icon's badge
+        /// for its unlocking.
+        /// </summary>
+        protected void NotifyNewEvent(int tabIndex)
+        {
+            PlayNewEventInTabAndIconAnimation(tabIndex);
+            if (HasIconPresenter())
+            {
+                if (IsUnlocked) _appIconPresenter.ShowNotificationIcon();
+                else _hasNotificationBeforeUnlocking = true;
+            }
+        }
+
+        /// <summary>
+        /// Ends the bookmark's notification; the tab and icon notifications end with the last one.
+        /// </summary>
+        protected void MarkBookmarkAsSeen(BookmarkPresenter presenter, string id)
+        {
+            presenter.StopBookmarkNotificationAnimation(id);
+            if (!presenter.HasBookmarkNotifications())
+            {
+                HideTabNotificationIcon();
+                HideAppNotificationIcon();
+            }
         }
 
         public void HideAppNotificationIcon()
         {
-            throw new System.NotImplementedException();
+            _hasNotificationBeforeUnlocking = false;
+            if (HasIconPresenter())
+            {
+                _appIconPresenter.HideNotificationIcon();
+            }
         }
 
         public void HideTabNotificationIcon()
         {
-            throw new System.NotImplementedException();
+            ((TabbedWindowPresenter)_appPresenter).HideAllTabNotificationIcons();
+        }
+
+        /// <summary>
+        /// Closes the app and takes its icon off the desktop.
+        /// </summary>
+        public void RemoveFromUI()
+        {
+            Close();
+            if (HasIconPresenter())
+            {
+                _appIconPresenter.gameObject.SetActive(false);
+            }
         }
     }
 }

@@ -1,26 +1,48 @@
+using System.Collections;
 using UnityEngine;
 
 namespace Orwell.Applications
 {
     /// <summary>
-    /// Opens the window of a hovered data chunk after a short delay, and closes it.
+    /// Opens the window of a hovered data chunk once the pointer has rested on it for a moment, and
+    /// closes it.
     /// </summary>
     [RequireComponent(typeof(ChunkInfoWindowToolPresenter))]
     public class ChunkInfoWindowTool : MonoBehaviour
     {
+        public float _openDelay = 0.4f;
+
+        Coroutine _openRequest;
+
+        ChunkInfoWindowToolPresenter Presenter { get { return GetComponent<ChunkInfoWindowToolPresenter>(); } }
+
         public void OpenWindowDelayed(DataChunk chunk)
         {
-            throw new System.NotImplementedException();
+            StopOpenRequests();
+            _openRequest = StartCoroutine(OpenWindowRoutine(chunk));
+        }
+
+        IEnumerator OpenWindowRoutine(DataChunk chunk)
+        {
+            yield return new WaitForSeconds(_openDelay);
+            _openRequest = null;
+            if (chunk != null)
+                Presenter.CreateWindow(chunk);
         }
 
         public void StopOpenRequests()
         {
-            throw new System.NotImplementedException();
+            if (_openRequest != null)
+            {
+                StopCoroutine(_openRequest);
+                _openRequest = null;
+            }
         }
 
         public void CloseWindow()
         {
-            throw new System.NotImplementedException();
+            StopOpenRequests();
+            Presenter.DestroyWindow();
         }
     }
 }

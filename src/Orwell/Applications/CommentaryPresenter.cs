@@ -1,74 +1,123 @@
-using System;
+using System.Collections.Generic;
 using Orwell.Flow.Events;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Orwell.Applications
 {
     /// <summary>
-    /// Shows the commentaries, objective changes and connection messages of the CommentaryTool.
+    /// Shows what the CommentaryTool hands it: comments and objective or connection messages in a
+    /// modal window that a click closes, a comment waiting for the player in the header, and the
+    /// open objectives in the header.
     /// </summary>
     public class CommentaryPresenter : MonoBehaviour
     {
-        public bool IsModalWindowOpened { get { throw new NotImplementedException(); } }
+        public GameObject _modalWindow;
+        public Button _modalButton;
+        public TextMeshProUGUI _modalHeaderLabel;
+        public TextMeshProUGUI _modalTextLabel;
+        public TextMeshProUGUI _fileNumberLabel;
+        public Image _portrait;
+
+        public GameObject _nonModalComment;
+        public TextMeshProUGUI _nonModalSpeakerLabel;
+        public TextMeshProUGUI _nonModalTextLabel;
+
+        public Transform _objectiveHeader;
+        public TextMeshProUGUI _objectiveEntryPrefab;
+        public GameObject _log;
+
+        private readonly Dictionary<NewObjectiveState, TextMeshProUGUI> _objectiveEntries = new Dictionary<NewObjectiveState, TextMeshProUGUI>();
+
+        public bool IsModalWindowOpened { get { return _modalWindow.activeSelf; } }
+
+        void Awake()
+        {
+            _modalButton.onClick.AddListener(GetComponent<CommentaryTool>().SkipCurrentComment);
+        }
 
         public void ShowModalUi(bool show)
         {
-            throw new NotImplementedException();
+            _modalWindow.SetActive(show);
         }
 
         public void HideNonModalItems()
         {
-            throw new NotImplementedException();
+            _nonModalComment.SetActive(false);
+            _log.SetActive(false);
         }
 
         public void CloseLog()
         {
-            throw new NotImplementedException();
+            _log.SetActive(false);
         }
 
         public void SetCommentModal(string text, string speakerName, string speakerId, string fileNumber)
         {
-            throw new NotImplementedException();
+            ShowModal(speakerName, text, fileNumber, PortraitManager.GetPortrait(speakerId));
         }
 
+        /// <summary>
+        /// The comment shown last stays readable in the header while the player does what it asks.
+        /// </summary>
         public void SetCommentNotModal(string speakerId, string speakerName)
         {
-            throw new NotImplementedException();
+            _nonModalSpeakerLabel.text = speakerName;
+            _nonModalTextLabel.text = _modalTextLabel.text;
         }
 
         public void PrioritizeCommentInHeader(bool prioritize)
         {
-            throw new NotImplementedException();
+            _nonModalComment.SetActive(prioritize);
+            _objectiveHeader.gameObject.SetActive(!prioritize);
         }
 
         public void AddObjectiveInHeader(NewObjectiveState objective)
         {
-            throw new NotImplementedException();
+            TextMeshProUGUI entry = Instantiate(_objectiveEntryPrefab, _objectiveHeader);
+            entry.text = objective.ObjectiveText.GetText();
+            _objectiveEntries[objective] = entry;
         }
 
         public void RemoveObjectiveFromHeader(NewObjectiveState objective)
         {
-            throw new NotImplementedException();
+            TextMeshProUGUI entry;
+            if (_objectiveEntries.TryGetValue(objective, out entry))
+            {
+                _objectiveEntries.Remove(objective);
+                Destroy(entry.gameObject);
+            }
         }
 
         public void ShowNewObjectiveModal(string text)
         {
-            throw new NotImplementedException();
+            ShowModal("New Objective", text, string.Empty, null);
         }
 
         public void ShowSolvedObjectiveModal(string text)
         {
-            throw new NotImplementedException();
+            ShowModal("Objective", text, string.Empty, null);
         }
 
         public void ShowConnectionLostModal(string text)
         {
-            throw new NotImplementedException();
+            ShowModal("Connection Lost", text, string.Empty, null);
         }
 
         public void ShowConnectionReestablishedModal(string text)
         {
-            throw new NotImplementedException();
+            ShowModal("Connection Established", text, string.Empty, null);
+        }
+
+        void ShowModal(string header, string text, string fileNumber, Sprite portrait)
+        {
+            _modalHeaderLabel.text = header;
+            _modalTextLabel.text = text;
+            _fileNumberLabel.text = fileNumber;
+            _portrait.sprite = portrait;
+            _portrait.gameObject.SetActive(portrait != null);
+            _modalWindow.SetActive(true);
         }
     }
 }

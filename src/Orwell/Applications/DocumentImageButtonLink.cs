@@ -1,3 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+
 namespace Orwell.Applications
 {
     /// <summary>
@@ -5,5 +8,11 @@ namespace Orwell.Applications
     /// </summary>
     public class DocumentImageButtonLink : HyperLink
     {
+        protected override void ShowColor(Color color)
+        {
+            Outline outline = GetComponent<Outline>();
+            if (outline != null)
+                outline.effectColor = color;
+        }
     }
 }

@@ -1,30 +1,83 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using Orwell.Documents;
+using Orwell.Saving;
 
 namespace Orwell.Applications
 {
     /// <summary>
-    /// A link in a document to another document. All links to the same target form a group that is
-    /// coloured and flagged visited together.
+    /// A link in a document to another document, which the reader opens when it is clicked. All links
+    /// to the same target form a group that is flagged visited and coloured together; the colours are
+    /// those of the online presence the link is in.
     /// </summary>
-    public abstract class HyperLink : MonoBehaviour
+    public abstract class HyperLink : MonoBehaviour, IPointerClickHandler
     {
         public string _documentLinkId;
 
-        public bool WasVisited { get { throw new System.NotImplementedException(); } }
+        bool _wasVisited;
+
+        public bool WasVisited { get { return _wasVisited; } }
+
+        static HyperLink[] GetLinkGroup(string documentLinkId)
+        {
+            return Resources.FindObjectsOfTypeAll<HyperLink>().Where(l => l._documentLinkId == documentLinkId).ToArray();
+        }
 
         public static void UpdateColorOfLinkGroup(string documentLinkId, bool targetWasVisited = false)
         {
-            throw new System.NotImplementedException();
+            foreach (HyperLink link in GetLinkGroup(documentLinkId))
+                link.ShowColor(link.LinkColor(link._wasVisited || targetWasVisited));
         }
 
         public static void FlagAllLinksOfIdVisited(string documentLinkId)
         {
-            throw new System.NotImplementedException();
+            foreach (HyperLink link in GetLinkGroup(documentLinkId))
+            {
+                link._wasVisited = true;
+                Document[] documents = link.GetComponentsInParent<Document>(true);
+                if (documents.Length > 0)
+                    documents[0].UpdateUndiscoveredChunkAndUnvisitedLinkCount();
+            }
         }
 
         public void FlagAllLinksToTargetAsVisited()
         {
-            throw new System.NotImplementedException();
+            FlagAllLinksOfIdVisited(_documentLinkId);
+            UpdateColorOfLinkGroup(_documentLinkId);
+        }
+
+        Color LinkColor(bool visited)
+        {
+            Website[] websites = GetComponentsInParent<Website>(true);
+            OnlinePresence presence = websites.Length > 0 ? websites[0]._onlinePresence : null;
+            if (presence == null)
+                return TextLink.LINK_COLOR;
+            return visited ? presence._visitedLinkColor : presence._normalLinkColor;
+        }
+
+        protected abstract void ShowColor(Color color);
+
+        protected virtual bool IsClicked(PointerEventData eventData)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Follows the link: its group is flagged visited, the visit kept in the session, and the
+        /// target opened in the reader.
+        /// </summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsClicked(eventData))
+                return;
+
+            FlagAllLinksToTargetAsVisited();
+            SaveGameManager manager = SaveGameManager.Instance;
+            if (manager != null && manager.CurrentSession != null)
+                manager.AddVisitedHyperLinkIdToSession(_documentLinkId);
+            if (ApplicationManager.Reader != null)
+                ApplicationManager.Reader.OpenDocument(_documentLinkId, true);
         }
     }
 }

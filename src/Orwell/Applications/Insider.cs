@@ -1,10 +1,12 @@
 using UnityEngine;
 using Orwell.Applications.Presenter;
+using Orwell.Saving;
 
 namespace Orwell.Applications
 {
     /// <summary>
-    /// The insider app: bookmarks of insider documents, each opening its document.
+    /// The insider app: a bookmark per insider document found, each opening its document in the
+    /// content tab.
     /// </summary>
     public class Insider : App
     {
@@ -16,42 +18,64 @@ namespace Orwell.Applications
 
         protected override void SetWindowTarget()
         {
-            throw new System.NotImplementedException();
+            Window = WindowTarget.Right;
         }
 
         protected override void SetAppType()
         {
-            throw new System.NotImplementedException();
+            Type = AppType.Insider;
         }
 
+        /// <summary>
+        /// A new bookmark is notified until it is seen.
+        /// </summary>
         public void AddBookmark(string documentId)
         {
-            throw new System.NotImplementedException();
+            Document document = Cosmos.GetInstance().GetDocument(documentId, true);
+            if (!_bookmarkPresenter.AddBookmark(documentId, document != null ? document.DisplayName : documentId, () => OpenBookmark(documentId)))
+            {
+                return;
+            }
+            AudioPlayer.PlaySoundForEvent(AudioEvent.ReaderBookmarkNew);
+            _bookmarkPresenter.PlayBookmarkNotificationAnimation(documentId);
+            NotifyNewEvent((int)Tab.Bookmarks);
         }
 
         public void MarkBookmarkAsSeen(string documentId)
         {
-            throw new System.NotImplementedException();
+            MarkBookmarkAsSeen(_bookmarkPresenter, documentId);
         }
 
+        private void OpenBookmark(string documentId)
+        {
+            MarkBookmarkAsSeen(documentId);
+            if (SaveGameManager.Instance != null)
+            {
+                SaveGameManager.Instance.UpdateSessionBookmarkVisitedState(documentId, Type);
+            }
+
+            Document document = Cosmos.GetInstance().GetDocument(documentId, true);
+            _documentPresenter.ShowDocument(document);
+            document._wasViewed = true;
+            OpenTab(Tab.Content);
+        }
+
+        /// <summary>
+        /// After the saved bookmarks are restored and the visited ones flagged, the tab and icon
+        /// keep their notification only while a bookmark is still unseen.
+        /// </summary>
         public void UpdateBookmarksAfterRestoringFromSaves()
         {
-            throw new System.NotImplementedException();
-        }
-
-        public void RemoveFromUI()
-        {
-            throw new System.NotImplementedException();
-        }
-
-        public override void ResetApp()
-        {
-            throw new System.NotImplementedException();
+            if (!_bookmarkPresenter.HasBookmarkNotifications())
+            {
+                HideTabNotificationIcon();
+                HideAppNotificationIcon();
+            }
         }
 
         public override bool DocumentOrPersonCurrentlyVisible(Document document, Person person = null)
         {
-            throw new System.NotImplementedException();
+            return document != null && IsTabInView(Tab.Content) && _documentPresenter.CurrentDocument == document;
         }
     }
 }

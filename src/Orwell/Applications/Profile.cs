@@ -412,7 +412,7 @@ namespace Orwell.Applications
                     // Contacts and Relationship entries define edges in the relationship graph, so
                     // any change to either rebuilds this person's edges.
                     if(category == Person.BaseData.Contacts || category == Person.BaseData.Relationship){
-                        _relationshipPresenter.CreateGraphEdges(person.Id, data);
+                        RelationshipPresenter.CreateGraphEdges(person.Id, data);
                     }
                     
                 }        

@@ -1,78 +1,155 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Orwell.Applications.Presenter;
+using Orwell.Documents;
+using Orwell.Saving;
 
 namespace Orwell.Applications
 {
     /// <summary>
-    /// The web reader: bookmarks of online presences, each opening its website.
+    /// The web reader: a bookmark per website found, each opening its website in the content tab,
+    /// with the counts of the website's chunks and links on the bookmark.
     /// </summary>
     public class Reader : App
     {
+        private const int UNPROCESSED_COUNT = 0;
+        private const int UNDISCOVERED_AND_UNVISITED_COUNT = 1;
+        private const int IGNORED_COUNT = 2;
+
         public WebsiteBookmarkPresenter _bookmarkPresenter;
         public WebsitePresenter _websitePresenter;
+
+        private readonly List<string> _history = new List<string>();
 
         public WebsiteBookmarkPresenter BookmarkPresenter { get { return _bookmarkPresenter; } }
         public WebsitePresenter WebsitePresenter { get { return _websitePresenter; } }
 
         protected override void SetWindowTarget()
         {
-            throw new System.NotImplementedException();
+            Window = WindowTarget.Right;
         }
 
         protected override void SetAppType()
         {
-            throw new System.NotImplementedException();
+            Type = AppType.Reader;
         }
 
         public virtual void AddBookmark(ReaderBookmarkData b, bool playSound, bool displayNotification)
         {
-            throw new System.NotImplementedException();
+            string id = b._documentID;
+            Document document = Cosmos.GetInstance().GetDocument(id, false);
+            if (!_bookmarkPresenter.AddBookmark(id, document != null ? document.DisplayName : id, () => OpenBookmark(id)))
+            {
+                return;
+            }
+
+            UpdateUnprocessedChunkCount(id);
+            UpdateUndiscoveredChunkAndUnvisitedLinkCount(id);
+            UpdateIgnoredChunkCount(id);
+
+            if (playSound)
+            {
+                AudioPlayer.PlaySoundForEvent(AudioEvent.ReaderBookmarkNew);
+            }
+            if (displayNotification)
+            {
+                _bookmarkPresenter.PlayBookmarkNotificationAnimation(id);
+                NotifyNewEvent((int)Tab.Bookmarks);
+            }
         }
 
         public void AddBookmarkWithoutNotifications(string documentId)
         {
-            throw new System.NotImplementedException();
+            AddBookmark(new ReaderBookmarkData { _documentID = documentId }, false, false);
         }
 
         public void MarkBookmarkAsSeen(string documentId)
         {
-            throw new System.NotImplementedException();
+            MarkBookmarkAsSeen(_bookmarkPresenter, documentId);
         }
 
+        private void OpenBookmark(string documentId)
+        {
+            MarkBookmarkAsSeen(documentId);
+            if (SaveGameManager.Instance != null)
+            {
+                SaveGameManager.Instance.UpdateSessionBookmarkVisitedState(documentId, Type);
+            }
+            OpenDocument(documentId, true);
+        }
+
+        /// <summary>
+        /// Shows the website in the content tab, its images loading from their bundle;
+        /// addToHistory keeps it in the reader's history.
+        /// </summary>
         public void OpenDocument(string documentId, bool addToHistory)
         {
-            throw new System.NotImplementedException();
+            Document document = Cosmos.GetInstance().GetDocument(documentId, false);
+            if (document == null)
+            {
+                Debug.LogError("OpenDocument: no website with the id '" + documentId + "'.");
+                return;
+            }
+
+            if (addToHistory)
+            {
+                _history.Add(documentId);
+            }
+            _websitePresenter.ShowDocument(document);
+            document._wasViewed = true;
+            Website website = document as Website;
+            if (website != null)
+            {
+                website.OnOpen();
+                if (website.HasImagesFromAssetBundle())
+                {
+                    StartCoroutine(website.LoadImages());
+                }
+            }
+            OpenTab(Tab.Content);
         }
 
         public void ClearHistory()
         {
-            throw new System.NotImplementedException();
+            _history.Clear();
         }
 
         public void UpdateUnprocessedChunkCount(string documentId)
         {
-            throw new System.NotImplementedException();
+            Document document = Cosmos.GetInstance().GetDocument(documentId, false);
+            if (document != null)
+            {
+                _bookmarkPresenter.SetCount(documentId, UNPROCESSED_COUNT, document.GetUnprocessedChunkCount());
+            }
         }
 
         public void UpdateUndiscoveredChunkAndUnvisitedLinkCount(string documentId)
         {
-            throw new System.NotImplementedException();
+            Document document = Cosmos.GetInstance().GetDocument(documentId, false);
+            if (document != null)
+            {
+                _bookmarkPresenter.SetCount(documentId, UNDISCOVERED_AND_UNVISITED_COUNT, document.GetUndiscoveredChunkAndUnvisitedLinkCount());
+            }
         }
 
         public void UpdateIgnoredChunkCount(string documentId)
         {
-            throw new System.NotImplementedException();
+            Document document = Cosmos.GetInstance().GetDocument(documentId, false);
+            if (document != null)
+            {
+                _bookmarkPresenter.SetCount(documentId, IGNORED_COUNT, document.GetIgnoredChunkCount());
+            }
         }
 
         public override void ResetApp()
         {
-            throw new System.NotImplementedException();
+            base.ResetApp();
+            ClearHistory();
         }
 
         public override bool DocumentOrPersonCurrentlyVisible(Document document, Person person = null)
         {
-            throw new System.NotImplementedException();
+            return document != null && IsTabInView(Tab.Content) && _websitePresenter.CurrentDocument == document;
         }
     }
 }

@@ -184,6 +184,7 @@ namespace Orwell.Saving
 
             IsUnder16YearsToggle.onValueChanged.AddListener(UpdateMailInputField);
             ProfileEMailInputField.onValueChanged.AddListener(EvaluateEmailInput);
+            CancelProfileCreationButton.onClick.AddListener(CancelProfileCreation);
 
         }
 
@@ -210,6 +211,7 @@ namespace Orwell.Saving
             // field is still filling.
             yield return StartCoroutine(SetCustomNameAnimated(GameConfiguration.GetExhibitionModeProfileName()));
             yield return new WaitForSeconds(2.0f);
+            NewlyCreatedProfile.PlayerName = MailChimpSubscriber.SplitNameAndCreateJson(ProfileNameInputField.text, false);
             AudioPlayer.PlaySoundForEvent(AudioEvent.MainMenuNextStep);
             OpenProfileCreationStep2(true);
 
@@ -339,6 +341,7 @@ namespace Orwell.Saving
             // field to its enabled state.
             IsUnder16YearsToggle.isOn = false;
             ShowUnder16Toggle(false);
+            RecruiterSelectionWindow.ResetAllElementsUsedDuringProfileCreation();
         }
 
         private void ResetAllElementsUsedDuringAptitudeTest()

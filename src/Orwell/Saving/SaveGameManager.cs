@@ -860,7 +860,7 @@ namespace Orwell.Saving {
 
 				memoryStream.Position = 0;
 				using (var gZipStream = new System.IO.Compression.GZipStream(memoryStream, System.IO.Compression.CompressionMode.Decompress)) {
-					gZipStream.Read(buffer, 0, buffer.Length);
+					gZipStream.ReadExactly(buffer, 0, buffer.Length);
 				}
 
 				return Encoding.UTF8.GetString(buffer);

@@ -1,22 +1,29 @@
 using UnityEngine;
+using Orwell.Applications.Presenter.Animations;
 
 namespace Orwell.Applications.Presenter
 {
     /// <summary>
-    /// The icon of an app on the desktop, with its notification badge.
+    /// The icon of an app on the desktop, with its notification badge and the blaze of a new event.
     /// </summary>
     public class AppIconPresenter : MonoBehaviour
     {
         public GameObject _notificationIcon;
+        public ToolIconAnimator _newEventAnimator;
 
         public void ShowNotificationIcon()
         {
-            throw new System.NotImplementedException();
+            _notificationIcon.SetActive(true);
         }
 
         public void HideNotificationIcon()
         {
-            throw new System.NotImplementedException();
+            _notificationIcon.SetActive(false);
+        }
+
+        public void PlayNewEventAnimation()
+        {
+            _newEventAnimator.PlayBlazeAnimation();
         }
     }
 }

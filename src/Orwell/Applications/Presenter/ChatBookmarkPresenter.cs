@@ -5,9 +5,12 @@ namespace Orwell.Applications.Presenter
 {
     public class ChatBookmarkPresenter : BookmarkPresenter
     {
-        public static Sprite GetSprite(string personId, CommunicationType type, bool large, bool greyedOut)
+        /// <summary>
+        /// The portrait of the person on the other end of a chat or mail.
+        /// </summary>
+        public static Sprite GetSprite(string personId, CommunicationType type, bool isSender, bool isGroup)
         {
-            throw new System.NotImplementedException();
+            return PortraitManager.GetPortrait(personId);
         }
     }
 }

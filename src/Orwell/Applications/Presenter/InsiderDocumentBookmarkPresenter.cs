@@ -6,7 +6,7 @@ namespace Orwell.Applications.Presenter
     {
         public List<string> GetInsiderDocIdsOfCurrentBookmarksSortedBySiblingIndex()
         {
-            throw new System.NotImplementedException();
+            return GetIdsSortedBySiblingIndex();
         }
     }
 }

@@ -3,15 +3,21 @@ using UnityEngine;
 namespace Orwell.Applications.Presenter
 {
     /// <summary>
-    /// Shows and hides the window of an app.
+    /// Shows and hides the window of an app. The window is an object below the app, so that the
+    /// app keeps running while it is closed.
     /// </summary>
     public class WindowPresenter : MonoBehaviour
     {
         public GameObject _window;
 
-        public virtual void ShowWindow(bool show)
+        public bool IsWindowShown
         {
-            throw new System.NotImplementedException();
+            get { return _window.activeSelf; }
+        }
+
+        public void ShowWindow(bool show)
+        {
+            _window.SetActive(show);
         }
     }
 }

@@ -1,19 +1,28 @@
 using System;
-using UnityEngine;
+using Orwell.Applications;
 
 namespace Orwell.Flow.Events
 {
     /// <summary>
-    /// Marks an objective as solved.
+    /// Marks an objective as solved, in the CommentaryTool and in the in-game menu.
     /// </summary>
     [Serializable]
     public class ObjectiveSolvedState : FlowState
     {
-        public NewObjectiveState ObjectiveState { get { throw new NotImplementedException(); } }
+        public NewObjectiveState _objectiveState;
+
+        public NewObjectiveState ObjectiveState { get { return _objectiveState; } }
 
         public override bool WaitsForUserInteraction()
         {
-            throw new NotImplementedException();
+            return false;
+        }
+
+        public override void Execute()
+        {
+            base.Execute();
+            ApplicationManager.CommentaryTool.RegisterNewObjectiveChange(this);
+            ApplicationManager.IngameMenu.SetObjectiveCompleted(_objectiveState._objectId, _objectiveState._personId);
         }
     }
 }

@@ -1,0 +1,57 @@
+using Orwell.Applications;
+using Orwell.Applications.Presenter;
+using UnityEngine;
+using Xunit;
+
+public class ApplicationManagerTests : EngineTest
+{
+    private static T BuildApp<T>(string name) where T : App
+    {
+        GameObject app = new GameObject(name);
+        TabbedWindowPresenter window = app.AddComponent<TabbedWindowPresenter>();
+        window._window = ProfilerScene.Child("window", app.transform);
+        window._tabs = ProfilerScene.Child("tabs", window._window.transform);
+        ProfilerScene.Child("bookmarks", window._tabs.transform);
+        ProfilerScene.Child("content", window._tabs.transform);
+        window._window.SetActive(false);
+        return app.AddComponent<T>();
+    }
+
+    [Fact]
+    public void AnAppClosesTheOneOpenOnItsSideOfTheDesktopAndTheLinesFollow()
+    {
+        ProfilerScene scene = new ProfilerScene();
+        Reader reader = null;
+        Listener listener = null;
+        AppLinePresenter lines = null;
+        Engine.Build(() =>
+        {
+            reader = BuildApp<Reader>("Reader");
+            listener = BuildApp<Listener>("Listener");
+            lines = new GameObject("Lines").AddComponent<AppLinePresenter>();
+            lines._nothingOpenTop = ProfilerScene.Child("nothing", lines.transform);
+            lines._readerLines = ProfilerScene.Child("reader", lines.transform);
+            lines._listenerLines = ProfilerScene.Child("listener", lines.transform);
+            lines._insiderLines = ProfilerScene.Child("insider", lines.transform);
+            new GameObject("Applications").AddComponent<ApplicationManager>();
+        });
+        ApplicationManager manager = ApplicationManager.GetInstance();
+
+        manager.OpenApplication(App.AppType.Profile);
+        manager.OpenApplication(App.AppType.Reader, App.Tab.Content);
+        Assert.True(manager.IsOpened(scene.Profile) && manager.IsOpened(reader));
+        Assert.True(reader.GetComponent<TabbedWindowPresenter>().IsOpened(1));
+        Assert.True(lines._readerLines.activeSelf);
+
+        manager.OpenApplication(App.AppType.Listener);
+        Assert.False(manager.IsOpened(reader));
+        Assert.False(reader.GetComponent<WindowPresenter>().IsWindowShown);
+        Assert.True(manager.IsOpened(listener) && manager.IsOpened(scene.Profile));
+        Assert.True(lines._listenerLines.activeSelf && !lines._readerLines.activeSelf);
+
+        manager.CloseApplication(App.AppType.Profile);
+        Assert.True(lines._listenerLines.activeSelf);
+        manager.CloseApplication(App.AppType.Listener);
+        Assert.True(lines._nothingOpenTop.activeSelf && !lines._listenerLines.activeSelf);
+    }
+}

@@ -1,0 +1,158 @@
+using System.Linq;
+using Orwell.Applications;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class DragAndDropTests : EngineTest
+{
+    private readonly ProfilerScene _scene;
+    private readonly Person _target;
+
+    public DragAndDropTests()
+    {
+        _scene = new ProfilerScene();
+        _target = _scene.AddPerson("CHAR_T", "Target", true);
+        _scene.Profile.UnlockPersonInstant(_target);
+        _scene.Profile.OpenProfile(_target);
+    }
+
+    private ImageDataChunk ChunkForTarget(string id, long updateId)
+    {
+        return _scene.Chunk(id, ProfilerScene.Update("CHAR_T", Person.BaseData.Occupation, "Agent", updateId));
+    }
+
+    private void DragOntoProfile(DataChunk chunk)
+    {
+        chunk.OnBeginDrag(ProfilerScene.Pointer());
+        _scene.DropArea.OnDrop(ProfilerScene.Pointer());
+        chunk.OnEndDrag(ProfilerScene.Pointer());
+    }
+
+    [Fact]
+    public void AChunkDraggedOntoTheProfileIsHandedToItEvaluatedAndSubmitted()
+    {
+        ImageDataChunk chunk = ChunkForTarget("CHUNK_1", 41);
+
+        chunk.OnBeginDrag(ProfilerScene.Pointer());
+        Assert.Same(_scene.DragChunks, DragTool.CurrentDragInstance);
+        Assert.Equal(1, _scene.DragChunks._dragCanvas.transform.childCount);
+        Assert.True(_scene.Evaluation._uploadDataChunkScreen.IsActive);
+        Assert.True(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
+
+        _scene.DropArea.OnDrop(ProfilerScene.Pointer());
+        chunk.OnEndDrag(ProfilerScene.Pointer());
+        Assert.True(ProfilerScene.Played("apply"));
+        Assert.True(_scene.GreyOut._overlayControllerProfilerTransparent.IsActive);
+
+        Assert.True(Engine.RunUntil(() => chunk.WasSubmitted, 3f));
+        Engine.RunFor(4.5f);
+        Assert.False(_scene.Evaluation._uploadDataChunkScreen.IsActive);
+        Assert.False(_scene.GreyOut._overlayControllerProfilerTransparent.IsActive);
+        Assert.Equal(0, _scene.DragChunks._dragCanvas.transform.childCount);
+        Assert.Null(DragTool.CurrentDragInstance);
+    }
+
+    [Fact]
+    public void AChunkDroppedDuringAnEvaluationIsIgnored()
+    {
+        ImageDataChunk first = ChunkForTarget("CHUNK_1", 41);
+        ImageDataChunk second = ChunkForTarget("CHUNK_2", 42);
+        DragOntoProfile(first);
+        Engine.RunFor(1f);
+
+        DragOntoProfile(second);
+        Engine.RunFor(10f);
+        Assert.True(first.WasSubmitted);
+        Assert.False(second.WasSubmitted);
+    }
+
+    [Fact]
+    public void AnAbortedDragHidesTheOverlaysSilently()
+    {
+        ImageDataChunk chunk = ChunkForTarget("CHUNK_1", 41);
+        chunk.OnBeginDrag(ProfilerScene.Pointer());
+
+        DragTool.CurrentDragInstance.AbortDrag();
+        Engine.Frame();
+        Assert.False(_scene.Evaluation._uploadDataChunkScreen.IsActive);
+        Assert.False(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
+        Assert.Equal(0, _scene.DragChunks._dragCanvas.transform.childCount);
+        Assert.False(ProfilerScene.Played("apply") || ProfilerScene.Played("vanish"));
+        Assert.False(chunk.WasSubmitted);
+    }
+
+    [Fact]
+    public void AChunkOfAnotherPersonShowsTheWrongProfileScreenAndVanishes()
+    {
+        _scene.AddPerson("CHAR_O", "Other");
+        ImageDataChunk chunk = _scene.Chunk("CHUNK_3", ProfilerScene.Update("CHAR_O", Person.BaseData.Occupation, "Baker", 43));
+
+        chunk.OnBeginDrag(ProfilerScene.Pointer());
+        Assert.True(_scene.Evaluation._wrongProfileScreen.IsActive);
+        Assert.False(_scene.Evaluation._uploadDataChunkScreen.IsActive);
+
+        _scene.DropArea.OnDrop(ProfilerScene.Pointer());
+        chunk.OnEndDrag(ProfilerScene.Pointer());
+        Engine.RunFor(6f);
+        Assert.True(ProfilerScene.Played("vanish"));
+        Assert.False(_scene.Evaluation._wrongProfileScreen.IsActive);
+        Assert.False(chunk.WasSubmitted);
+    }
+
+    private UpdateDrop Slot(string dropId)
+    {
+        UpdateDrop drop = null;
+        Engine.Build(() =>
+        {
+            drop = new GameObject("slot").AddComponent<UpdateDrop>();
+            drop.gameObject.AddComponent<Image>();
+            drop._dropId = dropId;
+            drop._updateTextLabel = ProfilerScene.Add<TextMeshProUGUI>("text", drop.transform);
+            drop._loadingAnimation = ProfilerScene.Add<DropSlotCircleAnimation>("circle", drop.transform);
+            drop._loadingAnimation._image = drop._loadingAnimation.gameObject.AddComponent<Image>();
+        });
+        Engine.Frame();
+        return drop;
+    }
+
+    private static UpdateDropRepeatableState DropState(string dropId, long correctUpdate)
+    {
+        UpdateDropRepeatableState state = ScriptableObject.CreateInstance<UpdateDropRepeatableState>();
+        state._dropId = dropId;
+        state._correctUpdateProfile = correctUpdate;
+        UpdateDrop.RegisterDropState(state, correctUpdate != 0);
+        return state;
+    }
+
+    private void DropUpdate(UpdateDrop drop, long updateId)
+    {
+        UpdateDrag update = new GameObject("update").AddComponent<UpdateDrag>();
+        update.UpdateProfileStateId = updateId;
+        update.UpdateText = "Lives in Rosewood";
+        _scene.DragUpdates.BeginDrag(update, ProfilerScene.Pointer());
+        Assert.True(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
+        drop.OnDrop(ProfilerScene.Pointer());
+        _scene.DragUpdates.EndDrag(ProfilerScene.Pointer());
+        Engine.RunFor(4f);
+    }
+
+    [Fact]
+    public void AnUpdateDroppedOnASlotIsJudgedCorrectOrWrong()
+    {
+        UpdateDrop drop = Slot("DROP_1");
+        UpdateDropRepeatableState correct = DropState("DROP_1", 51);
+        UpdateDropRepeatableState wrong = DropState("DROP_1", 0);
+
+        DropUpdate(drop, 52);
+        Assert.True(wrong.CorrectUpdateDropped);
+        Assert.False(correct.CorrectUpdateDropped);
+        Assert.True(ProfilerScene.Played("error"));
+        Assert.False(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
+
+        DropUpdate(drop, 51);
+        Assert.True(correct.CorrectUpdateDropped);
+        Assert.True(ProfilerScene.Played("correct"));
+    }
+}

@@ -1,0 +1,211 @@
+using System.Collections.Generic;
+using System.Linq;
+using Orwell.Applications;
+using Orwell.Applications.Presenter;
+using Orwell.Saving;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static FlowBuilder;
+
+public class FlowSessionTests : EngineTest
+{
+    private SaveGameManager _saveGameManager;
+
+    private FlowFSMController Build(SaveGame session, params FlowData[] days)
+    {
+        _saveGameManager = new GameObject("SaveGameManager").AddComponent<SaveGameManager>();
+        _saveGameManager.gameObject.AddComponent<SaveGameChanges>();
+        Engine.Frame();
+        if (session != null)
+        {
+            _saveGameManager.UpdateGame(session);
+        }
+        FlowFSMController controller = null;
+        Engine.Build(() =>
+        {
+            controller = new GameObject("Flow").AddComponent<FlowFSMController>();
+            controller._flows.AddRange(days);
+        });
+        Engine.Frame();
+        return controller;
+    }
+
+    private static FlowStateCollectionObject.FlowChanges Changes(FlowEdge[] edges, params FlowState[] states)
+    {
+        var changes = new FlowStateCollectionObject.FlowChanges();
+        changes.EdgeChanges.AddedEdges.AddRange(edges);
+        changes.AddedStates = states.Select(s => new StateReference { State = s, StateID = s._objectId }).ToArray();
+        return changes;
+    }
+
+    [Fact]
+    public void ControllerKeepsProgressInTheSession()
+    {
+        TestState start = State<TestState>(1), decision = State<TestState>(2);
+        TestState taken = State<TestState>(3), skipped = State<TestState>(4);
+        decision.OutPin = 1;
+        taken.Conditions = false;
+        Connect(start, decision);
+        Connect(decision, skipped, pin: 0);
+        Connect(decision, taken, pin: 1);
+        FlowData day = Day(0, start, decision, taken, skipped);
+        day._states._flowChangesReferences.Add(new FlowStateCollectionObject.FlowChanges());
+
+        FlowFSMController controller = Build(null, day);
+        SaveGame session = _saveGameManager.CurrentSession;
+
+        Assert.Equal(new long[] { 1, 2, 3 }, session.ExecutedStates);
+        Assert.Equal(new long[] { 1, 2 }, session.SessionStates.Keys.OrderBy(k => k));
+        Assert.Equal(1, session.SessionStates[2].IfElseOutcome);
+        Assert.Equal(-1, session.SessionStates[1].IfElseOutcome);
+        Assert.Equal(2, session.DayConditionMetCounts[0]);
+        Assert.Equal(1, session.LevelFlowVersionNumbers[0]);
+
+        _saveGameManager.SaveOnConditionMet = true;
+        _saveGameManager.SavingSaveGameName = "profile1";
+        taken.Conditions = true;
+        controller.Tick();
+        Assert.Equal(3, session.DayConditionMetCounts[0]);
+        Assert.True(System.IO.File.Exists(SaveGameManager.GetDefaultLocalSavegamePath().FullName + "profile1.osg"));
+        Assert.True(controller.IsPlayingEndingFlow);
+    }
+
+    [Fact]
+    public void AReplayedSaveIsAdaptedToANewerFlow()
+    {
+        TestState start = State<TestState>(1), executed = State<TestState>(2), added = State<TestState>(3);
+        TestState old = State<TestState>(4), target = State<TestState>(5);
+        FlowStateConnection oldEdge = Connect(start, target), newEdge = Connect(added, target);
+        FlowData day = Day(0, start, executed, added, old, target);
+        day._states._flowChangesReferences.Add(Changes(new[] { new FlowEdge { FromState = start, ToState = target } }, old));
+        day._states._flowChangesReferences.Add(Changes(new[] { new FlowEdge { FromState = added, ToState = target } }, executed, added));
+
+        SaveGame session = new SaveGame();
+        session.LevelFlowVersionNumbers[0] = 1;
+        session.ExecutedStates.AddRange(new long[] { 1, 2 });
+        session.SessionStates.Add(1, new StateInfo { IfElseOutcome = -1 });
+        Build(session, day);
+
+        Assert.True(newEdge.IgnoreTraversalWhenLoading);
+        Assert.False(oldEdge.IgnoreTraversalWhenLoading);
+        Assert.True(added.IgnoreSaveGameLoadingOrder);
+        Assert.False(executed.IgnoreSaveGameLoadingOrder);
+        Assert.False(old.IgnoreSaveGameLoadingOrder);
+        Assert.Equal(1, session.LevelFlowVersionNumbers[0]);
+
+        Assert.False(session.IsIncompatibleDueToNewerVersionThanCurrentBuild());
+        session.LevelFlowVersionNumbers[0] = 3;
+        Assert.True(session.IsIncompatibleDueToNewerVersionThanCurrentBuild());
+    }
+
+    private static T App<T>(string name) where T : App
+    {
+        GameObject app = new GameObject(name);
+        TabbedWindowPresenter window = app.AddComponent<TabbedWindowPresenter>();
+        window._window = new GameObject(name + " window");
+        window._tabs = new GameObject(name + " tabs");
+        new GameObject("bookmarks").transform.SetParent(window._tabs.transform);
+        new GameObject("content").transform.SetParent(window._tabs.transform);
+        window._tabNotificationIcons = new[] { new GameObject("tab 0"), new GameObject("tab 1") };
+        return app.AddComponent<T>();
+    }
+
+    /// <summary>The objects of the game scene that a replay reaches at a day's end and at its own.</summary>
+    private void BuildGameScene()
+    {
+        Engine.Build(() =>
+        {
+            new GameObject("Cosmos").AddComponent<Cosmos>();
+            new GameObject("Demiurge").AddComponent<Demiurge>();
+            GameObject audio = new GameObject("Audio");
+            audio.AddComponent<AudioSource>();
+            audio.AddComponent<AudioPlayer>();
+            AtmoController atmo = new GameObject("Atmo").AddComponent<AtmoController>();
+            atmo._atmoSources = new AudioSource[2];
+            atmo._stingerOrDocumentAudioSource = atmo.gameObject.AddComponent<AudioSource>();
+            atmo._mainThemeAudioSource = atmo.gameObject.AddComponent<AudioSource>();
+
+            Reader reader = App<Reader>("Reader");
+            reader._bookmarkPresenter = reader.gameObject.AddComponent<WebsiteBookmarkPresenter>();
+            Insider insider = App<Insider>("Insider");
+            insider._bookmarkPresenter = insider.gameObject.AddComponent<InsiderDocumentBookmarkPresenter>();
+            Listener listener = App<Listener>("Listener");
+            listener._chatBookmarkPresenter = listener.gameObject.AddComponent<ChatBookmarkPresenter>();
+
+            LogoutTool logout = new GameObject("Logout").AddComponent<LogoutTool>();
+            logout._debriefingUI = new GameObject("Debriefing");
+            logout._logoutToDebriefing = new GameObject("LogoutButton").AddComponent<Button>();
+            logout._nextDayButton = new GameObject("NextDay").AddComponent<Button>();
+            logout._toMainMenuButton = new GameObject("MainMenu").AddComponent<Button>();
+            logout._episodeLabelTop = new GameObject("Top").AddComponent<TextMeshProUGUI>();
+            logout._episodeLabelBottom = new GameObject("Bottom").AddComponent<TextMeshProUGUI>();
+            new GameObject("Apps").AddComponent<ApplicationManager>()._gameHeaderUI = new GameObject("Header");
+        });
+    }
+
+    [Fact]
+    public void ASaveIsReplayedDayByDayUntilLoadingEnds()
+    {
+        TestState start = State<TestState>(1), next = State<TestState>(3), open = State<TestState>(4);
+        LevelCompleteState end = State<LevelCompleteState>(2);
+        NewDataChunkState chunkState = State<NewDataChunkState>(5);
+        chunkState._chunkId = "c1";
+        open.Conditions = false;
+        Connect(start, end);
+        Connect(start, chunkState);
+        Connect(next, open);
+
+        SaveGame session = new SaveGame { TickerIsActive = true };
+        session.ExecutedStates.AddRange(new long[] { 1, 5, 2, 3, 4 });
+        foreach (long id in new long[] { 1, 2, 3 }) session.SessionStates.Add(id, new StateInfo { IfElseOutcome = -1 });
+        session.DayConditionMetCounts[0] = 2;
+        session.DayConditionMetCounts[1] = 1;
+        BuildGameScene();
+        ImageDataChunk chunk = new GameObject("chunk").AddComponent<ImageDataChunk>();
+        chunk.gameObject.SetActive(false);
+        chunk.Id = "c1";
+        chunk.Initialize();
+        FlowFSMController controller = Build(session, Day(0, start, end, chunkState), Day(1, next, open));
+
+        Assert.Equal(1, controller.CurrentFlowIndex);
+        Assert.True(open.WasExecuted);
+        Assert.True(_saveGameManager.UpdatingGameFromSaveGame);
+        Assert.True(Engine.RunUntil(() => !_saveGameManager.UpdatingGameFromSaveGame, 5f));
+        Assert.Same(chunkState, chunk.ChunkState);
+        Engine.RunFor(1f);
+        Assert.True(chunk.HasExpired);
+        Assert.False(open.ConditionsMet);
+        open.Conditions = true;
+        controller.Tick();
+        Assert.Equal(2, session.DayConditionMetCounts[1]);
+        Assert.Equal(new long[] { 1, 5, 2, 3, 4 }, session.ExecutedStates);
+        Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
+    }
+
+    [Fact]
+    public void AFastForwardedDayGoesOnToTheNextDayByItselfAndALastDayWaitsForTheDebriefing()
+    {
+        TestState start = State<TestState>(1), next = State<TestState>(3);
+        LevelCompleteState end = State<LevelCompleteState>(2), last = State<LevelCompleteState>(4);
+        Connect(start, end);
+        Connect(next, last);
+        FlowData day = Day(0, start, end);
+        day._options._fastForwardMode = true;
+
+        BuildGameScene();
+        FlowFSMController controller = Build(null, day, Day(1, next, last));
+
+        Assert.Equal(1, controller.CurrentFlowIndex);
+        Assert.Equal(2, _saveGameManager.CurrentSession.DayConditionMetCounts[0]);
+        Assert.True(last.WasExecuted);
+        Assert.False(last.ConditionsMet);
+        Assert.True(ApplicationManager.LogoutTool._logoutToDebriefing.gameObject.activeSelf);
+
+        last.DebriefingOpened = true;
+        controller.Tick();
+        Assert.True(controller.IsPlayingEndingFlow);
+        Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
+    }
+}

@@ -1,0 +1,367 @@
+using System.Linq;
+using Orwell.Applications;
+using Orwell.Applications.Presenter;
+using Orwell.Documents;
+using Orwell.Saving;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+public class MainMenuScreenTests : EngineTest
+{
+    private static AudioPlayer BuildAudioPlayer()
+    {
+        AudioPlayer player = null;
+        Engine.Build(() =>
+        {
+            var go = new GameObject("AudioPlayer");
+            go.AddComponent<AudioSource>();
+            player = go.AddComponent<AudioPlayer>();
+            player.main_menu_boot = AudioClip.Create("main_menu_boot", 1000, 1, 1000, false);
+        });
+        return player;
+    }
+
+    private static FadeInOutAnimator View(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        FadeInOutAnimator view = go.AddComponent<FadeInOutAnimator>();
+        view.Elements = new Behaviour[] { go.AddComponent<CanvasGroup>() };
+        return view;
+    }
+
+    [Fact]
+    public void ViewButtonSwitchesTheViewAndIgnoresClicksUntilEnabledAgain()
+    {
+        MainMenuScreenHandler menu = null;
+        SwitchMainMenuViewButton button = null;
+        Button next = null;
+        Engine.Build(() =>
+        {
+            var master = new GameObject("Master");
+            menu = new GameObject("MainMenu").AddComponent<MainMenuScreenHandler>();
+            menu.CreateProfile_Master = master;
+            menu.ProfileView = View("ProfileView", master.transform);
+            menu.Settings = View("Settings", master.transform);
+            next = new GameObject("Next").AddComponent<Button>();
+            next.transform.SetParent(menu.Settings.transform);
+            var go = new GameObject("SettingsButton");
+            go.transform.SetParent(menu.ProfileView.transform);
+            go.AddComponent<Image>();
+            button = go.AddComponent<SwitchMainMenuViewButton>();
+            button.SwitchToView = MainMenuScreenHandler.MainMenuView.Settings;
+        });
+        menu.OpenMenu(MainMenuScreenHandler.MainMenuView.ProfileView);
+        Engine.Frame();
+
+        button.OnPointerClick(null);
+        Assert.False(button.GetComponent<Image>().raycastTarget);
+        Assert.False(next.interactable);
+        Engine.RunFor(0.25f);
+        Assert.True(menu.ProfileView.GetComponent<CanvasGroup>().alpha < 0.5f);
+        Engine.RunFor(0.5f);
+        Assert.False(menu.ProfileView.gameObject.activeSelf);
+        Assert.Equal(1f, menu.Settings.GetComponent<CanvasGroup>().alpha);
+        Assert.True(next.interactable);
+
+        menu.OpenMenu(MainMenuScreenHandler.MainMenuView.ProfileView);
+        Assert.True(button.GetComponent<Image>().raycastTarget);
+    }
+
+    [Fact]
+    public void RecruiterIsChosenFromTheCompanionGamesSavesOrLeftAnonymous()
+    {
+        SaveGameManager saves = null;
+        Engine.Build(() => saves = new GameObject("SaveGameManager").AddComponent<SaveGameManager>());
+        ProductManager.CurrentProduct = ProductManager.KEEPING_AN_EYE;
+        try
+        {
+            saves.SavingSaveGameName = "profile1";
+            saves.SaveSessionToFile(false, new SaveGame { PlayerName = "Ada Grey" }, true);
+        }
+        finally
+        {
+            ProductManager.CurrentProduct = ProductManager.BASE_GAME;
+        }
+
+        RecruiterSelectionWindow window = null;
+        UIEpisodeSlot[] slots = new UIEpisodeSlot[4];
+        Engine.Build(() =>
+        {
+            var go = new GameObject("RecruiterSelection");
+            for (int i = 0; i < slots.Length; i++)
+            {
+                slots[i] = new GameObject("Slot" + i).AddComponent<UIEpisodeSlot>();
+                slots[i].LockedOverlay = new GameObject("Lock");
+                slots[i].transform.SetParent(go.transform);
+            }
+            window = go.AddComponent<RecruiterSelectionWindow>();
+            window._recruiterNameLabel = new GameObject("Name").AddComponent<TextMeshProUGUI>();
+            window._recruiterIdLabel = new GameObject("Id").AddComponent<TextMeshProUGUI>();
+            window._recruiterInfoParent = new GameObject("Info");
+            window._recruiterAvailableLabel = new GameObject("Available");
+            window._noRecruiterAvailableLabel = new GameObject("NoneAvailable");
+            window._confirmRecruiterSelectionButton = new GameObject("Confirm").AddComponent<Button>();
+            window._noRecruiterSelectedWarning = new GameObject("Warning");
+        });
+        RecruiterSelectionWindow.ResetAllElementsUsedDuringProfileCreation();
+
+        window.OnOpened();
+        Assert.Equal(new[] { true, true, false, false }, slots.Select(s => s.gameObject.activeSelf));
+        Assert.False(window._confirmRecruiterSelectionButton.interactable);
+        Assert.True(window._recruiterAvailableLabel.activeSelf);
+
+        slots[0].OnPointerClick(null);
+        Assert.Equal("Ada Grey", window._recruiterNameLabel.text);
+        Assert.Equal(UIProfileSlot.GetOrwellId("Ada Grey"), window._recruiterIdLabel.text);
+        Assert.True(window._confirmRecruiterSelectionButton.interactable);
+        Assert.False(window._noRecruiterSelectedWarning.activeSelf);
+        Assert.Equal("Ada Grey", window.GetSelectedRecruiterSaveGame().PlayerName);
+
+        slots[1].OnPointerClick(null);
+        Engine.RunFor(0.3f);
+        Assert.Equal(Vector3.one, slots[0].transform.localScale);
+        Assert.False(window._recruiterInfoParent.activeSelf);
+        Assert.True(window._noRecruiterSelectedWarning.activeSelf);
+        Assert.Null(window.GetSelectedRecruiterSaveGame());
+        Assert.Equal(string.Empty, window.GetSelectedRecruiterName());
+    }
+
+    [Fact]
+    public void AptitudeTestStepsThroughItsDocumentsAndFillsTheApplicantsProfile()
+    {
+        ProfileScreen screen = ProfileScreen.Build();
+        Engine.Frame();
+        screen.Profiles.ProfileEMailInputField.text = "ada@example.org";
+        var person = new Person("CHAR_TASK", "Applicant", "Applicant", "F-1", "", "", "", "", "", false);
+        Cosmos.GetInstance().Add(person);
+
+        AptitudeTestScreenHandler test = null;
+        FadeInOutAnimator[] steps = new FadeInOutAnimator[8];
+        Website[] documents = new Website[8];
+        Engine.Build(() =>
+        {
+            new GameObject("RecruiterSelection").AddComponent<RecruiterSelectionWindow>();
+            var go = new GameObject("AptitudeTest");
+            TabbedWindowPresenter window = go.AddComponent<TabbedWindowPresenter>();
+            window._window = new GameObject("Window");
+            window._tabs = new GameObject("Tabs");
+            new GameObject("Bookmarks").transform.SetParent(window._tabs.transform);
+            new GameObject("Content").transform.SetParent(window._tabs.transform);
+            test = go.AddComponent<AptitudeTestScreenHandler>();
+            test._websitePresenter = go.AddComponent<WebsitePresenter>();
+            test._websitePresenter._websiteParent = new GameObject("Viewport").AddComponent<RectTransform>();
+            OnlinePresence presence = new GameObject("AptitudeTestPages").AddComponent<OnlinePresence>();
+            for (int i = 0; i < 8; i++)
+            {
+                steps[i] = View("Step" + (i + 1), go.transform);
+                documents[i] = new GameObject("apt" + i).AddComponent<Website>();
+                documents[i].transform.SetParent(presence.transform);
+                documents[i]._id = "apt" + i;
+                documents[i]._onlinePresence = presence;
+                documents[i]._imageAssets = new ImageAsset[0];
+            }
+            test.AptitudeTest_Step1 = steps[0]; test.AptitudeTest_Step2 = steps[1];
+            test.AptitudeTest_Step3 = steps[2]; test.AptitudeTest_Step4 = steps[3];
+            test.AptitudeTest_Step5 = steps[4]; test.AptitudeTest_Step6 = steps[5];
+            test.AptitudeTest_Step7 = steps[6]; test.AptitudeTest_Step8 = steps[7];
+            test.Profile = View("Profile", go.transform);
+        });
+        foreach (Website document in documents)
+        {
+            test.AddBookmark(new ReaderBookmarkData { _documentID = document._id }, true, true);
+        }
+        foreach (FadeInOutAnimator animator in steps.Append(test.Profile))
+        {
+            animator.GetComponent<CanvasGroup>().alpha = 0f;
+        }
+
+        test.OpenMenu(AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step1, true, true);
+        Engine.RunFor(1f);
+        Assert.Same(documents[0], test.WebsitePresenter.CurrentDocument);
+        Assert.Equal(1f, steps[0].GetComponent<CanvasGroup>().alpha);
+        Assert.True(screen.Menu.CreateProfile_Master.activeSelf);
+        Assert.True(screen.Profiles.NextStepButton.interactable);
+
+        test.OpenMenu(AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step2, true, true);
+        Engine.RunFor(1f);
+        Assert.Same(documents[1], test.WebsitePresenter.CurrentDocument);
+        Assert.Equal(0f, steps[0].GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1f, test.Profile.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal("ada@example.org", person.GetData(Person.BaseData.DateOfBirth)[0].Text);
+        Assert.Equal("N/A", person.GetData(Person.BaseData.Residence)[0].Text);
+        Assert.Equal("Agent", person.GetData(Person.BaseData.Occupation)[0].Text);
+
+        for (var view = AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step3; view <= AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step8; view++)
+        {
+            Assert.True(test.CanOpenNextScreen());
+            test.OpenMenu(view, true, true);
+            Engine.RunFor(1f);
+        }
+        Assert.False(test.CanOpenNextScreen());
+        Assert.Same(documents[7], test.WebsitePresenter.CurrentDocument);
+
+        test.OpenMenu(AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step1, true, true);
+        Engine.RunFor(1f);
+        Assert.Equal(0f, test.Profile.GetComponent<CanvasGroup>().alpha);
+        Assert.False(steps[7].gameObject.activeSelf);
+        Assert.Same(documents[0], test.WebsitePresenter.CurrentDocument);
+        Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
+    }
+
+    [Fact]
+    public void LoadingBarFollowsTheOperationFillsUpAndFadesOut()
+    {
+        AssetLoadingBar bar = null;
+        Engine.Build(() =>
+        {
+            new GameObject("Reader").AddComponent<Reader>();
+            new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
+            bar = new GameObject("LoadingBar").AddComponent<Image>().gameObject.AddComponent<AssetLoadingBar>();
+        });
+        SceneManager.RegisterScene("Website", () => new GameObject("Page"));
+        Engine.Frame();
+        Image image = bar.GetComponent<Image>();
+        Assert.Equal(0f, image.color.a);
+
+        AsyncOperation operation = SceneManager.LoadSceneAsync("Website", LoadSceneMode.Additive);
+        operation.allowSceneActivation = false;
+        bar.ShowLoadingBar(operation);
+        Engine.RunFor(0.5f);
+        Assert.True(bar.IsActive);
+        Assert.Equal(0.9f, image.fillAmount);
+        Assert.Equal(1f, image.color.a);
+
+        operation.allowSceneActivation = true;
+        Engine.RunFor(0.2f);
+        Assert.Equal(1f, image.fillAmount);
+        Assert.False(bar.IsActive);
+        Engine.RunFor(0.4f);
+        Assert.Equal(0f, image.color.a);
+    }
+
+    [Fact]
+    public void IntroPlaysInItsSceneAndEscapeHandsOnToTheGameScene()
+    {
+        Cursor.visible = true;
+        VideoPlayer video = null;
+        GameObject skipLabel = null;
+        SceneManager.RegisterScene("MainMenu", () =>
+        {
+            new GameObject("GameSceneLoader").AddComponent<GameSceneLoader>();
+            new GameObject("LoadingScreen").AddComponent<FullscreenLoadingScreen>();
+        });
+        SceneManager.RegisterScene("Intro", () =>
+        {
+            var go = new GameObject("Intro");
+            video = go.AddComponent<VideoPlayer>();
+            video.clip = new VideoClip(60, 25);
+            go.AddComponent<AudioSource>();
+            IntroPlayer intro = go.AddComponent<IntroPlayer>();
+            intro._vPlayer = video;
+            intro._videoCanvas = new GameObject("VideoCanvas").AddComponent<RawImage>();
+            intro._skipLabel = skipLabel = new GameObject("SkipLabel");
+            intro._skipLabelDisplayDuration = 2f;
+        });
+        SceneManager.RegisterScene("Game", () => new GameObject("Desktop"));
+        SceneManager.LoadScene("MainMenu");
+        Engine.Frame();
+        Assert.False(SceneManager.GetSceneByName("Intro").isLoaded);
+
+        GameSceneLoader.Instance.ActivateIntroScene();
+        GameSceneLoader.Instance.StartCoroutine(GameSceneLoader.Instance.WaitForIntroSceneLoadedAndUpdated());
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Intro", 1f));
+        Assert.False(SceneManager.GetSceneByName("MainMenu").IsValid());
+        Assert.False(SceneManager.GetSceneByName("Game").isLoaded);
+
+        Engine.RunFor(0.5f);
+        Assert.True(video.isPlaying);
+        Assert.False(Cursor.visible);
+        Input.Press(KeyCode.Space);
+        Engine.Frame();
+        Assert.True(skipLabel.activeSelf);
+
+        Input.Press(KeyCode.Escape);
+        Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Game", 5f));
+        Assert.False(SceneManager.GetSceneByName("Intro").IsValid());
+        Assert.True(Cursor.visible);
+        Assert.True(Time.time > 1.8f);
+
+        CanvasGroup loadingScreen = FullscreenLoadingScreen.Instance.GetComponent<CanvasGroup>();
+        Assert.True(loadingScreen.alpha > 0.9f);
+        Engine.RunFor(1.6f);
+        Assert.Equal(0f, loadingScreen.alpha);
+    }
+
+    [Fact]
+    public void LogoPlaysItsVideoWithTheBootSoundThenShowsTheStaticLogo()
+    {
+        AudioSource sound = BuildAudioPlayer().GetComponent<AudioSource>();
+        LogoAnimationPlayer logo = null;
+        Image staticLogo = null;
+        Engine.Build(() =>
+        {
+            var go = new GameObject("Logo");
+            RawImage raw = go.AddComponent<RawImage>();
+            go.AddComponent<VideoPlayer>().clip = new VideoClip(1.5, 25);
+            logo = go.AddComponent<LogoAnimationPlayer>();
+            staticLogo = new GameObject("StaticLogo").AddComponent<Image>();
+            logo.StaticLogo = staticLogo;
+        });
+        RawImage video = logo.GetComponent<RawImage>();
+        Engine.Frame();
+        Assert.False(video.enabled);
+        Assert.Equal(0f, staticLogo.color.a);
+
+        Engine.RunFor(0.6f);
+        Assert.True(sound.isPlaying);
+        Engine.RunFor(0.3f);
+        Assert.True(logo.GetComponent<VideoPlayer>().isPlaying);
+        Assert.True(video.enabled);
+
+        Engine.RunFor(3f);
+        Assert.False(video.enabled);
+        Assert.Contains(Debug.Messages, m => m.text == "end of video reached");
+        Engine.RunFor(4f);
+        Assert.True(staticLogo.color.a > 0.99f);
+
+        logo.ShowLogo(false);
+        Assert.False(logo.gameObject.activeSelf);
+        Assert.False(staticLogo.enabled);
+    }
+
+    [Fact]
+    public void LoadingIconSpinsUntilTheCompletionFlipShowsTheFinishedImage()
+    {
+        LoadingScreenAnimation animation = null;
+        Image icon = null, finished = null;
+        Engine.Build(() =>
+        {
+            var go = new GameObject("Loading");
+            icon = new GameObject("Icon").AddComponent<Image>();
+            icon.transform.SetParent(new GameObject("IconParent").transform);
+            finished = new GameObject("Finished").AddComponent<Image>();
+            animation = go.AddComponent<LoadingScreenAnimation>();
+            animation.LoadingIcon = icon;
+            animation.FinishedImage = finished;
+            animation.SpeedUpCurve = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+        });
+        Assert.False(finished.gameObject.activeSelf);
+        Engine.RunFor(0.5f);
+        Assert.NotEqual(0f, icon.transform.eulerAngles.z);
+
+        bool done = false;
+        animation.StartCoroutine(animation.StopAndDoCompletionAnimation(() => done = true));
+        Assert.True(Engine.RunUntil(() => done, 2f));
+        Assert.Equal(90f, icon.transform.parent.eulerAngles.y, 2);
+        Assert.True(finished.gameObject.activeSelf);
+        Assert.Equal(0f, finished.transform.eulerAngles.y, 2);
+        float angle = icon.transform.eulerAngles.z;
+        Engine.RunFor(0.2f);
+        Assert.Equal(angle, icon.transform.eulerAngles.z);
+    }
+}
