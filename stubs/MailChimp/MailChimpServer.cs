@@ -28,8 +28,6 @@ namespace MailChimp
         {
             public string ListId;
             public string EmailAddress;
-            public string Status;
-            public string Authorization;
             /// <summary>The member as posted, JSON.</summary>
             public string Body;
         }
@@ -123,8 +121,6 @@ namespace MailChimp
             {
                 ListId = members.Groups[1].Value,
                 EmailAddress = email,
-                Status = (string)member["status"],
-                Authorization = authorization,
                 Body = body
             };
             lock (_subscriptions)

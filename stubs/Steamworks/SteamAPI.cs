@@ -28,11 +28,6 @@ namespace Steamworks
         }
     }
 
-    public enum EResult
-    {
-        k_EResultOK = 1
-    }
-
     public struct SteamAPICall_t : IEquatable<SteamAPICall_t>
     {
         public static readonly SteamAPICall_t Invalid = new SteamAPICall_t(0);

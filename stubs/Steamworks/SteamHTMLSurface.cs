@@ -3,8 +3,8 @@
 // waits for AllowStartRequest; an allowed request shows the address as HTML_StatusText_t, fetches
 // the page (file: URLs from disk at once, others over HTTP in the background; a page that can't be
 // had loads empty) and then sends HTML_FinishedRequest_t and HTML_NeedsPaint_t with a blank (white)
-// BGRA buffer of the browser's size, valid until the next paint; SetSize paints again. Find counts the matches in the page's text (HTML_SearchResults_t). There is no script
-// engine and no renderer: ExecuteJavascript leaves the page as it is, nothing is drawn, and the
+// BGRA buffer of the browser's size, valid until the next paint; SetSize paints again. Find counts
+// the matches in the page's text (HTML_SearchResults_t). There is no script engine and no renderer: ExecuteJavascript leaves the page as it is, nothing is drawn, and the
 // callbacks of scripts, mouse queries and file inputs (HTML_JSAlert_t, HTML_JSConfirm_t,
 // HTML_LinkAtPosition_t, HTML_FileOpenDialog_t) never arise.
 using System;

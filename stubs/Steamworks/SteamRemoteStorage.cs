@@ -83,11 +83,6 @@ namespace Steamworks
             return true;
         }
 
-        public static int GetFileCount()
-        {
-            return Files().Length;
-        }
-
         /// <summary>The name and size of the file at iFile in name order; "" and 0 past the last.</summary>
         public static string GetFileNameAndSize(int iFile, out int pnFileSizeInBytes)
         {

@@ -22,7 +22,7 @@ namespace TMPro
 
         public TMP_Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; UpdateLabel(); } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
 
         public string text
         {

@@ -1,9 +1,10 @@
 // Stand-in for the TextMesh Pro text renderer (TMPro): the text component. The text is laid out with
 // a fixed metric: each character fontSize * 0.5 wide, lines fontSize * 1.2 high plus the line spacing
 // (in hundredths of the font size), wrapped at the rect's width when word wrapping is on, and cut at
-// the rect's height in the Truncate mode. The rich-text tags b, i, u, s, color, #rrggbb and link are
-// no characters; any other text between angle brackets is shown as it stands. The layout is redone
-// on ForceMeshUpdate, and when it is read after the text, its settings or the rect's size changed.
+// the rect's height in the Truncate mode, from the rect's top left corner. The rich-text tags b, i,
+// u, s, color, #rrggbb and link are no characters; any other text between angle brackets is shown
+// as it stands. The layout is redone on ForceMeshUpdate, and when it is read after the text, its
+// settings or the rect's size changed.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,34 +15,23 @@ namespace TMPro
 {
     public enum TextOverflowModes { Overflow = 0, Truncate = 3 }
 
-    [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, Strikethrough = 64 }
+    public enum FontStyles { Normal = 0 }
 
-    /// <summary>Low byte: 1 left, 2 centre, 4 right; high byte: 1 top, 2 middle, 4 bottom.</summary>
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260,
-        Left = 513, Center = 514, Right = 516,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028
-    }
+    public enum TextAlignmentOptions { TopLeft = 257 }
 
     public class TMP_FontAsset : ScriptableObject
     {
     }
 
-    public abstract class TMP_Text : MaskableGraphic
+    public abstract class TMP_Text : Graphic
     {
         private const float CharacterWidth = 0.5f, LineHeightFactor = 1.2f, Tolerance = 0.001f;
         private static readonly string[] ColorNames = { "red", "blue", "black", "green", "white", "orange", "purple", "yellow" };
 
         [SerializeField] protected string m_text = "";
         [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected FontStyles m_fontStyle;
         [SerializeField] protected float m_lineSpacing;
-        [SerializeField] protected TMP_FontAsset m_fontAsset;
-        [SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
         [SerializeField] protected bool m_enableWordWrapping = true;
-        [SerializeField] protected bool m_enableKerning = true;
         [SerializeField] protected TextOverflowModes m_overflowMode;
 
         [NonSerialized] private bool _dirty = true;
@@ -63,12 +53,12 @@ namespace TMPro
         }
 
         public float fontSize { get { return m_fontSize; } set { m_fontSize = value; _dirty = true; } }
-        public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; } }
+        public FontStyles fontStyle { get; set; }
         public float lineSpacing { get { return m_lineSpacing; } set { m_lineSpacing = value; _dirty = true; } }
-        public TMP_FontAsset font { get { return m_fontAsset; } set { m_fontAsset = value; } }
-        public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; _dirty = true; } }
+        public TMP_FontAsset font { get; set; }
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; _dirty = true; } }
-        public bool enableKerning { get { return m_enableKerning; } set { m_enableKerning = value; } }
+        public bool enableKerning { get; set; } = true;
         public TextOverflowModes overflowMode { get { return m_overflowMode; } set { m_overflowMode = value; _dirty = true; } }
 
         public TMP_TextInfo textInfo { get { Refresh(); return _textInfo; } }
@@ -174,7 +164,7 @@ namespace TMPro
                     }
                 }
                 float w = c == '\n' ? 0f : advance;
-                run.chars.Add(new TMP_CharacterInfo { character = c, index = i, lineNumber = line, isVisible = !whiteSpace, origin = x, xAdvance = x + w });
+                run.chars.Add(new TMP_CharacterInfo { lineNumber = line, isVisible = !whiteSpace, origin = x, xAdvance = x + w });
                 x += w;
                 if (c == '\n')
                 {
@@ -217,7 +207,6 @@ namespace TMPro
                     }
                     link = new TMP_LinkInfo
                     {
-                        textComponent = this,
                         linkId = value,
                         hashCode = TMP_TextUtilities.GetSimpleHashCode(value),
                         linkIdFirstCharacterIndex = idStart,
@@ -246,7 +235,7 @@ namespace TMPro
             return s.Length > 0 && s[0] == '#' && (digits == 3 || digits == 4 || digits == 6 || digits == 8) && s.Skip(1).All(Uri.IsHexDigit);
         }
 
-        /// <summary>Lays the text out in the rect, aligned as the alignment says, and fills textInfo.</summary>
+        /// <summary>Lays the text out in the rect and fills textInfo.</summary>
         private void Layout()
         {
             Rect rect = rectTransform.rect;
@@ -254,59 +243,26 @@ namespace TMPro
             _dirty = false;
             Run run = Generate(rect.width, rect.height, m_enableWordWrapping, m_overflowMode == TextOverflowModes.Truncate);
             float lineHeight = LineHeight;
-            int lineCount = LineCount(run);
-            var lines = new TMP_LineInfo[lineCount];
-            for (int k = 0; k < run.chars.Count; k++)
-            {
-                TMP_CharacterInfo c = run.chars[k];
-                if (lines[c.lineNumber].characterCount++ == 0) lines[c.lineNumber].firstCharacterIndex = k;
-                if (c.isVisible) lines[c.lineNumber].width = c.xAdvance;
-            }
-
-            int horizontal = (int)m_textAlignment & 0xFF, vertical = (int)m_textAlignment >> 8;
-            float top = rect.yMax;
-            if (vertical == 2) top -= (rect.height - lineCount * lineHeight) / 2f;
-            else if (vertical == 4) top = rect.yMin + lineCount * lineHeight;
-            for (int n = 0; n < lineCount; n++)
-            {
-                lines[n].lastCharacterIndex = lines[n].firstCharacterIndex + lines[n].characterCount - 1;
-                lines[n].lineHeight = lineHeight;
-                lines[n].ascender = top - n * lineHeight;
-                lines[n].descender = lines[n].ascender - lineHeight;
-                lines[n].baseline = lines[n].descender + lineHeight * 0.2f;
-            }
-
             var chars = run.chars.ToArray();
             Vector3 min = Vector3.zero, max = Vector3.zero;
             bool any = false;
             for (int k = 0; k < chars.Length; k++)
             {
-                TMP_LineInfo l = lines[chars[k].lineNumber];
-                float left = rect.xMin;
-                if (horizontal == 2) left += (rect.width - l.width) / 2f;
-                else if (horizontal == 4) left += rect.width - l.width;
-                chars[k].origin += left;
-                chars[k].xAdvance += left;
-                chars[k].ascender = l.ascender;
-                chars[k].descender = l.descender;
-                chars[k].baseLine = l.baseline;
-                chars[k].bottomLeft = new Vector3(chars[k].origin, l.descender);
-                chars[k].topLeft = new Vector3(chars[k].origin, l.ascender);
-                chars[k].topRight = new Vector3(chars[k].xAdvance, l.ascender);
-                chars[k].bottomRight = new Vector3(chars[k].xAdvance, l.descender);
+                float ascender = rect.yMax - chars[k].lineNumber * lineHeight, descender = ascender - lineHeight;
+                chars[k].origin += rect.xMin;
+                chars[k].xAdvance += rect.xMin;
+                chars[k].bottomLeft = new Vector3(chars[k].origin, descender);
+                chars[k].topRight = new Vector3(chars[k].xAdvance, ascender);
                 if (!chars[k].isVisible) continue;
                 if (!any) { min = chars[k].bottomLeft; max = chars[k].topRight; any = true; }
-                min = new Vector3(Mathf.Min(min.x, chars[k].origin), Mathf.Min(min.y, l.descender));
-                max = new Vector3(Mathf.Max(max.x, chars[k].xAdvance), Mathf.Max(max.y, l.ascender));
+                min = new Vector3(Mathf.Min(min.x, chars[k].origin), Mathf.Min(min.y, descender));
+                max = new Vector3(Mathf.Max(max.x, chars[k].xAdvance), Mathf.Max(max.y, ascender));
             }
             _textBounds = new Bounds((min + max) * 0.5f, max - min);
             _firstOverflowCharacterIndex = run.firstOverflow;
             _textInfo = new TMP_TextInfo
             {
-                characterCount = chars.Length,
                 characterInfo = chars,
-                lineCount = lineCount,
-                lineInfo = lines,
                 linkCount = run.links.Count,
                 linkInfo = run.links.ToArray()
             };

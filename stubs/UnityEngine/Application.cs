@@ -1,25 +1,17 @@
 // Stand-in for the game engine (UnityEngine): the player's platform. Application's folders come
-// from HostSettings; Screen is a simulated window and Display.displays the simulated monitors,
-// which the host may set (Screen.SetResolution, Display.displays); Cursor keeps its state.
+// from HostSettings, and Quit has no player to end; Screen is a simulated window and
+// Display.displays the simulated monitors, which the host may set (Screen.SetResolution,
+// Display.displays); Cursor keeps its visibility, and no cursor image is drawn.
 namespace UnityEngine
 {
     public static class Application
     {
         public static string dataPath { get { return HostSettings.DataPath; } }
         public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
-        public static string persistentDataPath { get { return HostSettings.PersistentDataPath; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
 
-        /// <summary>Raised when the player quits; the host ends its loop.</summary>
-        public static event System.Action quitting;
-        public static bool HasQuit { get; private set; }
-
-        public static void Quit()
-        {
-            HasQuit = true;
-            quitting?.Invoke();
-        }
+        public static void Quit() { }
     }
 
     public static class Screen
@@ -51,17 +43,12 @@ namespace UnityEngine
         public int systemHeight { get; private set; }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
-
-    public enum CursorMode { Auto, ForceSoftware }
+    public enum CursorMode { Auto }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
-        /// <summary>The cursor image last set, for the host to read.</summary>
-        public static Texture2D texture { get; private set; }
 
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 }

@@ -1,9 +1,9 @@
 // Stand-in for the game engine (UnityEngine): asset bundles read from files on disk. A bundle file
 // here is a zip archive whose entries are its assets. An asset is found by its entry's path or by
 // its file name without extension, either ignoring case, and made from the entry's bytes as
-// Resources makes it from a file (a PNG gives a Texture2D or Sprite, a WAV an AudioClip, JSON a
-// ScriptableObject, others a TextAsset); an entry named AssetBundleManifest (any extension) gives
-// the manifest. A file that is missing or not a zip archive gives no bundle (null) and an error in
+// Resources makes it from a file (a PNG gives a Sprite, a WAV an AudioClip, JSON a
+// ScriptableObject); an entry named AssetBundleManifest (any extension) gives the manifest. A file
+// that is missing or not a zip archive gives no bundle (null) and an error in
 // the log. The asynchronous loads finish over the next frames. Unload(true) destroys the assets
 // loaded from the bundle; the bundle itself is gone after Unload.
 using System;
@@ -20,7 +20,7 @@ namespace UnityEngine
         private readonly Dictionary<string, byte[]> _entries = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
 
-        public static AssetBundle LoadFromFile(string path)
+        private static AssetBundle LoadFromFile(string path)
         {
             var bundle = new AssetBundle { name = Path.GetFileName(path) };
             try
@@ -93,10 +93,10 @@ namespace UnityEngine
 
         public void Unload(bool unloadAllLoadedObjects)
         {
-            if (unloadAllLoadedObjects) foreach (Object asset in _assets.Values) DestroyImmediate(asset, true);
+            if (unloadAllLoadedObjects) foreach (Object asset in _assets.Values) DestroyImmediate(asset);
             _assets.Clear();
             _entries.Clear();
-            DestroyImmediate(this, true);
+            DestroyImmediate(this);
         }
     }
 

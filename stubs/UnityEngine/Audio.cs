@@ -1,5 +1,5 @@
-// Stand-in for the game engine's sound (UnityEngine). No sound is made: a clip is its sample count,
-// channels and frequency (from a WAV file's header, or AudioClip.Create), and an AudioSource plays
+// Stand-in for the game engine's sound (UnityEngine). No sound is made: a clip is its sample count
+// and frequency (from a WAV file's header, or AudioClip.Create), and an AudioSource plays
 // on simulated time (Time.unscaledDeltaTime, advanced at the start of each frame): a clip lasts its
 // length, a looping one until stopped, a scheduled one starts at its AudioSettings.dspTime (the
 // simulated audio clock). AudioListener.pause holds every source that does not ignore it.
@@ -9,19 +9,18 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioDataLoadState { Loaded, Failed }
 
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
         public AudioDataLoadState loadState { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, loadState = AudioDataLoadState.Loaded };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency, loadState = AudioDataLoadState.Loaded };
         }
 
         /// <summary>A clip from the bytes of a WAV file; its loadState is Failed when they are not one.</summary>
@@ -36,7 +35,6 @@ namespace UnityEngine
                 int size = BitConverter.ToInt32(data, pos + 4), body = pos + 8;
                 if (id == "fmt " && size >= 16)
                 {
-                    clip.channels = BitConverter.ToInt16(data, body + 2);
                     clip.frequency = BitConverter.ToInt32(data, body + 4);
                     blockAlign = BitConverter.ToInt16(data, body + 12);
                 }
@@ -74,15 +72,11 @@ namespace UnityEngine
         }
 
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerPause { get; set; }
         public float spatialBlend { get; set; }
-
-        /// <summary>The position in the clip, in seconds.</summary>
-        public float time { get { return _time; } set { _time = value; } }
 
         /// <summary>True while the clip or a one-shot plays, also while held by AudioListener.pause or waiting for its scheduled start.</summary>
         public bool isPlaying { get { return _playing || _oneShots.Count > 0; } }
@@ -97,8 +91,6 @@ namespace UnityEngine
             _startAt = time;
             Track();
         }
-
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
@@ -141,13 +133,13 @@ namespace UnityEngine
         {
             if (IsAlive(this) && isPlaying && !(AudioListener.pause && !ignoreListenerPause))
             {
-                float dt = Time.unscaledDeltaTime, rate = Math.Abs(pitch);
+                float dt = Time.unscaledDeltaTime;
                 for (int i = _oneShots.Count - 1; i >= 0; i--)
-                    if ((_oneShots[i] -= dt * rate) <= 0f) _oneShots.RemoveAt(i);
+                    if ((_oneShots[i] -= dt) <= 0f) _oneShots.RemoveAt(i);
                 double now = AudioSettings.dspTime;
                 if (_playing && now > _startAt)
                 {
-                    _time += Math.Min(dt, (float)(now - _startAt)) * rate;
+                    _time += Math.Min(dt, (float)(now - _startAt));
                     if (_time >= _clip.length)
                     {
                         if (loop && _clip.length > 0f) _time %= _clip.length;
@@ -164,7 +156,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static bool pause { get; set; }
-        public static float volume { get; set; } = 1f;
     }
 
     public static class AudioSettings

@@ -17,7 +17,7 @@ namespace UnityEngine
         // a value the serializer doesn't copy: the copy keeps what its constructor gave it
         private static readonly object Skip = new object();
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (!Object.IsAlive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject sourceRoot = original as GameObject ?? (original as Component)?.gameObject;
@@ -27,7 +27,7 @@ namespace UnityEngine
                 Object copy = (Object)CreateLike(original);
                 CopyFields(original, copy, map0, 0);
                 copy.name = original.name + "(Clone)";
-                if (copy is ScriptableObject so) { Engine.RegisterScriptable(so); Engine.CallMessage(so, "Awake", null); Engine.CallMessage(so, "OnEnable", null); }
+                if (copy is ScriptableObject so) { Engine.RegisterScriptable(so); Engine.CallMessage(so, "Awake"); Engine.CallMessage(so, "OnEnable"); }
                 return copy;
             }
 
@@ -35,7 +35,7 @@ namespace UnityEngine
             GameObject root = CloneTree(sourceRoot, map);
             CopyAll(sourceRoot, map);
             root.name = sourceRoot.name + "(Clone)";
-            if (parent != null) root.transform.SetParentSilently(parent, worldPositionStays);
+            if (parent != null) root.transform.SetParentSilently(parent, false);
             Engine.WakeClone(root);
             return (Object)map[original];
         }
@@ -46,7 +46,6 @@ namespace UnityEngine
             map[source] = copy;
             map[source.transform] = copy.transform;
             copy.tag = source.tag;
-            copy.layer = source.layer;
             copy.SetActiveSilently(source.activeSelf);
             foreach (Component c in source._components.Where(Object.IsAlive))
             {

@@ -20,7 +20,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, float>> _pendingDestroys = new List<KeyValuePair<Object, float>>();
         private static List<Behaviour> _deferred;
-        private static readonly Dictionary<string, MethodInfo> _messages = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
 
         public const float DefaultDeltaTime = 1f / 60f;
 
@@ -62,10 +62,10 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             BeforeFrame?.Invoke();
             RunStarts();
-            foreach (Behaviour b in _behaviours.ToList()) if (b._live && b._started && IsAlive(b)) CallMessage(b, "Update", null);
+            foreach (Behaviour b in _behaviours.ToList()) if (b._live && b._started && IsAlive(b)) CallMessage(b, "Update");
             RunCoroutines(false);
             RunStarts();
-            foreach (Behaviour b in _behaviours.ToList()) if (b._live && b._started && IsAlive(b)) CallMessage(b, "LateUpdate", null);
+            foreach (Behaviour b in _behaviours.ToList()) if (b._live && b._started && IsAlive(b)) CallMessage(b, "LateUpdate");
             RunCoroutines(true);
             RunDestroys();
             Input.EndFrame();
@@ -127,13 +127,13 @@ namespace UnityEngine
             if (!b._awoken)
             {
                 b._awoken = true;
-                CallMessage(b, "Awake", null);
+                CallMessage(b, "Awake");
                 if (!IsAlive(b) || !b.gameObject.activeInHierarchy) return;
             }
             if (b.enabled && !b._live)
             {
                 b._live = true;
-                CallMessage(b, "OnEnable", null);
+                CallMessage(b, "OnEnable");
             }
         }
 
@@ -142,7 +142,7 @@ namespace UnityEngine
             if (b._live)
             {
                 b._live = false;
-                CallMessage(b, "OnDisable", null);
+                CallMessage(b, "OnDisable");
             }
             if (stopCoroutines && b is MonoBehaviour mb) StopAllCoroutines(mb);
         }
@@ -182,7 +182,7 @@ namespace UnityEngine
             if (nowActive != wasActive) HierarchyActivityChanged(t.gameObject, nowActive);
             foreach (GameObject g in Subtree(t.gameObject))
                 foreach (MonoBehaviour mb in g.GetComponents<MonoBehaviour>())
-                    if (mb._awoken) CallMessage(mb, "OnTransformParentChanged", null);
+                    if (mb._awoken) CallMessage(mb, "OnTransformParentChanged");
         }
 
         private static List<GameObject> Subtree(GameObject go)
@@ -198,40 +198,38 @@ namespace UnityEngine
             {
                 if (b._started || !b._live || !IsAlive(b) || PendingDestroy(b)) continue;
                 b._started = true;
-                object result = CallMessage(b, "Start", null);
+                object result = CallMessage(b, "Start");
                 if (result is IEnumerator routine && b is MonoBehaviour mb) StartCoroutine(mb, routine);
             }
         }
 
         // ---- messages ----
 
-        /// <summary>Calls the named method of a script, whatever its access, and logs what it throws.</summary>
-        internal static object CallMessage(Object target, string name, object arg)
+        /// <summary>Calls the named method of a script without parameters, whatever its access, and logs what it throws.</summary>
+        internal static object CallMessage(Object target, string name)
         {
-            MethodInfo m = FindMessage(target.GetType(), name, arg != null);
+            MethodInfo m = FindMessage(target.GetType(), name);
             if (m == null) return null;
             try
             {
-                return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
+                return m.Invoke(target, null);
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e, target);
+                Debug.LogException(e.InnerException ?? e);
                 return null;
             }
         }
 
-        private static MethodInfo FindMessage(Type type, string name, bool withArgument)
+        private static MethodInfo FindMessage(Type type, string name)
         {
-            string key = type.FullName + "::" + name + withArgument;
+            var key = (type, name);
             MethodInfo found;
             if (_messages.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(ScriptableObject) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
             {
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(mi => mi.Name == name && !mi.IsGenericMethod)
-                    .OrderBy(mi => mi.GetParameters().Length == (withArgument ? 1 : 0) ? 0 : 1)
-                    .FirstOrDefault(mi => mi.GetParameters().Length <= 1);
+                    .FirstOrDefault(mi => mi.Name == name && !mi.IsGenericMethod && mi.GetParameters().Length == 0);
                 if (found != null) break;
             }
             _messages[key] = found;
@@ -263,7 +261,7 @@ namespace UnityEngine
                 try { moved = top.MoveNext(); }
                 catch (Exception e)
                 {
-                    Debug.LogException(e, c.owner);
+                    Debug.LogException(e);
                     Finish(c);
                     return;
                 }
@@ -283,7 +281,6 @@ namespace UnityEngine
                     continue;
                 }
                 if (current is WaitForSeconds w) c.resumeTime = Time.time + w.seconds;
-                else if (current is WaitForSecondsRealtime wr) c.resumeTime = Time.unscaledTime + wr.seconds;
                 else if (current is Coroutine other && other.done) continue;
                 return;
             }
@@ -300,7 +297,6 @@ namespace UnityEngine
             object w = c.waitFor;
             if (w is WaitForEndOfFrame) return false;
             if (w is WaitForSeconds) return Time.time >= c.resumeTime - 1e-5f;
-            if (w is WaitForSecondsRealtime) return Time.unscaledTime >= c.resumeTime - 1e-5f;
             if (w is Coroutine other) return other.done;
             if (w is AsyncOperation op) return op.isDone;
             if (w is CustomYieldInstruction custom) return !custom.keepWaiting;
@@ -328,24 +324,9 @@ namespace UnityEngine
             foreach (Coroutine c in _coroutines.Where(c => c.owner == owner && c.root == routine).ToList()) Finish(c);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in _coroutines.Where(c => c.owner == owner && c.MethodName == methodName).ToList()) Finish(c);
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in _coroutines.Where(c => ReferenceEquals(c.owner, owner)).ToList()) Finish(c);
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in _coroutines.Where(c => c.owner == owner && c.InvokedName != null && (methodName == null || c.InvokedName == methodName)).ToList()) Finish(c);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            return _coroutines.Any(c => c.owner == owner && c.InvokedName != null && (methodName == null || c.InvokedName == methodName));
         }
 
         // ---- destroying ----
@@ -387,7 +368,7 @@ namespace UnityEngine
                 {
                     foreach (Component c in g._components.ToList())
                     {
-                        if (c is Behaviour b && b._awoken) CallMessage(b, "OnDestroy", null);
+                        if (c is Behaviour b && b._awoken) CallMessage(b, "OnDestroy");
                         c._destroyed = true;
                         if (c is Behaviour bb) _behaviours.Remove(bb);
                     }
@@ -405,7 +386,7 @@ namespace UnityEngine
                 if (comp is Behaviour b)
                 {
                     Sleep(b, true);
-                    if (b._awoken) CallMessage(b, "OnDestroy", null);
+                    if (b._awoken) CallMessage(b, "OnDestroy");
                     _behaviours.Remove(b);
                 }
                 comp._destroyed = true;
@@ -413,8 +394,8 @@ namespace UnityEngine
             }
             else if (obj is ScriptableObject so)
             {
-                CallMessage(so, "OnDisable", null);
-                CallMessage(so, "OnDestroy", null);
+                CallMessage(so, "OnDisable");
+                CallMessage(so, "OnDestroy");
                 so._destroyed = true;
                 _scriptables.Remove(so);
             }
@@ -434,24 +415,13 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.unscaledTime + time; seconds = time; }
-        internal readonly float seconds;
-        public override bool keepWaiting { get { return Time.unscaledTime < _until - 1e-5f; } }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -461,21 +431,7 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return !_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return _predicate(); } }
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
@@ -484,7 +440,6 @@ namespace UnityEngine
         internal int resumeFrame;
         internal float resumeTime;
         internal bool done;
-        internal string MethodName, InvokedName;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -495,7 +450,7 @@ namespace UnityEngine
     }
 
     /// <summary>Work that finishes over frames: scene loads, requests, asset loads.</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         private bool _isDone;
         public bool isDone
@@ -504,8 +459,7 @@ namespace UnityEngine
             internal set { bool was = _isDone; _isDone = value; if (value && !was) completed?.Invoke(this); }
         }
         public float progress { get; internal set; }
-        public int priority { get; set; }
-        public virtual bool allowSceneActivation { get; set; } = true;
+        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
     }
 
@@ -516,10 +470,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)

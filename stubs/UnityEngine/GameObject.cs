@@ -13,8 +13,6 @@ namespace UnityEngine
         private bool _activeSelf = true;
         internal Scene _scene;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -31,16 +29,12 @@ namespace UnityEngine
         public Transform transform { get; private set; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; }
-        public int layer { get; set; }
-        public bool isStatic { get; set; }
         public Scene scene { get { return transform.root.gameObject._scene; } }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy
         {
             get { return !_destroyed && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         /// <summary>Raises OnEnable/OnDisable on the components whose activity in the hierarchy changes.</summary>
         public void SetActive(bool value)
@@ -71,20 +65,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return _components.FirstOrDefault(c => IsAlive(c) && type.IsInstanceOfType(c)); }
-        public Component GetComponent(string type) { return _components.FirstOrDefault(c => IsAlive(c) && c.GetType().Name == type); }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return _components.Where(c => IsAlive(c) && type.IsInstanceOfType(c)).ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) { return GetComponentsInChildren(type, includeInactive).FirstOrDefault(); }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 
         /// <summary>Depth first, this object first; inactive objects only when asked for.</summary>
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
@@ -102,9 +91,6 @@ namespace UnityEngine
         }
 
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>(false).FirstOrDefault(); }
-        public T GetComponentInParent<T>(bool includeInactive) { return GetComponentsInParent<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInParent(Type type) { return GetComponentsInParent(type, false).FirstOrDefault(); }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray(); }
 
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
@@ -113,12 +99,6 @@ namespace UnityEngine
             for (Transform t = transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents(type));
             return found.ToArray();
-        }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (var mb in GetComponents<MonoBehaviour>()) Engine.CallMessage(mb, methodName, value);
         }
 
         /// <summary>Finds an active object by name, or by a path of names from a root.</summary>
@@ -138,8 +118,6 @@ namespace UnityEngine
             return Engine.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();

@@ -16,7 +16,7 @@ namespace UnityEngine
             return string.IsNullOrEmpty(value) ? fallback : value;
         }
 
-        /// <summary>Application.persistentDataPath: save files and the like (GAME_PERSISTENT_DATA_PATH).</summary>
+        /// <summary>The folder below which PlayerPrefs and the Steam folder go unless set (GAME_PERSISTENT_DATA_PATH).</summary>
         public static string PersistentDataPath
         {
             get { return _persistentDataPath ?? (_persistentDataPath = FromEnvironment("GAME_PERSISTENT_DATA_PATH", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "game-data"))); }
@@ -44,12 +44,13 @@ namespace UnityEngine
             set { _steamFolder = value; }
         }
 
-        /// <summary>Points every folder below one root, as the tests and the example's temporary mode do.</summary>
+        /// <summary>Points the folders written to below one root, whatever the environment says, as the
+        /// tests and the example's temporary mode do.</summary>
         public static void UseFolder(string root)
         {
             PersistentDataPath = Path.Combine(root, "persistent");
-            PlayerPrefsFolder = null;
-            SteamFolder = null;
+            PlayerPrefsFolder = PersistentDataPath;
+            SteamFolder = Path.Combine(PersistentDataPath, "steam");
         }
     }
 }

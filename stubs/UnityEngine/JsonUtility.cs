@@ -31,23 +31,19 @@ namespace UnityEngine
         private static readonly Assembly CoreAssembly = typeof(object).Assembly;
         private static readonly Dictionary<Type, FieldInfo[]> _fields = new Dictionary<Type, FieldInfo[]>();
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
         /// <summary>"" for null and "{}" for what is not an object (a number, an array...), as in the engine.</summary>
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
             if (!(obj is Object) && !IsObjectType(obj.GetType())) return "{}";
-            return WriteObject(obj, 0).ToString(prettyPrint ? Formatting.Indented : Formatting.None);
+            return WriteObject(obj, 0).ToString(Formatting.None);
         }
 
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            return ReadObject(Parse(json), Create(type));
+            if (string.IsNullOrEmpty(json)) return default(T);
+            if (typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
+            return (T)ReadObject(Parse(json), Create(typeof(T)));
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)

@@ -32,23 +32,19 @@ namespace UnityEngine
             }
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-
-        /// <summary>The default also when the key holds another type, as in the engine.</summary>
-        public static int GetInt(string key, int defaultValue)
+        /// <summary>0 also when the key holds another type, as in the engine.</summary>
+        public static int GetInt(string key)
         {
             object value;
-            return Values.TryGetValue(key, out value) && value is long l ? (int)l : defaultValue;
+            return Values.TryGetValue(key, out value) && value is long l ? (int)l : 0;
         }
 
         public static void SetInt(string key, int value) { Values[key] = (long)value; }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
+        public static float GetFloat(string key)
         {
             object value;
-            return Values.TryGetValue(key, out value) && value is double d ? (float)d : defaultValue;
+            return Values.TryGetValue(key, out value) && value is double d ? (float)d : 0f;
         }
 
         public static void SetFloat(string key, float value) { Values[key] = (double)value; }

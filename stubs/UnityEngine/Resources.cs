@@ -1,15 +1,15 @@
 // Stand-in for the game engine (UnityEngine): Resources, loading assets from the folder
 // Application.dataPath + "/Resources" by their path there without the extension (the file name
-// compared ignoring case). What a file gives depends on the type asked for: a PNG a Texture2D, or
-// a Sprite of the whole image; a WAV an AudioClip; a JSON file a ScriptableObject of the asked
-// type filled by JsonUtility; any other file a TextAsset. Assets are named after their file.
-// Missing art (a Sprite or texture named by the path) gives a blank placeholder, anything else
-// missing null, as does a path that names no asset (empty, or ending in '/'). A loaded asset is
-// kept and given again until UnloadAsset.
+// compared ignoring case). The types asked for are these: a Sprite is a PNG's whole image, an
+// AudioClip a WAV file, a ScriptableObject a JSON file filled by JsonUtility. Assets are named
+// after their file. A missing Sprite gives a blank placeholder, anything else missing null, as
+// does a path that names no asset (empty, or ending in '/'). A loaded asset is kept and given
+// again until UnloadAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -17,25 +17,21 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
 
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        public static T Load<T>(string path) where T : Object
         {
-            string key = systemTypeInstance.FullName + ":" + path;
-            Object asset;
-            if (_loaded.TryGetValue(key, out asset) && asset != null) return asset;
             string full = Path.Combine(Application.dataPath, "Resources", path);
+            string key = typeof(T).FullName + ":" + full;
+            Object asset;
+            if (_loaded.TryGetValue(key, out asset) && asset != null) return (T)asset;
             string folder = Path.GetDirectoryName(full), name = Path.GetFileName(full);
             if (Directory.Exists(folder))
                 asset = Directory.GetFiles(folder)
                     .Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase))
-                    .Select(f => Assets.Make(Path.GetFileNameWithoutExtension(f), Path.GetExtension(f), File.ReadAllBytes(f), systemTypeInstance))
+                    .Select(f => Assets.Make(Path.GetFileNameWithoutExtension(f), Path.GetExtension(f), File.ReadAllBytes(f), typeof(T)))
                     .FirstOrDefault(a => a != null);
-            if (asset == null && name.Length > 0) asset = Assets.Placeholder(name, systemTypeInstance);
+            if (asset == null && name.Length > 0) asset = Assets.Placeholder(name, typeof(T));
             if (asset != null) _loaded[key] = asset;
-            return asset;
+            return (T)asset;
         }
 
         /// <summary>Loaded again from its file when next asked for.</summary>
@@ -60,34 +56,30 @@ namespace UnityEngine
         internal static Object Make(string name, string extension, byte[] data, Type type)
         {
             extension = extension.ToLowerInvariant();
-            if (extension == ".png")
+            if (extension == ".png" && type == typeof(Sprite))
             {
-                if (type != typeof(Sprite) && !type.IsAssignableFrom(typeof(Texture2D))) return null;
                 var texture = new Texture2D(2, 2) { name = name };
-                if (!texture.LoadImage(data)) return null;
-                return type == typeof(Sprite) ? ToSprite(texture) : texture;
+                return texture.LoadImage(data) ? ToSprite(texture) : null;
             }
-            if (extension == ".wav")
+            if (extension == ".wav" && type == typeof(AudioClip))
             {
-                AudioClip clip = type.IsAssignableFrom(typeof(AudioClip)) ? AudioClip.FromWav(name, data) : null;
-                return clip != null && clip.loadState == AudioDataLoadState.Loaded ? clip : null;
+                AudioClip clip = AudioClip.FromWav(name, data);
+                return clip.loadState == AudioDataLoadState.Loaded ? clip : null;
             }
-            if (extension == ".json" && typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            if (extension == ".json" && typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 ScriptableObject so = ScriptableObject.CreateInstance(type);
-                JsonUtility.FromJsonOverwrite(new TextAsset(data).text, so);
+                JsonUtility.FromJsonOverwrite(Encoding.UTF8.GetString(data).TrimStart('\uFEFF'), so);
                 so.name = name;
                 return so;
             }
-            return type.IsAssignableFrom(typeof(TextAsset)) ? new TextAsset(data) { name = name } : null;
+            return null;
         }
 
-        /// <summary>A blank texture or sprite for missing art; null for other types.</summary>
+        /// <summary>A blank sprite for missing art; null for other types.</summary>
         internal static Object Placeholder(string name, Type type)
         {
-            if (type != typeof(Sprite) && type != typeof(Texture2D) && type != typeof(Texture)) return null;
-            var texture = new Texture2D(2, 2) { name = name };
-            return type == typeof(Sprite) ? ToSprite(texture) : texture;
+            return type == typeof(Sprite) ? ToSprite(new Texture2D(2, 2) { name = name }) : null;
         }
 
         private static Sprite ToSprite(Texture2D texture)

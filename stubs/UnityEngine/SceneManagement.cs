@@ -16,11 +16,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name { get { return data?.name; } }
-        public string path { get { return data == null ? null : "Assets/Scenes/" + data.name + ".unity"; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public int buildIndex { get { return data == null ? -1 : data.buildIndex; } }
-        public int handle { get { return data == null ? 0 : data.handle; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
         public bool IsValid() { return data != null && !data.unloaded; }
 
         public GameObject[] GetRootGameObjects()
@@ -32,22 +28,18 @@ namespace UnityEngine.SceneManagement
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
-        public override int GetHashCode() { return handle; }
+        public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
     }
 
     internal class SceneData
     {
-        private static int _nextHandle = 1;
-        internal readonly int handle = _nextHandle++;
         internal string name;
-        internal int buildIndex = -1;
         internal bool loaded, unloaded;
     }
 
     public static class SceneManager
     {
         private static readonly Dictionary<string, Action> _builders = new Dictionary<string, Action>();
-        private static readonly List<string> _buildOrder = new List<string>();
         private static readonly List<SceneData> _scenes = new List<SceneData>();
         private static readonly List<SceneLoadOperation> _loading = new List<SceneLoadOperation>();
         private static SceneData _active;
@@ -55,8 +47,6 @@ namespace UnityEngine.SceneManagement
         private static readonly SceneData _dontDestroyOnLoad = new SceneData { name = "DontDestroyOnLoad", loaded = true };
 
         public static event UnityAction<Scene, Scene> activeSceneChanged;
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
 
         static SceneManager() { Engine.BeforeFrame += AdvanceLoading; }
 
@@ -64,15 +54,11 @@ namespace UnityEngine.SceneManagement
         public static void RegisterScene(string sceneName, Action builder)
         {
             _builders[sceneName] = builder;
-            if (!_buildOrder.Contains(sceneName)) _buildOrder.Add(sceneName);
         }
 
         public static int sceneCount { get { return _scenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return _buildOrder.Count; } }
 
         public static Scene GetActiveScene() { return new Scene(ActiveData()); }
-
-        public static Scene GetSceneAt(int index) { return new Scene(_scenes[index]); }
 
         public static Scene GetSceneByName(string name) { return new Scene(_scenes.FirstOrDefault(s => s.name == name)); }
 
@@ -106,25 +92,14 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            return LoadSceneAsync(_buildOrder[sceneBuildIndex], mode);
-        }
-
-        [Obsolete("Use SceneManager.UnloadSceneAsync.")]
-        public static bool UnloadScene(string sceneName) { return Unload(_scenes.FirstOrDefault(s => s.name == sceneName)); }
         [Obsolete("Use SceneManager.UnloadSceneAsync.")]
         public static bool UnloadScene(Scene scene) { return Unload(scene.data); }
-        [Obsolete("Use SceneManager.UnloadSceneAsync.")]
-        public static bool UnloadScene(int sceneBuildIndex) { return Unload(_scenes.FirstOrDefault(s => s.buildIndex == sceneBuildIndex)); }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             bool unloaded = Unload(_scenes.FirstOrDefault(s => s.name == sceneName));
             return unloaded ? new AsyncOperation { isDone = true, progress = 1f } : null;
         }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
         internal static Scene SceneForNewObjects() { return new Scene(_building ?? ActiveData()); }
 
@@ -154,7 +129,7 @@ namespace UnityEngine.SceneManagement
         {
             Action builder;
             if (!_builders.TryGetValue(sceneName, out builder)) throw new ArgumentException("Scene '" + sceneName + "' is not registered.");
-            var data = new SceneData { name = sceneName, buildIndex = _buildOrder.IndexOf(sceneName) };
+            var data = new SceneData { name = sceneName };
             // the first real scene replaces the untitled one the host may have started in
             if (_scenes.Count == 1 && _scenes[0].name == "Untitled" && !new Scene(_scenes[0]).GetRootGameObjects().Any()) _scenes.Clear();
             _scenes.Add(data);
@@ -171,7 +146,6 @@ namespace UnityEngine.SceneManagement
         {
             foreach (SceneData other in _scenes.Where(s => s != data).ToList()) Unload(other);
             SetActiveScene(new Scene(data));
-            sceneLoaded?.Invoke(new Scene(data), LoadSceneMode.Single);
         }
 
         private static bool Unload(SceneData data)
@@ -182,7 +156,6 @@ namespace UnityEngine.SceneManagement
             data.unloaded = true;
             _scenes.Remove(data);
             if (_active == data) _active = _scenes.FirstOrDefault();
-            sceneUnloaded?.Invoke(new Scene(data));
             return true;
         }
 
@@ -198,7 +171,6 @@ namespace UnityEngine.SceneManagement
                 op.progress = 1f;
                 op.isDone = true;
                 if (op.mode == LoadSceneMode.Single) ReplaceOthers(data);
-                else sceneLoaded?.Invoke(new Scene(data), op.mode);
             }
         }
 

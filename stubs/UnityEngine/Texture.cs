@@ -1,13 +1,12 @@
-// Stand-in for the game engine (UnityEngine): textures, sprites, materials and text assets. A
+// Stand-in for the game engine (UnityEngine): textures, sprites and materials. A
 // Texture2D keeps its pixels in memory, bottom row first as the engine does (Apply, the upload to
 // the graphics card, has nothing to do); LoadImage reads a PNG file's bytes and EncodeToPNG writes
 // them (Png.cs). A new texture is transparent black.
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, BGRA32 = 14 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture : Object
     {
@@ -31,7 +30,6 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) { return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-        public void SetPixel(int x, int y, Color color) { _pixels[y * width + x] = color; }
         public Color[] GetPixels() { return _pixels.Select(p => (Color)p).ToArray(); }
         public void SetPixels(Color[] colors) { _pixels = colors.Select(c => (Color32)c).ToArray(); }
 
@@ -55,18 +53,13 @@ namespace UnityEngine
         /// <summary>Pixels in the texture's format, bottom row first.</summary>
         public void LoadRawTextureData(byte[] data)
         {
-            int size = _format == TextureFormat.RGB24 ? 3 : 4;
-            if (data.Length < width * height * size) throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
+            if (data.Length < width * height * 4) throw new UnityException("LoadRawTextureData: not enough data provided (will result in overread).");
             for (int i = 0; i < _pixels.Length; i++)
             {
-                int o = i * size;
-                switch (_format)
-                {
-                    case TextureFormat.RGB24: _pixels[i] = new Color32(data[o], data[o + 1], data[o + 2], 255); break;
-                    case TextureFormat.ARGB32: _pixels[i] = new Color32(data[o + 1], data[o + 2], data[o + 3], data[o]); break;
-                    case TextureFormat.BGRA32: _pixels[i] = new Color32(data[o + 2], data[o + 1], data[o], data[o + 3]); break;
-                    default: _pixels[i] = new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]); break;
-                }
+                int o = i * 4;
+                _pixels[i] = _format == TextureFormat.ARGB32
+                    ? new Color32(data[o + 1], data[o + 2], data[o + 3], data[o])
+                    : new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]);
             }
         }
     }
@@ -75,29 +68,9 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        /// <summary>In pixels from the rectangle's lower left corner.</summary>
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
-        /// <summary>pivot is given relative to the rectangle (0.5, 0.5 its centre).</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
-        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
     }
 
     public class Material : Object { }
-
-    public class TextAsset : Object
-    {
-        private readonly byte[] _bytes;
-
-        public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] bytes) { _bytes = bytes; }
-
-        public byte[] bytes { get { return _bytes; } }
-        public string text { get { return Encoding.UTF8.GetString(_bytes).TrimStart('\uFEFF'); } }
-    }
 }

@@ -11,18 +11,13 @@ namespace UnityEngine
     {
         internal Transform _parent;
         internal readonly List<Transform> _children = new List<Transform>();
-        private Vector3 _localPosition = Vector3.zero;
-        private Quaternion _localRotation = Quaternion.identity;
-        private Vector3 _localScale = Vector3.one;
 
         internal Transform() { }
 
-        public bool hasChanged { get; set; }
-
-        public virtual Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; hasChanged = true; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; hasChanged = true; } }
-        public Vector3 localScale { get { return _localScale; } set { _localScale = value; hasChanged = true; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 localPosition { get; set; } = Vector3.zero;
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -32,17 +27,13 @@ namespace UnityEngine
 
         public Quaternion rotation
         {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
-        public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
@@ -53,23 +44,10 @@ namespace UnityEngine
             return new Vector3(s.x != 0 ? local.x / s.x : 0, s.y != 0 ? local.y / s.y : 0, s.z != 0 ? local.z / s.z : 0);
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+        public void Translate(Vector3 translation) { position += rotation * translation; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : TransformDirection(translation);
-        }
-
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
+        public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
         public Transform parent { get { return _parent; } set { SetParent(value); } }
@@ -98,8 +76,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public Transform FindChild(string n) { return Find(n); }
 
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
@@ -142,15 +118,10 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren() { foreach (Transform c in _children.ToList()) c.SetParent(null); }
     }
-
-    public enum Space { World, Self }
 
     public class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
         public enum Axis { Horizontal, Vertical }
 
         private Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
@@ -163,7 +134,7 @@ namespace UnityEngine
         public Vector2 anchorMin { get { return _anchorMin; } set { Keep(() => _anchorMin = value); } }
         public Vector2 anchorMax { get { return _anchorMax; } set { Keep(() => _anchorMax = value); } }
         public Vector2 pivot { get { return _pivot; } set { Keep(() => _pivot = value); } }
-        public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; hasChanged = true; } }
+        public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; } }
 
         // changing anchors or pivot keeps the anchored position, as the engine does
         private void Keep(Action change) { Vector2 a = anchoredPosition; change(); anchoredPosition = a; }
@@ -186,12 +157,6 @@ namespace UnityEngine
         {
             get { return (Vector2)localPosition - AnchorReference; }
             set { Vector2 r = AnchorReference; localPosition = new Vector3(value.x + r.x, value.y + r.y, localPosition.z); }
-        }
-
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
         }
 
         public Rect rect
@@ -235,20 +200,6 @@ namespace UnityEngine
             sizeDelta = sd;
         }
 
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            bool horizontal = edge == Edge.Left || edge == Edge.Right;
-            float anchor = edge == Edge.Left || edge == Edge.Bottom ? 0f : 1f;
-            Vector2 min = _anchorMin, max = _anchorMax, sd = _sizeDelta;
-            if (horizontal) { min.x = max.x = anchor; sd.x = size; } else { min.y = max.y = anchor; sd.y = size; }
-            _anchorMin = min; _anchorMax = max; sizeDelta = sd;
-            Vector2 a = anchoredPosition;
-            float p = horizontal ? _pivot.x : _pivot.y;
-            float v = anchor == 0f ? inset + size * p : -inset - size * (1f - p);
-            if (horizontal) a.x = v; else a.y = v;
-            anchoredPosition = a;
-        }
-
         public void GetLocalCorners(Vector3[] corners)
         {
             Rect r = rect;
@@ -261,8 +212,6 @@ namespace UnityEngine
             GetLocalCorners(corners);
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
-
-        public void ForceUpdateRectTransforms() { }
     }
 
     public class UnityException : Exception

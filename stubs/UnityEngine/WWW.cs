@@ -1,11 +1,10 @@
 // Stand-in for the game engine (UnityEngine): WWW, fetching a file:// or http(s) URL in the
 // background. isDone turns true at the start of the first frame after the data is in (each frame
 // waits for it up to its own length of real time; a coroutine that yields the WWW waits until
-// then); a failure leaves error set and no bytes.
+// then); a failure leaves no bytes.
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -25,9 +24,7 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public bool isDone { get; private set; }
-        public string error { get; private set; }
         public byte[] bytes { get; private set; } = new byte[0];
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
         public override bool keepWaiting { get { return !isDone; } }
 
         /// <summary>The WAV file fetched, as a clip named after the file; its loadState is Failed when it is none.</summary>
@@ -36,8 +33,7 @@ namespace UnityEngine
         private bool Poll()
         {
             if (!Pending.Finished(_task)) return false;
-            if (_task.IsFaulted) error = _task.Exception.GetBaseException().Message;
-            else bytes = _task.Result;
+            if (!_task.IsFaulted) bytes = _task.Result;
             isDone = true;
             return true;
         }

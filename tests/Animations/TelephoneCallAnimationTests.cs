@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static DesktopScene;
 using static FlowBuilder;
+using static SceneParts;
 
 public class TelephoneCallAnimationTests : EngineTest
 {

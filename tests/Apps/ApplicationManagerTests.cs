@@ -2,21 +2,10 @@ using Orwell.Applications;
 using Orwell.Applications.Presenter;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class ApplicationManagerTests : EngineTest
 {
-    private static T BuildApp<T>(string name) where T : App
-    {
-        GameObject app = new GameObject(name);
-        TabbedWindowPresenter window = app.AddComponent<TabbedWindowPresenter>();
-        window._window = ProfilerScene.Child("window", app.transform);
-        window._tabs = ProfilerScene.Child("tabs", window._window.transform);
-        ProfilerScene.Child("bookmarks", window._tabs.transform);
-        ProfilerScene.Child("content", window._tabs.transform);
-        window._window.SetActive(false);
-        return app.AddComponent<T>();
-    }
-
     [Fact]
     public void AnAppClosesTheOneOpenOnItsSideOfTheDesktopAndTheLinesFollow()
     {
@@ -26,13 +15,13 @@ public class ApplicationManagerTests : EngineTest
         AppLinePresenter lines = null;
         Engine.Build(() =>
         {
-            reader = BuildApp<Reader>("Reader");
-            listener = BuildApp<Listener>("Listener");
+            reader = Tabbed<Reader>("Reader");
+            listener = Tabbed<Listener>("Listener");
             lines = new GameObject("Lines").AddComponent<AppLinePresenter>();
-            lines._nothingOpenTop = ProfilerScene.Child("nothing", lines.transform);
-            lines._readerLines = ProfilerScene.Child("reader", lines.transform);
-            lines._listenerLines = ProfilerScene.Child("listener", lines.transform);
-            lines._insiderLines = ProfilerScene.Child("insider", lines.transform);
+            lines._nothingOpenTop = Child("nothing", lines.transform);
+            lines._readerLines = Child("reader", lines.transform);
+            lines._listenerLines = Child("listener", lines.transform);
+            lines._insiderLines = Child("insider", lines.transform);
             new GameObject("Applications").AddComponent<ApplicationManager>();
         });
         ApplicationManager manager = ApplicationManager.GetInstance();

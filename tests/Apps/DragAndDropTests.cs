@@ -1,9 +1,8 @@
-using System.Linq;
-using Orwell.Applications;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class DragAndDropTests : EngineTest
 {
@@ -20,7 +19,7 @@ public class DragAndDropTests : EngineTest
 
     private ImageDataChunk ChunkForTarget(string id, long updateId)
     {
-        return _scene.Chunk(id, ProfilerScene.Update("CHAR_T", Person.BaseData.Occupation, "Agent", updateId));
+        return _scene.Chunk(id, Update(updateId, "CHAR_T", Person.BaseData.Occupation, "Agent"));
     }
 
     private void DragOntoProfile(DataChunk chunk)
@@ -43,7 +42,7 @@ public class DragAndDropTests : EngineTest
 
         _scene.DropArea.OnDrop(ProfilerScene.Pointer());
         chunk.OnEndDrag(ProfilerScene.Pointer());
-        Assert.True(ProfilerScene.Played("apply"));
+        Assert.True(ProfilerScene.Played("system_datachunk_apply"));
         Assert.True(_scene.GreyOut._overlayControllerProfilerTransparent.IsActive);
 
         Assert.True(Engine.RunUntil(() => chunk.WasSubmitted, 3f));
@@ -79,7 +78,7 @@ public class DragAndDropTests : EngineTest
         Assert.False(_scene.Evaluation._uploadDataChunkScreen.IsActive);
         Assert.False(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
         Assert.Equal(0, _scene.DragChunks._dragCanvas.transform.childCount);
-        Assert.False(ProfilerScene.Played("apply") || ProfilerScene.Played("vanish"));
+        Assert.False(ProfilerScene.Played("system_datachunk_apply") || ProfilerScene.Played("system_datachunk_vanish"));
         Assert.False(chunk.WasSubmitted);
     }
 
@@ -87,7 +86,7 @@ public class DragAndDropTests : EngineTest
     public void AChunkOfAnotherPersonShowsTheWrongProfileScreenAndVanishes()
     {
         _scene.AddPerson("CHAR_O", "Other");
-        ImageDataChunk chunk = _scene.Chunk("CHUNK_3", ProfilerScene.Update("CHAR_O", Person.BaseData.Occupation, "Baker", 43));
+        ImageDataChunk chunk = _scene.Chunk("CHUNK_3", Update(43, "CHAR_O", Person.BaseData.Occupation, "Baker"));
 
         chunk.OnBeginDrag(ProfilerScene.Pointer());
         Assert.True(_scene.Evaluation._wrongProfileScreen.IsActive);
@@ -96,7 +95,7 @@ public class DragAndDropTests : EngineTest
         _scene.DropArea.OnDrop(ProfilerScene.Pointer());
         chunk.OnEndDrag(ProfilerScene.Pointer());
         Engine.RunFor(6f);
-        Assert.True(ProfilerScene.Played("vanish"));
+        Assert.True(ProfilerScene.Played("system_datachunk_vanish"));
         Assert.False(_scene.Evaluation._wrongProfileScreen.IsActive);
         Assert.False(chunk.WasSubmitted);
     }
@@ -109,8 +108,8 @@ public class DragAndDropTests : EngineTest
             drop = new GameObject("slot").AddComponent<UpdateDrop>();
             drop.gameObject.AddComponent<Image>();
             drop._dropId = dropId;
-            drop._updateTextLabel = ProfilerScene.Add<TextMeshProUGUI>("text", drop.transform);
-            drop._loadingAnimation = ProfilerScene.Add<DropSlotCircleAnimation>("circle", drop.transform);
+            drop._updateTextLabel = Add<TextMeshProUGUI>("text", drop.transform);
+            drop._loadingAnimation = Add<DropSlotCircleAnimation>("circle", drop.transform);
             drop._loadingAnimation._image = drop._loadingAnimation.gameObject.AddComponent<Image>();
         });
         Engine.Frame();
@@ -148,11 +147,11 @@ public class DragAndDropTests : EngineTest
         DropUpdate(drop, 52);
         Assert.True(wrong.CorrectUpdateDropped);
         Assert.False(correct.CorrectUpdateDropped);
-        Assert.True(ProfilerScene.Played("error"));
+        Assert.True(ProfilerScene.Played("main_menu_error"));
         Assert.False(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
 
         DropUpdate(drop, 51);
         Assert.True(correct.CorrectUpdateDropped);
-        Assert.True(ProfilerScene.Played("correct"));
+        Assert.True(ProfilerScene.Played("drop_slot_correct"));
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class GreyOutToolTests : EngineTest
@@ -8,24 +7,7 @@ public class GreyOutToolTests : EngineTest
 
     public GreyOutToolTests()
     {
-        Engine.Build(() =>
-        {
-            _tool = new GameObject("GreyOut").AddComponent<GreyOutTool>();
-            _tool._overlayControllerEverything = Overlay("grey_out_everything");
-            _tool._overlayControllerEverythingButProfiler = Overlay("grey_out_everything_but_profiler");
-            _tool._overlayControllerProfiler = Overlay("grey_out_profiler");
-            _tool._overlayControllerProfilerTransparent = Overlay("grey_out_profiler_transparent");
-            _tool._overlayConntrollerAllButEvaluation = Overlay("grey_out_everything_but_evaluation");
-        });
-    }
-
-    private static OverlayController Overlay(string name)
-    {
-        OverlayController controller = new GameObject(name).AddComponent<OverlayController>();
-        controller._overlay = new GameObject("overlay").AddComponent<Image>();
-        controller._overlay.transform.SetParent(controller.transform);
-        controller._overlay.gameObject.SetActive(false);
-        return controller;
+        Engine.Build(() => _tool = SceneParts.GreyOut());
     }
 
     private OverlayController[] All()
@@ -60,12 +42,14 @@ public class GreyOutToolTests : EngineTest
     }
 
     [Fact]
-    public void AnOverlayShownForADurationHidesItselfAfterIt()
+    public void AnOverlayShownForADurationHidesItselfAfterItButTheChunkEvaluationAreaHasNoTimedShowing()
     {
+        _tool.ShowOverlay(GreyOutTool.Area.AllButChunkEvaluation, 1f);
+        _tool.ShowOverlay(GreyOutTool.Area.AllButChunkEvaluation, 1f, 0f);
         _tool.ShowOverlay(GreyOutTool.Area.All, 1f);
         AssertOnlyShown(_tool._overlayControllerEverything);
         Engine.RunFor(0.9f);
-        Assert.True(_tool._overlayControllerEverything.IsActive);
+        AssertOnlyShown(_tool._overlayControllerEverything);
         Engine.RunFor(0.2f);
         AssertOnlyShown(null);
     }
@@ -83,14 +67,5 @@ public class GreyOutToolTests : EngineTest
         _tool.ShowOverlay(GreyOutTool.Area.Profile, true);
         Engine.RunFor(1.5f);
         Assert.True(_tool._overlayControllerProfiler.IsActive);
-    }
-
-    [Fact]
-    public void TimedShowingsLeaveTheChunkEvaluationAreaAlone()
-    {
-        _tool.ShowOverlay(GreyOutTool.Area.AllButChunkEvaluation, 1f);
-        _tool.ShowOverlay(GreyOutTool.Area.AllButChunkEvaluation, 1f, 0f);
-        Engine.RunFor(0.5f);
-        AssertOnlyShown(null);
     }
 }

@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Orwell.Applications;
 using Orwell.Applications.Presenter;
 using Orwell.Applications.Presenter.Animations;
@@ -9,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static SceneParts;
 
 /// <summary>
 /// The objects of the game scene that the profiler, the chunk evaluation and the drag tools work
@@ -41,79 +40,15 @@ internal class ProfilerScene
             FlowEventManager events = new GameObject("FlowEvents").AddComponent<FlowEventManager>();
             events._counter = Child("counter", events.transform);
             events._counterLabel = Add<TextMeshProUGUI>("label", events.transform);
-            BuildAudio();
+            Sound("system_datachunk_apply", "system_datachunk_vanish", "drop_slot_correct", "main_menu_error");
             new GameObject("ChunkInfoWindowTool").AddComponent<ChunkInfoWindowTool>();
-            BuildGreyOut();
-            BuildEvaluation();
+            GreyOut = SceneParts.GreyOut();
+            Evaluation = SceneParts.Evaluation();
             BuildProfiler();
             BuildDragTools();
             new GameObject("Applications").AddComponent<ApplicationManager>();
         });
         Engine.Frame();
-    }
-
-    public static GameObject Child(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    public static T Add<T>(string name, Transform parent) where T : Component
-    {
-        return Child(name, parent).AddComponent<T>();
-    }
-
-    public static void Set(object target, string field, object value)
-    {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-    }
-
-    public static OverlayController Overlay(string name, Transform parent = null)
-    {
-        OverlayController controller = parent == null ? new GameObject(name).AddComponent<OverlayController>() : Add<OverlayController>(name, parent);
-        controller._overlay = Add<Image>("overlay", controller.transform);
-        controller._overlay.gameObject.SetActive(false);
-        return controller;
-    }
-
-    private void BuildAudio()
-    {
-        GameObject audio = new GameObject("Audio");
-        audio.AddComponent<AudioSource>();
-        AudioPlayer player = audio.AddComponent<AudioPlayer>();
-        player.system_datachunk_apply = AudioClip.Create("apply", 4410, 1, 44100, false);
-        player.system_datachunk_vanish = AudioClip.Create("vanish", 4410, 1, 44100, false);
-        player.drop_slot_correct = AudioClip.Create("correct", 4410, 1, 44100, false);
-        player.main_menu_error = AudioClip.Create("error", 4410, 1, 44100, false);
-    }
-
-    private void BuildGreyOut()
-    {
-        GreyOut = new GameObject("GreyOut").AddComponent<GreyOutTool>();
-        GreyOut._overlayControllerEverything = Overlay("grey_out_everything", GreyOut.transform);
-        GreyOut._overlayControllerEverythingButProfiler = Overlay("grey_out_everything_but_profiler", GreyOut.transform);
-        GreyOut._overlayControllerProfiler = Overlay("grey_out_profiler", GreyOut.transform);
-        GreyOut._overlayControllerProfilerTransparent = Overlay("grey_out_profiler_transparent", GreyOut.transform);
-        GreyOut._overlayConntrollerAllButEvaluation = Overlay("grey_out_everything_but_evaluation", GreyOut.transform);
-    }
-
-    private void BuildEvaluation()
-    {
-        GameObject tool = new GameObject("DataChunkEvaluation");
-        Evaluation = tool.AddComponent<DataChunkEvaluationToolPresenter>();
-        tool.AddComponent<DataChunkEvaluationTool>();
-        Evaluation._wrongProfileScreen = Overlay("wrong profile", tool.transform);
-        Evaluation._conflictingDataChunkScreen = Overlay("conflicting", tool.transform);
-        Evaluation._uploadDataChunkScreen = Overlay("upload", tool.transform);
-        Evaluation._informationEvaluationScreen = Overlay("evaluation", tool.transform);
-        Evaluation._innerIcon = Child("icon", tool.transform).transform;
-        Evaluation._searchingForDocumentsOverlay = Overlay("searching", tool.transform);
-        Evaluation._resultingDocumentsOverlay = Overlay("results", tool.transform);
-        Evaluation._noResultingDocumentsOverlay = Overlay("no results", tool.transform);
-        Evaluation._resultNumberLabel = Add<TextMeshProUGUI>("result number", tool.transform);
-        Evaluation._resultLabel = Add<TextMeshProUGUI>("result", tool.transform);
-        Evaluation._submitDataOverlay = Overlay("submit", tool.transform);
     }
 
     private void BuildProfiler()
@@ -164,7 +99,6 @@ internal class ProfilerScene
         presenter._occupationLabel = Add<TextMeshProUGUI>("occupation", window);
         presenter._relationshipLabel = Add<TextMeshProUGUI>("relationship", window);
         presenter._currentCategoryLabel = Add<TextMeshProUGUI>("category", window);
-        presenter._dataCatagoriesButtons = new List<Button>();
         presenter._dataCategoriesIcons = new Graphic[7];
         for (int i = 0; i < 7; i++)
         {
@@ -182,13 +116,10 @@ internal class ProfilerScene
 
         GameObject categories = Child("categories", Prefabs);
         ProfileCategories profileCategories = categories.AddComponent<ProfileCategories>();
-        profileCategories._appearanceGO = Child("appearance", categories.transform);
-        profileCategories._backgroundGO = Child("background", categories.transform);
-        profileCategories._attitudeGO = Child("attitude", categories.transform);
-        profileCategories._activitiesGO = Child("activities", categories.transform);
-        profileCategories._aliasesGO = Child("aliases", categories.transform);
-        profileCategories._communicationGO = Child("communication", categories.transform);
-        profileCategories._contactsGO = Child("contacts", categories.transform);
+        foreach (string category in new[] { "appearance", "background", "attitude", "activities", "aliases", "communication", "contacts" })
+        {
+            Set(profileCategories, "_" + category + "GO", Child(category, categories.transform));
+        }
         presenter._categoriesPrefab = categories;
 
         PersonDataEntry entry = Add<PersonDataEntry>("entry", Prefabs);
@@ -230,36 +161,7 @@ internal class ProfilerScene
 
     public Person AddPerson(string id, string name, bool isTarget = false)
     {
-        Person person = new Person(id, name, name, "F-" + id, "", "", "", "", "", isTarget);
-        Cosmos.GetInstance().Add(person);
-        return person;
-    }
-
-    /// <summary>
-    /// A profile update of a chunk state of its own.
-    /// </summary>
-    public static UpdateProfileState Update(string personId, Person.BaseData field, string text, long id, params UpdateProfileState[] removes)
-    {
-        UpdateProfileState update = ScriptableObject.CreateInstance<UpdateProfileState>();
-        update._personId = personId;
-        update._field = field;
-        update._text = text;
-        update._objectId = id;
-        update._removesProfileUpdates.AddRange(removes);
-        ChunkState("CHUNK_" + id, update);
-        return update;
-    }
-
-    public static NewDataChunkState ChunkState(string chunkId, params UpdateProfileState[] updates)
-    {
-        NewDataChunkState state = ScriptableObject.CreateInstance<NewDataChunkState>();
-        state._chunkId = chunkId;
-        foreach (UpdateProfileState update in updates)
-        {
-            update._parentChunkState = state;
-            state._profileUpdates.Add(update);
-        }
-        return state;
+        return Person(id, name, name, isTarget);
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System.Linq;
 using Orwell.Applications;
 using UnityEngine;
 using Xunit;
+using static SceneParts;
 
 public class ProfilerTests : EngineTest
 {
@@ -39,8 +40,8 @@ public class ProfilerTests : EngineTest
         Assert.False(_scene.Profile._notificationRelationshipTab.activeSelf);
         Assert.False(Node("CHAR_A")._newPersonIndicator.activeSelf);
 
-        UpdateProfileState shortHair = ProfilerScene.Update("CHAR_A", Person.BaseData.Appearance, "short hair", 11);
-        UpdateProfileState longHair = ProfilerScene.Update("CHAR_A", Person.BaseData.Appearance, "long hair", 12, shortHair);
+        UpdateProfileState shortHair = Update(11, "CHAR_A", Person.BaseData.Appearance, "short hair");
+        UpdateProfileState longHair = Update(12, "CHAR_A", Person.BaseData.Appearance, "long hair", shortHair);
         _scene.Profile.ApplyProfileUpdate(shortHair);
         _scene.Profile.ApplyProfileUpdate(longHair);
         Engine.Frame();
@@ -80,13 +81,13 @@ public class ProfilerTests : EngineTest
     public void AnUpdateUnlocksItsPersonUnlessMorePreciseDataCameFirst()
     {
         Person alice = _scene.AddPerson("CHAR_A", "Alice");
-        UpdateProfileState superseded = ProfilerScene.Update("CHAR_A", Person.BaseData.Aliases, "Al", 21);
+        UpdateProfileState superseded = Update(21, "CHAR_A", Person.BaseData.Aliases, "Al");
         superseded.MorePreciseDataSubmitted = true;
         _scene.Profile.ApplyProfileUpdate(superseded);
         Assert.False(alice.IsUnlocked);
         Assert.Empty(alice.GetData(Person.BaseData.Aliases));
 
-        _scene.Profile.ApplyProfileUpdate(ProfilerScene.Update("CHAR_A", Person.BaseData.Aliases, "Ally", 22));
+        _scene.Profile.ApplyProfileUpdate(Update(22, "CHAR_A", Person.BaseData.Aliases, "Ally"));
         Assert.True(alice.IsUnlocked);
         Assert.NotNull(Node("CHAR_A"));
         Assert.Equal("Ally", alice.GetData(Person.BaseData.Aliases)[0].Text);
@@ -100,10 +101,10 @@ public class ProfilerTests : EngineTest
         Person carol = _scene.AddPerson("CHAR_C", "Carol");
         _scene.Profile.UnlockPersonInstant(alice);
         _scene.Profile.UnlockPersonInstant(bob);
-        _scene.Profile.ApplyProfileUpdate(ProfilerScene.Update("CHAR_A", Person.BaseData.Contacts, "Works with CHAR_C", 31));
+        _scene.Profile.ApplyProfileUpdate(Update(31, "CHAR_A", Person.BaseData.Contacts, "Works with CHAR_C"));
         Assert.Equal(2, _scene.Graph._scrollRect.content.childCount);
 
-        _scene.Profile.ApplyProfileUpdate(ProfilerScene.Update("CHAR_A", Person.BaseData.Contacts, "Friend of CHAR_B", 32));
+        _scene.Profile.ApplyProfileUpdate(Update(32, "CHAR_A", Person.BaseData.Contacts, "Friend of CHAR_B"));
         Assert.Equal(3, _scene.Graph._scrollRect.content.childCount);
         _scene.Profile.UnlockPersonInstant(carol);
         Assert.Equal(5, _scene.Graph._scrollRect.content.childCount);

@@ -1,30 +1,17 @@
 using System.IO;
-using System.Linq;
 using Orwell.Documents;
 using Orwell.Saving;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class SoundTests : EngineTest
 {
-    private static AudioClip Clip(string name, float seconds)
-    {
-        return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
-    }
-
     private static AudioPlayer BuildAudioPlayer()
     {
         AudioPlayer player = null;
-        Engine.Build(() =>
-        {
-            var go = new GameObject("AudioPlayer");
-            go.AddComponent<AudioSource>();
-            player = go.AddComponent<AudioPlayer>();
-            player.ingame_menu_open = Clip("ingame_menu_open", 0.5f);
-            player.main_menu_error = Clip("main_menu_error", 0.5f);
-            player.system_datachunk_hold = Clip("system_datachunk_hold", 1f);
-        });
+        Engine.Build(() => player = Sound("ingame_menu_open", "main_menu_error", "system_datachunk_hold"));
         return player;
     }
 
@@ -34,15 +21,7 @@ public class SoundTests : EngineTest
         Engine.Build(() =>
         {
             new GameObject("SaveGameManager").AddComponent<SaveGameManager>();
-            var go = new GameObject("Atmo");
-            atmo = go.AddComponent<AtmoController>();
-            atmo._atmoSources = new AudioSource[2];
-            atmo._stingerOrDocumentAudioSource = go.AddComponent<AudioSource>();
-            atmo._mainThemeAudioSource = new GameObject("Theme").AddComponent<AudioSource>();
-            atmo._mainThemeAudioSource.playOnAwake = false;
-            atmo._mainThemeAudioSource.clip = Clip("theme", 60f);
-            atmo._musicClipsStingerAndAtmos = clips;
-            atmo._atmoRestartTimings = Enumerable.Repeat(8f, clips.Length).ToArray();
+            atmo = Atmo(clips);
         });
         Engine.Frame();
         return atmo;
@@ -161,9 +140,9 @@ public class SoundTests : EngineTest
             new GameObject("Cursor").AddComponent<CursorController>();
             new GameObject("Cosmos").AddComponent<Cosmos>();
             page = new GameObject("page").AddComponent<Website>();
-            play = DesktopScene.Add<PlayClipButton>("play", page.transform);
+            play = Add<PlayClipButton>("play", page.transform);
             play._musicClip = Clip("song", 4f);
-            stop = DesktopScene.Add<StopClipButton>("stop", page.transform);
+            stop = Add<StopClipButton>("stop", page.transform);
             play._stopButton = stop;
         });
         atmo.PlayMusicPiece(AtmoController.MusicPiece.AtmoDayOne);

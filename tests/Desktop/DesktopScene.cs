@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static SceneParts;
 
 /// <summary>
 /// The game scene's desktop as the in-game menu, the logout and the end of the game use it, built
@@ -39,24 +40,26 @@ internal class DesktopScene
             saving.DontSaveGame = true;
             Flow = new GameObject("Flow").AddComponent<FlowFSMController>();
             Flow._flows.AddRange(days);
-            BuildSound();
+            Audio = Sound("ingame_menu_open", "ingame_menu_close");
+            Atmo = SceneParts.Atmo();
             new GameObject("Cursor").AddComponent<CursorController>();
             new GameObject("Demiurge").AddComponent<Demiurge>();
             new GameObject("Cosmos").AddComponent<Cosmos>();
-            new GameObject("Portraits").AddComponent<PortraitManager>()._anonymousPortrait = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+            new GameObject("Portraits").AddComponent<PortraitManager>()._anonymousPortrait = BlankSprite();
             new GameObject("Names").AddComponent<NameResolver>();
-            BuildPopUp();
+            PopUp = SceneParts.PopUp();
             BuildCommentary();
-            BuildEvaluation();
+            GreyOut();
+            Evaluation();
             GameObject canvas = new GameObject("Canvas");
             GameObject ui = Child("UI", canvas.transform);
             Header = Child("Header", ui.transform);
-            Reader = BuildApp<Reader>("Reader", ui.transform);
+            Reader = Tabbed<Reader>("Reader", ui.transform);
             Reader._websitePresenter = Reader.gameObject.AddComponent<WebsitePresenter>();
             Reader._websitePresenter._websiteParent = (RectTransform)Child("website content", Reader.GetComponent<WindowPresenter>()._window.transform).transform;
             Reader._bookmarkPresenter = Bookmarks<WebsiteBookmarkPresenter>(Reader);
-            Listener = BuildApp<Listener>("Listener", ui.transform);
-            Insider insider = BuildApp<Insider>("Insider", ui.transform);
+            Listener = Tabbed<Listener>("Listener", ui.transform);
+            Insider insider = Tabbed<Insider>("Insider", ui.transform);
             insider._bookmarkPresenter = Bookmarks<InsiderDocumentBookmarkPresenter>(insider);
             BuildMenu(ui.transform);
             BuildLogout(ui.transform);
@@ -73,69 +76,6 @@ internal class DesktopScene
         });
     }
 
-    public static GameObject Child(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
-    public static T Add<T>(string name, Transform parent) where T : Component
-    {
-        return Child(name, parent).AddComponent<T>();
-    }
-
-    private static Button LabelledButton(string name, Transform parent)
-    {
-        Button button = Add<Button>(name, parent);
-        Add<TextMeshProUGUI>("label", button.transform);
-        return button;
-    }
-
-    private static OverlayController Overlay(string name, Transform parent)
-    {
-        OverlayController controller = Add<OverlayController>(name, parent);
-        controller._overlay = Add<Image>("overlay", controller.transform);
-        controller._overlay.gameObject.SetActive(false);
-        return controller;
-    }
-
-    private static AudioClip Clip(string name, float seconds)
-    {
-        return AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
-    }
-
-    private void BuildSound()
-    {
-        GameObject sound = new GameObject("Audio");
-        sound.AddComponent<AudioSource>();
-        Audio = sound.AddComponent<AudioPlayer>();
-        Audio.ingame_menu_open = Clip("ingame_menu_open", 0.2f);
-        Audio.ingame_menu_close = Clip("ingame_menu_close", 0.2f);
-
-        GameObject music = new GameObject("Atmo");
-        Atmo = music.AddComponent<AtmoController>();
-        Atmo._atmoSources = new AudioSource[2];
-        Atmo._stingerOrDocumentAudioSource = music.AddComponent<AudioSource>();
-        Atmo._mainThemeAudioSource = Add<AudioSource>("theme", music.transform);
-        Atmo._mainThemeAudioSource.playOnAwake = false;
-        Atmo._mainThemeAudioSource.clip = Clip("theme", 120f);
-        Atmo._musicClipsStingerAndAtmos = new AudioClip[12];
-        Atmo._atmoRestartTimings = new float[12];
-    }
-
-    private void BuildPopUp()
-    {
-        PopUp = new GameObject("PopUp").AddComponent<MenuPopUp>();
-        PopUp.Window = Add<CanvasGroup>("window", PopUp.transform);
-        PopUp.TitleLabel = Add<TextMeshProUGUI>("title", PopUp.Window.transform);
-        PopUp.DialogueRow1Label = Add<TextMeshProUGUI>("row 1", PopUp.Window.transform);
-        PopUp.DialogueRow2Label = Add<TextMeshProUGUI>("row 2", PopUp.Window.transform);
-        PopUp.PopUpImage = Add<Image>("image", PopUp.Window.transform);
-        PopUp.YesButton = LabelledButton("yes", PopUp.Window.transform);
-        PopUp.NoButton = LabelledButton("no", PopUp.Window.transform);
-    }
-
     private void BuildCommentary()
     {
         CommentaryTool tool = new GameObject("Commentary").AddComponent<CommentaryTool>();
@@ -146,39 +86,6 @@ internal class DesktopScene
         Commentary._modalWindow.SetActive(false);
         Commentary._nonModalComment = Child("non modal", tool.transform);
         Commentary._log = Child("log", tool.transform);
-    }
-
-    private static void BuildEvaluation()
-    {
-        GreyOutTool greyOut = new GameObject("GreyOut").AddComponent<GreyOutTool>();
-        greyOut._overlayControllerEverything = Overlay("everything", greyOut.transform);
-        greyOut._overlayControllerEverythingButProfiler = Overlay("everything but profiler", greyOut.transform);
-        greyOut._overlayControllerProfiler = Overlay("profiler", greyOut.transform);
-        greyOut._overlayControllerProfilerTransparent = Overlay("profiler transparent", greyOut.transform);
-        greyOut._overlayConntrollerAllButEvaluation = Overlay("everything but evaluation", greyOut.transform);
-
-        GameObject tool = new GameObject("DataChunkEvaluation");
-        DataChunkEvaluationToolPresenter evaluation = tool.AddComponent<DataChunkEvaluationToolPresenter>();
-        tool.AddComponent<DataChunkEvaluationTool>();
-        foreach (string overlay in new[] { "_wrongProfileScreen", "_conflictingDataChunkScreen", "_uploadDataChunkScreen",
-            "_informationEvaluationScreen", "_resultingDocumentsOverlay", "_noResultingDocumentsOverlay" })
-        {
-            typeof(DataChunkEvaluationToolPresenter).GetField(overlay).SetValue(evaluation, Overlay(overlay, tool.transform));
-        }
-    }
-
-    private static T BuildApp<T>(string name, Transform parent) where T : App
-    {
-        GameObject app = Child(name, parent);
-        TabbedWindowPresenter window = app.AddComponent<TabbedWindowPresenter>();
-        window._window = Child("window", app.transform);
-        window._tabs = Child("tabs", window._window.transform);
-        Child("bookmarks", window._tabs.transform);
-        Child("content", window._tabs.transform);
-        window._tabButtons = new[] { Child("bookmarks button", app.transform), Child("content button", app.transform) };
-        window._tabNotificationIcons = new[] { Child("bookmarks badge", app.transform), Child("content badge", app.transform) };
-        window._window.SetActive(false);
-        return app.AddComponent<T>();
     }
 
     private T Bookmarks<T>(App app) where T : BookmarkPresenter

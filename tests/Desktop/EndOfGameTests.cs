@@ -30,9 +30,8 @@ public class EndOfGameTests : EngineTest
             OnlinePresence presence = pages.AddComponent<OnlinePresence>();
             for (int i = 1; i <= 4; i++)
             {
-                Website website = DesktopScene.Add<Website>("end" + i, pages.transform);
+                Website website = SceneParts.Add<Website>("end" + i, pages.transform);
                 website._id = "end" + i;
-                website._imageAssets = new ImageAsset[0];
                 website._onlinePresence = presence;
                 end.AddWebsiteToSequence("end" + i);
             }

@@ -1,9 +1,9 @@
 using System;
-using Orwell.Applications;
 using TMPro;
 using UnityEngine;
 using Xunit;
 using static FlowBuilder;
+using static SceneParts;
 
 public class IngameMenuTests : EngineTest
 {
@@ -48,7 +48,7 @@ public class IngameMenuTests : EngineTest
         Assert.Equal(1, _scene.Date.DateIndex);
         Assert.Equal("Apr 16", _scene.Date.GetDateMMMdd(3));
 
-        Cosmos.GetInstance().Add(new Person("anna", "Anna Veit", "Anna", "0042", "", "", "", "", "", false));
+        Person("anna", "Anna Veit", "Anna");
         _scene.Menu.AddNewObjective(7, "New Objective", "Find out who anna is.", "anna");
         _scene.Menu.AddNewObjective(8, "New Objective", "Read the news.", "");
         Transform open = _scene.Menu._newObjectiveParent;

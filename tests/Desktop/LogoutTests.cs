@@ -2,6 +2,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 using static FlowBuilder;
+using static SceneParts;
 
 public class LogoutTests : EngineTest
 {
@@ -37,7 +38,7 @@ public class LogoutTests : EngineTest
             DayOf(0, Element(1, "anna", "anna lied about her job."), Element(2, "", "Protests downtown.", "Breaking"), State<LevelCompleteState>(3)),
             DayOf(1, State<LevelCompleteState>(4)));
         Engine.Frame();
-        Cosmos.GetInstance().Add(new Person("anna", "Anna Veit", "Anna", "0042", "", "", "", "", "", false));
+        Person("anna", "Anna Veit", "Anna");
         LogoutTool logout = scene.Logout;
 
         Assert.True(logout._logoutToDebriefing.gameObject.activeSelf);

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
 using Orwell.Applications;
 using Orwell.Flow.Events;
 using Orwell.Saving;
@@ -9,6 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static FlowBuilder;
+using static SceneParts;
 
 public class CommentaryTests : EngineTest
 {
@@ -16,52 +15,43 @@ public class CommentaryTests : EngineTest
     private CommentaryPresenter _presenter;
     private FlowFSMController _controller;
 
-    private static TextMeshProUGUI Label(string name)
-    {
-        return new GameObject(name).AddComponent<TextMeshProUGUI>();
-    }
-
     private void BuildScene(params FlowState[] flow)
     {
         Engine.Build(() =>
         {
             new GameObject("SaveGameManager").AddComponent<SaveGameManager>();
-            GameObject audio = new GameObject("Audio");
-            audio.AddComponent<AudioSource>();
-            audio.AddComponent<AudioPlayer>();
+            Sound();
             new GameObject("Cosmos").AddComponent<Cosmos>();
             new GameObject("Language").AddComponent<GameLanguage>();
             new GameObject("Portraits").AddComponent<PortraitManager>();
             new GameObject("ChunkInfo").AddComponent<ChunkInfoWindowTool>();
             FlowEventManager events = new GameObject("Events").AddComponent<FlowEventManager>();
             events._counter = new GameObject("Counter");
-            events._counterLabel = Label("CounterLabel");
-            OverlayController overlay = new GameObject("Overlay").AddComponent<OverlayController>();
-            overlay._overlay = new GameObject("OverlayImage").AddComponent<Image>();
+            events._counterLabel = Add<TextMeshProUGUI>("CounterLabel");
 
             GameObject commentary = new GameObject("Commentary");
             _tool = commentary.AddComponent<CommentaryTool>();
-            _tool._overlay = overlay;
+            _tool._overlay = Overlay("Overlay");
             _tool._numberOfMaxLogEntries = 3;
             _presenter = commentary.GetComponent<CommentaryPresenter>();
             _presenter._modalWindow = new GameObject("Modal");
             _presenter._modalButton = _presenter._modalWindow.AddComponent<Button>();
-            _presenter._modalHeaderLabel = Label("Header");
-            _presenter._modalTextLabel = Label("Text");
-            _presenter._fileNumberLabel = Label("FileNumber");
-            _presenter._portrait = new GameObject("Portrait").AddComponent<Image>();
+            _presenter._modalHeaderLabel = Add<TextMeshProUGUI>("Header");
+            _presenter._modalTextLabel = Add<TextMeshProUGUI>("Text");
+            _presenter._fileNumberLabel = Add<TextMeshProUGUI>("FileNumber");
+            _presenter._portrait = Add<Image>("Portrait");
             _presenter._nonModalComment = new GameObject("NonModal");
-            _presenter._nonModalSpeakerLabel = Label("NonModalSpeaker");
-            _presenter._nonModalTextLabel = Label("NonModalText");
+            _presenter._nonModalSpeakerLabel = Add<TextMeshProUGUI>("NonModalSpeaker");
+            _presenter._nonModalTextLabel = Add<TextMeshProUGUI>("NonModalText");
             _presenter._objectiveHeader = new GameObject("Objectives").transform;
-            _presenter._objectiveEntryPrefab = Label("ObjectivePrefab");
+            _presenter._objectiveEntryPrefab = Add<TextMeshProUGUI>("ObjectivePrefab");
             _presenter._log = new GameObject("Log");
 
             _controller = new GameObject("Flow").AddComponent<FlowFSMController>();
             _controller._flows.Add(Day(0, flow));
             new GameObject("Apps").AddComponent<ApplicationManager>();
         });
-        Cosmos.GetInstance().Add(new Person("anna", "Anna", "Anna", "0042", "", "", "", "", "", false));
+        Person("anna", "Anna", "Anna");
     }
 
     private static NewCommentaryState Commentary(long id, int priority, params string[] lines)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -19,20 +18,15 @@ public class TestState : FlowState
 }
 
 /// <summary>
-/// Builds flows in code, filling the serialized fields as the engine's serializer would.
+/// Builds flows in code.
 /// </summary>
 public static class FlowBuilder
 {
-    private static readonly FieldInfo ConnectionsOutField = typeof(FlowState).GetField("_connectionsOut", BindingFlags.NonPublic | BindingFlags.Instance);
-
     public static T State<T>(long id, List<string> log = null) where T : FlowState
     {
         T state = ScriptableObject.CreateInstance<T>();
         state._objectId = id;
         state._stateName = "s" + id;
-        state._playtimeData = new StatePlaytimeData();
-        state.ConnectionsIn = new List<FlowStateConnection>();
-        ConnectionsOutField.SetValue(state, new List<FlowStateConnection>());
         if (state is TestState test) test.Log = log;
         return state;
     }

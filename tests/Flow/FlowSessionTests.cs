@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Orwell.Applications;
 using Orwell.Applications.Presenter;
@@ -8,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static FlowBuilder;
+using static SceneParts;
 
 public class FlowSessionTests : EngineTest
 {
@@ -100,18 +100,6 @@ public class FlowSessionTests : EngineTest
         Assert.True(session.IsIncompatibleDueToNewerVersionThanCurrentBuild());
     }
 
-    private static T App<T>(string name) where T : App
-    {
-        GameObject app = new GameObject(name);
-        TabbedWindowPresenter window = app.AddComponent<TabbedWindowPresenter>();
-        window._window = new GameObject(name + " window");
-        window._tabs = new GameObject(name + " tabs");
-        new GameObject("bookmarks").transform.SetParent(window._tabs.transform);
-        new GameObject("content").transform.SetParent(window._tabs.transform);
-        window._tabNotificationIcons = new[] { new GameObject("tab 0"), new GameObject("tab 1") };
-        return app.AddComponent<T>();
-    }
-
     /// <summary>The objects of the game scene that a replay reaches at a day's end and at its own.</summary>
     private void BuildGameScene()
     {
@@ -119,28 +107,23 @@ public class FlowSessionTests : EngineTest
         {
             new GameObject("Cosmos").AddComponent<Cosmos>();
             new GameObject("Demiurge").AddComponent<Demiurge>();
-            GameObject audio = new GameObject("Audio");
-            audio.AddComponent<AudioSource>();
-            audio.AddComponent<AudioPlayer>();
-            AtmoController atmo = new GameObject("Atmo").AddComponent<AtmoController>();
-            atmo._atmoSources = new AudioSource[2];
-            atmo._stingerOrDocumentAudioSource = atmo.gameObject.AddComponent<AudioSource>();
-            atmo._mainThemeAudioSource = atmo.gameObject.AddComponent<AudioSource>();
+            Sound();
+            Atmo();
 
-            Reader reader = App<Reader>("Reader");
+            Reader reader = Tabbed<Reader>("Reader");
             reader._bookmarkPresenter = reader.gameObject.AddComponent<WebsiteBookmarkPresenter>();
-            Insider insider = App<Insider>("Insider");
+            Insider insider = Tabbed<Insider>("Insider");
             insider._bookmarkPresenter = insider.gameObject.AddComponent<InsiderDocumentBookmarkPresenter>();
-            Listener listener = App<Listener>("Listener");
+            Listener listener = Tabbed<Listener>("Listener");
             listener._chatBookmarkPresenter = listener.gameObject.AddComponent<ChatBookmarkPresenter>();
 
-            LogoutTool logout = new GameObject("Logout").AddComponent<LogoutTool>();
+            LogoutTool logout = Add<LogoutTool>("Logout");
             logout._debriefingUI = new GameObject("Debriefing");
-            logout._logoutToDebriefing = new GameObject("LogoutButton").AddComponent<Button>();
-            logout._nextDayButton = new GameObject("NextDay").AddComponent<Button>();
-            logout._toMainMenuButton = new GameObject("MainMenu").AddComponent<Button>();
-            logout._episodeLabelTop = new GameObject("Top").AddComponent<TextMeshProUGUI>();
-            logout._episodeLabelBottom = new GameObject("Bottom").AddComponent<TextMeshProUGUI>();
+            logout._logoutToDebriefing = Add<Button>("LogoutButton");
+            logout._nextDayButton = Add<Button>("NextDay");
+            logout._toMainMenuButton = Add<Button>("MainMenu");
+            logout._episodeLabelTop = Add<TextMeshProUGUI>("Top");
+            logout._episodeLabelBottom = Add<TextMeshProUGUI>("Bottom");
             new GameObject("Apps").AddComponent<ApplicationManager>()._gameHeaderUI = new GameObject("Header");
         });
     }

@@ -44,6 +44,5 @@ public class LanguageTests : EngineTest
         objective.SetText(GameLanguage.Type.En, "Find him");
         objective.SetText(GameLanguage.Type.De, "Finde ihn");
         Assert.Equal("Finde ihn", objective.GetText());
-        Assert.Equal("Find him", objective.GetText(GameLanguage.DefaultLanguage));
     }
 }

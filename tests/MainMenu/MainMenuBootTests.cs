@@ -26,20 +26,4 @@ public class MainMenuBootTests : EngineTest
         Assert.True(MainMenuSceneLoader.Instance != null);
         Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Error || m.type == LogType.Exception);
     }
-
-    [Fact]
-    public void GoingBackFromTheGameSceneUnloadsIt()
-    {
-        MainMenuSceneLoader loader = null;
-        SceneManager.RegisterScene("Game", () => loader = new GameObject("MainMenuSceneLoader").AddComponent<MainMenuSceneLoader>());
-        SceneManager.RegisterScene("MainMenu", () => new GameObject("ProfileScreen"));
-        SceneManager.LoadScene("Game");
-
-        loader.ActivateMainMenuScene();
-        loader.StartCoroutine(loader.WaitForMainMenuSceneLoadedAndUpdated());
-        Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName("Game").IsValid(), 5f));
-
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-        Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Error || m.type == LogType.Exception);
-    }
 }

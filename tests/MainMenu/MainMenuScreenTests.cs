@@ -9,31 +9,10 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
+using static SceneParts;
 
 public class MainMenuScreenTests : EngineTest
 {
-    private static AudioPlayer BuildAudioPlayer()
-    {
-        AudioPlayer player = null;
-        Engine.Build(() =>
-        {
-            var go = new GameObject("AudioPlayer");
-            go.AddComponent<AudioSource>();
-            player = go.AddComponent<AudioPlayer>();
-            player.main_menu_boot = AudioClip.Create("main_menu_boot", 1000, 1, 1000, false);
-        });
-        return player;
-    }
-
-    private static FadeInOutAnimator View(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent);
-        FadeInOutAnimator view = go.AddComponent<FadeInOutAnimator>();
-        view.Elements = new Behaviour[] { go.AddComponent<CanvasGroup>() };
-        return view;
-    }
-
     [Fact]
     public void ViewButtonSwitchesTheViewAndIgnoresClicksUntilEnabledAgain()
     {
@@ -47,12 +26,8 @@ public class MainMenuScreenTests : EngineTest
             menu.CreateProfile_Master = master;
             menu.ProfileView = View("ProfileView", master.transform);
             menu.Settings = View("Settings", master.transform);
-            next = new GameObject("Next").AddComponent<Button>();
-            next.transform.SetParent(menu.Settings.transform);
-            var go = new GameObject("SettingsButton");
-            go.transform.SetParent(menu.ProfileView.transform);
-            go.AddComponent<Image>();
-            button = go.AddComponent<SwitchMainMenuViewButton>();
+            next = Add<Button>("Next", menu.Settings.transform);
+            button = Add<Image>("SettingsButton", menu.ProfileView.transform).gameObject.AddComponent<SwitchMainMenuViewButton>();
             button.SwitchToView = MainMenuScreenHandler.MainMenuView.Settings;
         });
         menu.OpenMenu(MainMenuScreenHandler.MainMenuView.ProfileView);
@@ -95,17 +70,16 @@ public class MainMenuScreenTests : EngineTest
             var go = new GameObject("RecruiterSelection");
             for (int i = 0; i < slots.Length; i++)
             {
-                slots[i] = new GameObject("Slot" + i).AddComponent<UIEpisodeSlot>();
-                slots[i].LockedOverlay = new GameObject("Lock");
-                slots[i].transform.SetParent(go.transform);
+                slots[i] = Add<UIEpisodeSlot>("Slot" + i, go.transform);
+                slots[i].LockedOverlay = Child("Lock", slots[i].transform);
             }
             window = go.AddComponent<RecruiterSelectionWindow>();
-            window._recruiterNameLabel = new GameObject("Name").AddComponent<TextMeshProUGUI>();
-            window._recruiterIdLabel = new GameObject("Id").AddComponent<TextMeshProUGUI>();
+            window._recruiterNameLabel = Add<TextMeshProUGUI>("Name");
+            window._recruiterIdLabel = Add<TextMeshProUGUI>("Id");
             window._recruiterInfoParent = new GameObject("Info");
             window._recruiterAvailableLabel = new GameObject("Available");
             window._noRecruiterAvailableLabel = new GameObject("NoneAvailable");
-            window._confirmRecruiterSelectionButton = new GameObject("Confirm").AddComponent<Button>();
+            window._confirmRecruiterSelectionButton = Add<Button>("Confirm");
             window._noRecruiterSelectedWarning = new GameObject("Warning");
         });
         RecruiterSelectionWindow.ResetAllElementsUsedDuringProfileCreation();
@@ -137,8 +111,7 @@ public class MainMenuScreenTests : EngineTest
         ProfileScreen screen = ProfileScreen.Build();
         Engine.Frame();
         screen.Profiles.ProfileEMailInputField.text = "ada@example.org";
-        var person = new Person("CHAR_TASK", "Applicant", "Applicant", "F-1", "", "", "", "", "", false);
-        Cosmos.GetInstance().Add(person);
+        Person person = Person("CHAR_TASK", "Applicant", "Applicant");
 
         AptitudeTestScreenHandler test = null;
         FadeInOutAnimator[] steps = new FadeInOutAnimator[8];
@@ -146,30 +119,19 @@ public class MainMenuScreenTests : EngineTest
         Engine.Build(() =>
         {
             new GameObject("RecruiterSelection").AddComponent<RecruiterSelectionWindow>();
-            var go = new GameObject("AptitudeTest");
-            TabbedWindowPresenter window = go.AddComponent<TabbedWindowPresenter>();
-            window._window = new GameObject("Window");
-            window._tabs = new GameObject("Tabs");
-            new GameObject("Bookmarks").transform.SetParent(window._tabs.transform);
-            new GameObject("Content").transform.SetParent(window._tabs.transform);
-            test = go.AddComponent<AptitudeTestScreenHandler>();
-            test._websitePresenter = go.AddComponent<WebsitePresenter>();
-            test._websitePresenter._websiteParent = new GameObject("Viewport").AddComponent<RectTransform>();
+            test = Tabbed<AptitudeTestScreenHandler>("AptitudeTest");
+            test._websitePresenter = test.gameObject.AddComponent<WebsitePresenter>();
+            test._websitePresenter._websiteParent = Add<RectTransform>("Viewport");
             OnlinePresence presence = new GameObject("AptitudeTestPages").AddComponent<OnlinePresence>();
             for (int i = 0; i < 8; i++)
             {
-                steps[i] = View("Step" + (i + 1), go.transform);
-                documents[i] = new GameObject("apt" + i).AddComponent<Website>();
-                documents[i].transform.SetParent(presence.transform);
+                steps[i] = View("Step" + (i + 1), test.transform);
+                Set(test, "AptitudeTest_Step" + (i + 1), steps[i]);
+                documents[i] = Add<Website>("apt" + i, presence.transform);
                 documents[i]._id = "apt" + i;
                 documents[i]._onlinePresence = presence;
-                documents[i]._imageAssets = new ImageAsset[0];
             }
-            test.AptitudeTest_Step1 = steps[0]; test.AptitudeTest_Step2 = steps[1];
-            test.AptitudeTest_Step3 = steps[2]; test.AptitudeTest_Step4 = steps[3];
-            test.AptitudeTest_Step5 = steps[4]; test.AptitudeTest_Step6 = steps[5];
-            test.AptitudeTest_Step7 = steps[6]; test.AptitudeTest_Step8 = steps[7];
-            test.Profile = View("Profile", go.transform);
+            test.Profile = View("Profile", test.transform);
         });
         foreach (Website document in documents)
         {
@@ -221,7 +183,7 @@ public class MainMenuScreenTests : EngineTest
         {
             new GameObject("Reader").AddComponent<Reader>();
             new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
-            bar = new GameObject("LoadingBar").AddComponent<Image>().gameObject.AddComponent<AssetLoadingBar>();
+            bar = Add<Image>("LoadingBar").gameObject.AddComponent<AssetLoadingBar>();
         });
         SceneManager.RegisterScene("Website", () => new GameObject("Page"));
         Engine.Frame();
@@ -263,7 +225,7 @@ public class MainMenuScreenTests : EngineTest
             go.AddComponent<AudioSource>();
             IntroPlayer intro = go.AddComponent<IntroPlayer>();
             intro._vPlayer = video;
-            intro._videoCanvas = new GameObject("VideoCanvas").AddComponent<RawImage>();
+            intro._videoCanvas = Add<RawImage>("VideoCanvas");
             intro._skipLabel = skipLabel = new GameObject("SkipLabel");
             intro._skipLabelDisplayDuration = 2f;
         });
@@ -300,7 +262,8 @@ public class MainMenuScreenTests : EngineTest
     [Fact]
     public void LogoPlaysItsVideoWithTheBootSoundThenShowsTheStaticLogo()
     {
-        AudioSource sound = BuildAudioPlayer().GetComponent<AudioSource>();
+        AudioSource sound = null;
+        Engine.Build(() => sound = Sound("main_menu_boot").GetComponent<AudioSource>());
         LogoAnimationPlayer logo = null;
         Image staticLogo = null;
         Engine.Build(() =>
@@ -309,7 +272,7 @@ public class MainMenuScreenTests : EngineTest
             RawImage raw = go.AddComponent<RawImage>();
             go.AddComponent<VideoPlayer>().clip = new VideoClip(1.5, 25);
             logo = go.AddComponent<LogoAnimationPlayer>();
-            staticLogo = new GameObject("StaticLogo").AddComponent<Image>();
+            staticLogo = Add<Image>("StaticLogo");
             logo.StaticLogo = staticLogo;
         });
         RawImage video = logo.GetComponent<RawImage>();
@@ -342,9 +305,9 @@ public class MainMenuScreenTests : EngineTest
         Engine.Build(() =>
         {
             var go = new GameObject("Loading");
-            icon = new GameObject("Icon").AddComponent<Image>();
+            icon = Add<Image>("Icon");
             icon.transform.SetParent(new GameObject("IconParent").transform);
-            finished = new GameObject("Finished").AddComponent<Image>();
+            finished = Add<Image>("Finished");
             animation = go.AddComponent<LoadingScreenAnimation>();
             animation.LoadingIcon = icon;
             animation.FinishedImage = finished;

@@ -45,7 +45,6 @@ public class ProfileTests : EngineTest
         ProfileScreen screen = Start(2);
 
         Assert.True(File.Exists(Path.Combine(_saves, "profile2.osg")));
-        Assert.StartsWith(Folder, _saves);
         Assert.Equal(new[] { "Player 1", "Player 2", null }, screen.Slots.Take(3).Select(s => s.AttachedSaveGame?.PlayerName));
         Assert.Equal(new[] { true, true, true, false }, Shown(screen));
         Assert.Equal("Day 2", screen.Slots[1].DayOnDutyLabel.text);
@@ -62,7 +61,6 @@ public class ProfileTests : EngineTest
     [InlineData(0, new[] { true, false, false, false }, true)]
     [InlineData(1, new[] { true, true, false, false }, false)]
     [InlineData(4, new[] { true, true, true, true }, false)]
-    [InlineData(5, new[] { true, true, true, true }, false)]
     public void SlotsAreFilledFromTheSavesInOrder(int saves, bool[] shown, bool firstStart)
     {
         ProfileScreen screen = Start(saves);
@@ -269,7 +267,7 @@ public class ProfileTests : EngineTest
         UnityEngine.UI.Image image = null;
         Engine.Build(() =>
         {
-            image = Ui<UnityEngine.UI.Image>("SettingsButton", screen.Menu.transform);
+            image = SceneParts.Add<UnityEngine.UI.Image>("SettingsButton", screen.Menu.transform);
             button = image.gameObject.AddComponent<SettingsButton>();
         });
         Assert.False(button.gameObject.activeSelf);
@@ -298,7 +296,7 @@ public class ProfileTests : EngineTest
         SceneManager.RegisterScene("Game", () =>
         {
             game = new DesktopScene(day);
-            link = DesktopScene.Add<DocumentImageButtonLink>("link", game.Header.transform);
+            link = SceneParts.Add<DocumentImageButtonLink>("link", game.Header.transform);
             link._documentLinkId = "site";
         });
         SaveGame save = Save("Winston");

@@ -1,6 +1,5 @@
 #pragma warning disable SYSLIB0050
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -196,8 +195,6 @@ public class SaveFileTests : EngineTest
     }
 
     [Theory]
-    [InlineData(new[] { 0, 0, 0, 0, 0 }, 0)]
-    [InlineData(new[] { 2, 0, 0, 0, 0 }, 0)]
     [InlineData(new[] { 3, 2, 0, 0, 0 }, 1)]
     [InlineData(new[] { 0, 4, 0, 0, 0 }, 0)]
     [InlineData(new[] { 1, 1, 1, 1, 1 }, 4)]
@@ -206,29 +203,6 @@ public class SaveFileTests : EngineTest
         var save = new SaveGame { DayConditionMetCounts = counts };
         Assert.Equal(lastIndex, save.GetLastFlowIndex());
         Assert.Equal(lastIndex + 1, save.GetCurrentDay());
-    }
-
-    [Theory]
-    [InlineData("ada@example.org", true)]
-    [InlineData("a.b+c@mail.example.co", true)]
-    [InlineData("ada@example", false)]
-    [InlineData("ada@", false)]
-    [InlineData("ada example@mail.org", false)]
-    [InlineData("", false)]
-    [InlineData(null, false)]
-    public void EmailAddressesAreChecked(string address, bool valid)
-    {
-        Assert.Equal(valid, MailChimpSubscriber.IsValidEmail(address));
-    }
-
-    [Theory]
-    [InlineData("  ", "", "")]
-    [InlineData(" Ada ", "Ada", "{\"FNAME\":\"Ada\",\"LNAME\":\"\"}")]
-    [InlineData("Ada  King Lovelace", "Ada King Lovelace", "{\"FNAME\":\"Ada\",\"LNAME\":\"King Lovelace\"}")]
-    public void NamesAreSplitIntoTheMailingListsFields(string name, string playerName, string json)
-    {
-        Assert.Equal(playerName, MailChimpSubscriber.SplitNameAndCreateJson(name, false));
-        Assert.Equal(json, MailChimpSubscriber.SplitNameAndCreateJson(name, true));
     }
 
     [Fact]

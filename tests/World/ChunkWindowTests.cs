@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class ChunkWindowTests : EngineTest
 {
@@ -46,15 +47,15 @@ public class ChunkWindowTests : EngineTest
         Setup();
         WorldScene.Person("CHAR_A", true, true, "Anna");
         WorldScene.Person("CHAR_B", false, false);
-        NewDataChunkState state = WorldScene.ChunkState("c1",
-            WorldScene.Update(11, "CHAR_B", Person.BaseData.Name, "Bob"),
-            WorldScene.Update(12, "CHAR_A", Person.BaseData.Relationship, "Knows CHAR_B"),
-            WorldScene.Update(13, "CHAR_B", Person.BaseData.Occupation, "Baker"));
+        NewDataChunkState state = ChunkState("c1",
+            Update(11, "CHAR_B", Person.BaseData.Name, "Bob"),
+            Update(12, "CHAR_A", Person.BaseData.Relationship, "Knows CHAR_B"),
+            Update(13, "CHAR_B", Person.BaseData.Occupation, "Baker"));
         state._firstPersonInUpdates = "CHAR_A";
         state._conflictingDataChunks.Add("c2");
         TextDataChunk chunk = Chunk("c1", state);
-        Chunk("c2", WorldScene.ChunkState("c2"));
-        Chunk("c2", WorldScene.ChunkState("c2"), false);
+        Chunk("c2", ChunkState("c2"));
+        Chunk("c2", ChunkState("c2"), false);
 
         _tool.GetComponent<ChunkInfoWindowToolPresenter>().CreateWindow(chunk);
 
@@ -84,7 +85,7 @@ public class ChunkWindowTests : EngineTest
         Setup();
         WorldScene.Person("CHAR_A", true, true, "Anna");
         var presenter = _tool.GetComponent<ChunkInfoWindowToolPresenter>();
-        NewDataChunkState state = WorldScene.ChunkState("c1", WorldScene.Update(1, "CHAR_A", Person.BaseData.Occupation, "Mayor"));
+        NewDataChunkState state = ChunkState("c1", Update(1, "CHAR_A", Person.BaseData.Occupation, "Mayor"));
         TextDataChunk chunk = Chunk("c1", state);
 
         string Header()

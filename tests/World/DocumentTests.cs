@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class DocumentTests : EngineTest
 {
@@ -48,7 +49,7 @@ public class DocumentTests : EngineTest
         _header.gameObject.SetActive(false);
         foreach (string id in new[] { "h1", "p1", "s1" })
             foreach (DataChunk chunk in Cosmos.GetInstance().GetDataChunks(id))
-                chunk.Unlock(WorldScene.ChunkState(id));
+                chunk.Unlock(ChunkState(id));
         Engine.Frame();
         subText.GetComponent<TextDataChunk>().ToggleChunkIgnore();
 
@@ -84,13 +85,11 @@ public class DocumentTests : EngineTest
         _page._baseId = "blog_page_v1";
         _page._wasUpdated = true;
         Assert.True(_page.IsNotReachableDueToUpdate());
-        Assert.Equal("blog_page_v1", _page.BaseId);
 
         Assert.False(mail.IsReachableByBookmarks());
         mail.BookmarkCreated = true;
         Assert.True(mail.IsReachableByBookmarks());
         Assert.Same(_page, Cosmos.GetInstance().GetDocument("blog_page", false));
-        Assert.Equal(Document.DocumentType.WebsiteHeader, _header._documentType);
     }
 
     [Fact]

@@ -29,7 +29,7 @@ public class PlayerNameTests : EngineTest
             replacer._replaceWithinWebsites = new List<string> { "page" };
             replacer._replaceInTexts = new[] { label };
         });
-        Cosmos.GetInstance().Add(new Person("CHAR_PLAYER", "CHAR_PLAYER", "Player", "", "", "", "", "", "", false));
+        SceneParts.Person("CHAR_PLAYER", "CHAR_PLAYER", "Player");
         NameResolver.Instance.RegisterAndUpdateNames(label);
         Assert.Equal("Agent Player reporting", label.text);
 

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneParts;
 
 public class TextImportTests : EngineTest
 {
@@ -114,7 +115,7 @@ public class TextImportTests : EngineTest
         string Hex() { return text.text.Substring(text.text.IndexOf("<color=#") + 8, 6); }
 
         Assert.Equal("FFFFFF", Hex());
-        chunk.Unlock(WorldScene.ChunkState("c1"));
+        chunk.Unlock(ChunkState("c1"));
         Assert.Equal("FFFFFF", Hex());
         Assert.False(chunk.BackgroundButtons[0].gameObject.activeSelf);
 

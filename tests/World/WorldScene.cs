@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using Orwell.Applications;
-using Orwell.Applications.Presenter;
-using Orwell.Documents;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using static SceneParts;
 
 /// <summary>
 /// The objects of the game scene that the world's tests share: the prefabs the importer uses,
-/// texts, documents, a chunk state and the tools the chunk window needs.
+/// texts, documents, persons and the tools the chunk window needs.
 /// </summary>
 static class WorldScene
 {
@@ -16,24 +15,22 @@ static class WorldScene
     {
         var prefabs = new GameObject("ContentImportPrefabs").AddComponent<ContentImportPrefabs>();
         prefabs._dummyElementContainer = new GameObject("container");
-        prefabs._dummyImagePrefab = new GameObject("dummy image", typeof(Image));
-        prefabs._dummyTextTMPImportPrefab = new GameObject("dummy text", typeof(TextMeshProUGUI));
+        prefabs._dummyImagePrefab = Add<Image>("dummy image").gameObject;
+        prefabs._dummyTextTMPImportPrefab = Add<TextMeshProUGUI>("dummy text").gameObject;
         ((RectTransform)prefabs._dummyTextTMPImportPrefab.transform).sizeDelta = new Vector2(600f, 200f);
     }
 
     public static TextMeshProUGUI Text(Transform parent, string name)
     {
-        var text = new GameObject(name, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-        text.transform.SetParent(parent, false);
+        var text = Add<TextMeshProUGUI>(name, parent);
         text.rectTransform.sizeDelta = new Vector2(600f, 200f);
         return text;
     }
 
     public static T Document<T>(string id, Transform parent = null) where T : Document
     {
-        var document = new GameObject(id).AddComponent<T>();
+        var document = Add<T>(id, parent);
         document._id = id;
-        document.transform.SetParent(parent, false);
         return document;
     }
 
@@ -47,33 +44,12 @@ static class WorldScene
         return text;
     }
 
-    public static NewDataChunkState ChunkState(string chunkId, params UpdateProfileState[] updates)
-    {
-        var state = ScriptableObject.CreateInstance<NewDataChunkState>();
-        state._chunkId = chunkId;
-        state._profileUpdates.AddRange(updates);
-        foreach (UpdateProfileState update in updates)
-            update._parentChunkState = state;
-        return state;
-    }
-
-    public static UpdateProfileState Update(long id, string personId, Person.BaseData field, string text)
-    {
-        var update = ScriptableObject.CreateInstance<UpdateProfileState>();
-        update._objectId = id;
-        update._personId = personId;
-        update._field = field;
-        update._text = text;
-        return update;
-    }
-
     public static Person Person(string id, bool isTarget, bool isUnlocked, string name = null)
     {
-        var person = new Person(id, id, "?", "F-" + id, "", "", "", "", "", isTarget);
+        var person = SceneParts.Person(id, id, "?", isTarget);
         person.IsUnlocked = isUnlocked;
         if (name != null)
             person.AddData(global::Person.BaseData.Name, name);
-        Cosmos.GetInstance().Add(person);
         return person;
     }
 
@@ -84,14 +60,10 @@ static class WorldScene
         new GameObject("ToolTip").AddComponent<ToolTip>();
 
         var window = new GameObject("window prefab").AddComponent<ChunkWindow>();
-        window._headerAndFooterContainer = new GameObject("header and footers", typeof(VerticalLayoutGroup));
-        window._headerAndFooterContainer.transform.SetParent(window.transform, false);
-        window._columnContainer = (RectTransform)new GameObject("columns").transform;
-        window._columnContainer.SetParent(window.transform, false);
-        window._background = new GameObject("background", typeof(Image)).GetComponent<Image>();
-        window._background.transform.SetParent(window.transform, false);
-        window._arrow = new GameObject("arrow", typeof(Image)).GetComponent<Image>();
-        window._arrow.transform.SetParent(window.transform, false);
+        window._headerAndFooterContainer = Add<VerticalLayoutGroup>("header and footers", window.transform).gameObject;
+        window._columnContainer = (RectTransform)Child("columns", window.transform).transform;
+        window._background = Add<Image>("background", window.transform);
+        window._arrow = Add<Image>("arrow", window.transform);
 
         var tool = new GameObject("ChunkInfoWindowTool").AddComponent<ChunkInfoWindowTool>();
         tool.GetComponent<ChunkInfoWindowToolPresenter>()._windowPrefab = window.gameObject;

@@ -1,6 +1,7 @@
-// Stand-in for the game engine's UI events (UnityEngine.EventSystems): the event system, the
-// pointer event data that the host passes to the handlers, the handler interfaces and the event
-// trigger that forwards each event to the entries listening for it.
+// Stand-in for the game engine's UI events (UnityEngine.EventSystems): the event system (which the
+// game only switches on and off), the pointer event data that the host passes to the handlers, the
+// handler interfaces and the event trigger that forwards pointer enter and exit to the entries
+// listening for them.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -9,25 +10,16 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
-        private static readonly List<EventSystem> _systems = new List<EventSystem>();
-
-        /// <summary>The first enabled event system.</summary>
-        public static EventSystem current { get { return _systems.Count > 0 ? _systems[0] : null; } }
-
-        protected override void OnEnable() { _systems.Add(this); }
-        protected override void OnDisable() { _systems.Remove(this); }
     }
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
-
-        public EventSystem currentEventSystem { get; private set; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -37,28 +29,22 @@ namespace UnityEngine.EventSystems
         public Camera pressEventCamera { get; set; }
     }
 
-    public interface IEventSystemHandler { }
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
-    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IDropHandler { void OnDrop(PointerEventData eventData); }
+    public interface ISelectHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler { void OnDeselect(BaseEventData eventData); }
 
-    public enum EventTriggerType
-    {
-        PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4, Drag = 5, Drop = 6,
-        Select = 9, Deselect = 10, BeginDrag = 13, EndDrag = 14
-    }
+    public enum EventTriggerType { PointerEnter = 0, PointerExit = 1 }
 
-    /// <summary>Receives every event of its object and invokes the callbacks of the entries for that event type.</summary>
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-        IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IDropHandler, ISelectHandler, IDeselectHandler
+    /// <summary>Receives the pointer enter and exit events of its object and invokes the callbacks of the entries for that event type.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -66,34 +52,21 @@ namespace UnityEngine.EventSystems
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID;
             public TriggerEvent callback = new TriggerEvent();
         }
 
         [SerializeField] private List<Entry> m_Delegates;
 
-        public List<Entry> triggers
-        {
-            get { return m_Delegates ?? (m_Delegates = new List<Entry>()); }
-            set { m_Delegates = value; }
-        }
+        public List<Entry> triggers { get { return m_Delegates ?? (m_Delegates = new List<Entry>()); } }
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {
             foreach (Entry entry in triggers.ToArray())
-                if (entry.eventID == id && entry.callback != null) entry.callback.Invoke(eventData);
+                if (entry.eventID == id) entry.callback.Invoke(eventData);
         }
 
         public virtual void OnPointerEnter(PointerEventData eventData) { Execute(EventTriggerType.PointerEnter, eventData); }
         public virtual void OnPointerExit(PointerEventData eventData) { Execute(EventTriggerType.PointerExit, eventData); }
-        public virtual void OnPointerDown(PointerEventData eventData) { Execute(EventTriggerType.PointerDown, eventData); }
-        public virtual void OnPointerUp(PointerEventData eventData) { Execute(EventTriggerType.PointerUp, eventData); }
-        public virtual void OnPointerClick(PointerEventData eventData) { Execute(EventTriggerType.PointerClick, eventData); }
-        public virtual void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
-        public virtual void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
-        public virtual void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
-        public virtual void OnDrop(PointerEventData eventData) { Execute(EventTriggerType.Drop, eventData); }
-        public virtual void OnSelect(BaseEventData eventData) { Execute(EventTriggerType.Select, eventData); }
-        public virtual void OnDeselect(BaseEventData eventData) { Execute(EventTriggerType.Deselect, eventData); }
     }
 }

@@ -7,20 +7,16 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     public abstract class UnityEventBase
     {
-        public int GetPersistentEventCount() { return 0; }
     }
 
     public abstract class UnityEventListeners<TDelegate> : UnityEventBase where TDelegate : class
     {
         private readonly List<TDelegate> _listeners = new List<TDelegate>();
         public void AddListener(TDelegate call) { _listeners.Add(call); }
-        public void RemoveListener(TDelegate call) { _listeners.Remove(call); }
         public void RemoveAllListeners() { _listeners.Clear(); }
-        internal int ListenerCount { get { return _listeners.Count; } }
 
         /// <summary>Calls the listeners in the order they were added; a listener added meanwhile waits for the next call.</summary>
         protected void InvokeAll(Action<TDelegate> call)
@@ -39,11 +35,5 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventListeners<UnityAction<T0>>
     {
         public void Invoke(T0 arg0) { InvokeAll(l => l(arg0)); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventListeners<UnityAction<T0, T1>>
-    {
-        public void Invoke(T0 arg0, T1 arg1) { InvokeAll(l => l(arg0, arg1)); }
     }
 }

@@ -1,11 +1,10 @@
 // Stand-in for the game engine's web requests (UnityEngine.Networking): real HTTP through
-// HttpClient. SendWebRequest starts the request in the background; the request and its operation
-// are done at the start of the first frame after the response (or the failure) is in, each frame
-// waiting for it up to its own length of real time, as a frame of a running game lasts. A failure
-// to connect is a network error (responseCode 0), a status of 400 or more an HTTP error.
+// HttpClient. SendWebRequest starts the request in the background; its operation is done at the
+// start of the first frame after the response (or the failure) is in, each frame waiting for it up
+// to its own length of real time, as a frame of a running game lasts. A failure to connect is a
+// network error (responseCode 0), a status of 400 or more an HTTP error.
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -23,46 +22,26 @@ namespace UnityEngine.Networking
             this.method = method;
         }
 
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
-        {
-            this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
-        }
-
         public string url { get; set; }
         public string method { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get { return responseCode >= 400; } }
         public string error { get; private set; }
         public long responseCode { get; private set; }
 
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null); }
-
-        /// <summary>Sends the text URL-encoded as a form, as the engine does.</summary>
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            byte[] body = Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData ?? ""));
-            return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(body) { contentType = "application/x-www-form-urlencoded" });
-        }
-
-        public static UnityWebRequest Post(string uri, WWWForm formData)
-        {
-            return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data) { contentType = "application/x-www-form-urlencoded" });
-        }
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() }; }
 
         public void SetRequestHeader(string name, string value) { _headers[name] = value; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            var operation = new UnityWebRequestAsyncOperation();
             Task sending = Send();
             Pending.Add(() =>
             {
                 if (!Pending.Finished(sending)) return false;
-                isDone = true;
                 operation.progress = 1f;
                 operation.isDone = true;
                 return true;
@@ -107,7 +86,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class DownloadHandler
@@ -127,18 +105,5 @@ namespace UnityEngine.Networking
     public sealed class UploadHandlerRaw : UploadHandler
     {
         public UploadHandlerRaw(byte[] data) { this.data = data; }
-    }
-}
-
-namespace UnityEngine
-{
-    /// <summary>Form fields sent URL-encoded.</summary>
-    public class WWWForm
-    {
-        private readonly List<string> _fields = new List<string>();
-
-        public void AddField(string fieldName, string value) { _fields.Add(WebUtility.UrlEncode(fieldName) + "=" + WebUtility.UrlEncode(value)); }
-
-        public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", _fields)); } }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the game engine (UnityEngine): the canvas that UI graphics are drawn on, and the
-// canvas group whose alpha and interactable state apply to everything below it.
+// canvas group, whose interactable state applies to the controls below it (its alpha is kept).
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -19,6 +19,5 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

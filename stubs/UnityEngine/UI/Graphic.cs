@@ -10,9 +10,7 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
-        protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
@@ -91,6 +89,4 @@ namespace UnityEngine.UI
             renderer.SetColor(c);
         }
     }
-
-    public abstract class MaskableGraphic : Graphic { }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine.UI
     /// canvases update: before each frame, as after the engine's canvas rebuild, and on Canvas.ForceUpdateCanvases.</summary>
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
 
         private static readonly List<ContentSizeFitter> _enabled = new List<ContentSizeFitter>();
 
@@ -49,23 +49,17 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    public class VerticalLayoutGroup : UIBehaviour { }
 
     public class CanvasScaler : UIBehaviour
     {
-        [SerializeField] private float m_MatchWidthOrHeight;
-
         /// <summary>0 scales the UI by the screen's width against the reference resolution, 1 by its height.</summary>
-        public float matchWidthOrHeight { get { return m_MatchWidthOrHeight; } set { m_MatchWidthOrHeight = Mathf.Clamp01(value); } }
+        public float matchWidthOrHeight { get; set; }
     }
 
     public class ScrollRect : UIBehaviour
     {
-        [SerializeField] private RectTransform m_Content;
-        [SerializeField] private bool m_Horizontal = true;
-
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
+        public RectTransform content { get; set; }
+        public bool horizontal { get; set; } = true;
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's UI (UnityEngine.UI): Selectable, the base of the interactive
 // controls. Pointer and selection events move it between its states; each state change tints its
-// target graphic by the colour block, or swaps the image's sprite.
+// target graphic by the colour block (the colour-tint transition, the only one the game's controls
+// have).
 using System;
 using UnityEngine.EventSystems;
 
@@ -36,40 +37,36 @@ namespace UnityEngine.UI
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
-        public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
+        public Sprite highlightedSprite { get; }
+        public Sprite pressedSprite { get; }
+        public Sprite disabledSprite { get; }
     }
 
     [Serializable]
     public class AnimationTriggers
     {
-        public string normalTrigger { get; set; } = "Normal";
-        public string highlightedTrigger { get; set; } = "Highlighted";
-        public string pressedTrigger { get; set; } = "Pressed";
-        public string disabledTrigger { get; set; } = "Disabled";
+        public string normalTrigger { get; } = "Normal";
+        public string highlightedTrigger { get; } = "Highlighted";
+        public string pressedTrigger { get; } = "Pressed";
+        public string disabledTrigger { get; } = "Disabled";
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { ColorTint, SpriteSwap, Animation }
 
         protected enum SelectionState { Normal, Highlighted, Pressed, Disabled }
 
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-        [SerializeField] private SpriteState m_SpriteState;
-        [SerializeField] private AnimationTriggers m_AnimationTriggers = new AnimationTriggers();
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
         [NonSerialized] private bool _pointerInside, _pointerDown, _hasSelection;
 
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
+        public Transition transition { get; } = Transition.ColorTint;
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
-        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
-        public AnimationTriggers animationTriggers { get { return m_AnimationTriggers; } set { m_AnimationTriggers = value; OnSetProperty(); } }
+        public SpriteState spriteState { get; }
+        public AnimationTriggers animationTriggers { get; } = new AnimationTriggers();
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
-        public Image image { get { return m_TargetGraphic as Image; } }
 
         public bool interactable
         {
@@ -87,15 +84,8 @@ namespace UnityEngine.UI
         {
             if (!m_Interactable) return false;
             for (Transform t = transform; t != null; t = t.parent)
-            {
-                bool ignoreParents = false;
                 foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
                     if (group.enabled && !group.interactable) return false;
-                    ignoreParents |= group.ignoreParentGroups;
-                }
-                if (ignoreParents) break;
-            }
             return true;
         }
 
@@ -123,8 +113,7 @@ namespace UnityEngine.UI
         protected override void OnDisable()
         {
             _pointerInside = _pointerDown = _hasSelection = false;
-            if (m_Transition == Transition.ColorTint && m_TargetGraphic != null) m_TargetGraphic.CrossFadeColor(Color.white, 0f, true, true);
-            else if (m_Transition == Transition.SpriteSwap && image != null) image.overrideSprite = null;
+            if (m_TargetGraphic != null) m_TargetGraphic.CrossFadeColor(Color.white, 0f, true, true);
         }
 
         private void OnSetProperty()
@@ -132,65 +121,54 @@ namespace UnityEngine.UI
             if (IsActive()) DoStateTransition(currentSelectionState, false);
         }
 
-        private void Evaluate()
-        {
-            if (IsActive()) DoStateTransition(currentSelectionState, false);
-        }
-
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
             Color tint;
-            Sprite sprite;
             switch (state)
             {
-                case SelectionState.Highlighted: tint = m_Colors.highlightedColor; sprite = m_SpriteState.highlightedSprite; break;
-                case SelectionState.Pressed: tint = m_Colors.pressedColor; sprite = m_SpriteState.pressedSprite; break;
-                case SelectionState.Disabled: tint = m_Colors.disabledColor; sprite = m_SpriteState.disabledSprite; break;
-                default: tint = m_Colors.normalColor; sprite = null; break;
+                case SelectionState.Highlighted: tint = m_Colors.highlightedColor; break;
+                case SelectionState.Pressed: tint = m_Colors.pressedColor; break;
+                case SelectionState.Disabled: tint = m_Colors.disabledColor; break;
+                default: tint = m_Colors.normalColor; break;
             }
-            if (!gameObject.activeInHierarchy) return;
-            if (m_Transition == Transition.ColorTint && m_TargetGraphic != null)
+            if (gameObject.activeInHierarchy && m_TargetGraphic != null)
                 m_TargetGraphic.CrossFadeColor(tint * m_Colors.colorMultiplier, instant ? 0f : m_Colors.fadeDuration, true, true);
-            else if (m_Transition == Transition.SpriteSwap && image != null)
-                image.overrideSprite = sprite;
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             _pointerDown = true;
-            Evaluate();
+            OnSetProperty();
         }
 
         public virtual void OnPointerUp(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
             _pointerDown = false;
-            Evaluate();
+            OnSetProperty();
         }
 
         public virtual void OnPointerEnter(PointerEventData eventData)
         {
             _pointerInside = true;
-            Evaluate();
+            OnSetProperty();
         }
 
         public virtual void OnPointerExit(PointerEventData eventData)
         {
             _pointerInside = false;
-            Evaluate();
+            OnSetProperty();
         }
 
         public virtual void OnSelect(BaseEventData eventData)
         {
             _hasSelection = true;
-            Evaluate();
+            OnSetProperty();
         }
 
         public virtual void OnDeselect(BaseEventData eventData)
         {
             _hasSelection = false;
-            Evaluate();
+            OnSetProperty();
         }
     }
 }

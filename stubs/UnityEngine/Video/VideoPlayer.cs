@@ -2,14 +2,12 @@
 // a clip is its length and frame rate (the host makes one with new VideoClip(length, frameRate)).
 // Playing advances on simulated time (Time.unscaledDeltaTime, at the start of each frame): the
 // frame of the current time becomes ready (frameReady, while sendFrameReadyEvents is on), the
-// first one in the frame after Play; at the clip's end loopPointReached is raised and a looping
-// player starts over while another stops. Disabling the player stops it.
+// first one in the frame after Play; at the clip's end the player stops and loopPointReached is
+// raised. Disabling the player stops it.
 using System;
 
 namespace UnityEngine.Video
 {
-    public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
-
     public sealed class VideoClip : Object
     {
         /// <summary>The host's side: a clip of the given length in seconds.</summary>
@@ -37,9 +35,7 @@ namespace UnityEngine.Video
         [NonSerialized] private long _readyFrame = -1;
 
         public VideoClip clip { get; set; }
-        public bool isLooping { get; set; }
         public bool sendFrameReadyEvents { get; set; }
-        public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.Direct;
         public bool isPlaying { get { return _playing; } }
         public ulong frameCount { get { return clip != null ? clip.frameCount : 0; } }
 
@@ -55,7 +51,7 @@ namespace UnityEngine.Video
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
 
-        /// <summary>Goes on from where it was paused; from the start after it stopped or reached the end.</summary>
+        /// <summary>Plays from the current frame, or from the start once the end was reached.</summary>
         public void Play()
         {
             if (clip == null) return;
@@ -69,8 +65,6 @@ namespace UnityEngine.Video
             _tracked = true;
             Pending.Add(Advance);
         }
-
-        public void Pause() { _playing = false; }
 
         public void Stop()
         {
@@ -93,7 +87,7 @@ namespace UnityEngine.Video
             {
                 _time += Time.unscaledDeltaTime;
                 ended = _time >= clip.length;
-                if (ended) _time = isLooping && clip.length > 0 ? _time % clip.length : clip.length;
+                if (ended) _time = clip.length;
             }
             long shown = Math.Max(0, Math.Min(frame, (long)frameCount - 1));
             if (shown != _readyFrame)
@@ -103,7 +97,7 @@ namespace UnityEngine.Video
             }
             if (ended)
             {
-                if (!isLooping) _playing = false;
+                _playing = false;
                 loopPointReached?.Invoke(this);
             }
             return false;
