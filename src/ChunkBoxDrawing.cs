@@ -11,9 +11,6 @@ public class ChunkBoxDrawing : MonoBehaviour
 {
     public string _chunkId;
 
-    /// <summary>
-    /// The link of the text whose id is the given one, or null.
-    /// </summary>
     public static TMP_LinkInfo? FindLinkInfo(string linkId, TMP_Text text)
     {
         TMP_TextInfo info = text.textInfo;

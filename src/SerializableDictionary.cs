@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.Serialization;
 using UnityEngine;
 
 /// <summary>
@@ -14,14 +13,6 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IS
 
     [SerializeField]
     List<TValue> _values = new List<TValue>();
-
-    public SerializableDictionary()
-    {
-    }
-
-    protected SerializableDictionary(SerializationInfo info, StreamingContext context) : base(info, context)
-    {
-    }
 
     public void OnBeforeSerialize()
     {

@@ -11,12 +11,11 @@ public class UpdateDropRepeatableState : FlowState
 	public long _correctUpdateProfile;
 
 	private bool _correctUpdateDropped;
-	private bool _dontRepeat;
 
 	public string DropId { get { return _dropId; } }
 	public long CorrectUpdateProfile { get { return _correctUpdateProfile; } }
 	public bool CorrectUpdateDropped { get { return _correctUpdateDropped; } set { _correctUpdateDropped = value; } }
-	public bool DontRepeat { get { return _dontRepeat; } set { _dontRepeat = value; } }
+	public bool DontRepeat { get; set; }
 
 	public override bool WaitsForUserInteraction()
 	{
@@ -27,7 +26,6 @@ public class UpdateDropRepeatableState : FlowState
 	{
 		base.OnEnable();
 		_correctUpdateDropped = false;
-		_dontRepeat = false;
 	}
 
 	public override void Execute()

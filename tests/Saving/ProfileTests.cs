@@ -146,6 +146,38 @@ public class ProfileTests : EngineTest
     }
 
     [Fact]
+    public void AnApplicantUnder16IsNotSubscribed()
+    {
+        var server = new MailChimpServer();
+        server.Start();
+        try
+        {
+            ProfileScreen screen = Start(0, server.Url);
+            ProfileManager p = screen.Profiles;
+            screen.Slots[0].OnPointerClick(null);
+            Assert.True(Engine.RunUntil(() => screen.MailingList.LastInternetConnectionTestResult, 5f));
+            Engine.RunFor(0.7f);
+            p.PortraitSelector.TogglePortraitDrawer();
+            Click(p.PortraitSelector.PortraitDrawer.GetComponentsInChildren<UnityEngine.UI.Button>()[1]);
+            p.ProfileNameInputField.text = "Tom";
+            Click(p.NextStepButton);
+            p.ProfileEMailInputField.text = "tom@example.org";
+            Click(p.IsUnder16YearsToggle);
+            Click(p.NextStepButton);
+            Click(p.TermsOfConditionToggle);
+            Click(p.NextStepButton);
+
+            Assert.True(Engine.RunUntil(() => File.Exists(Path.Combine(_saves, "profile1.osg")), 5f));
+            Engine.RunFor(1f);
+            Assert.Empty(server.Subscriptions);
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
     public void ExhibitionModeWalksThroughTheWizardByItself()
     {
         Environment.SetEnvironmentVariable("GAME_EXHIBITION_MODE", "1");

@@ -68,6 +68,27 @@ public class DocumentTests : EngineTest
     }
 
     [Fact]
+    public void LinksFollowedInASavedSessionAreShownVisitedWhenItIsRestored()
+    {
+        TextMeshProUGUI pageText = null;
+        Orwell.Saving.SaveGameManager saves = null;
+        Engine.Build(() =>
+        {
+            WorldScene.ImportPrefabs();
+            BuildPresence("shop");
+            pageText = WorldScene.ImportedText(_page, "The <l id='news'>news</l>.");
+            saves = new GameObject("Saves").AddComponent<Orwell.Saving.SaveGameManager>();
+            saves.LoadSaveGameOnStart = false;
+        });
+        Engine.Frame();
+        saves.CurrentSession.VisitedHyperLinkTargetIds.Add("news");
+
+        typeof(Orwell.Saving.SaveGameManager).GetMethod("FlagSavedLinksAsVisited", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(saves, null);
+
+        Assert.Contains("<link=\"news\"><#998877>news</color>", pageText.text);
+    }
+
+    [Fact]
     public void ReachabilityFollowsBookmarksMasterPagesAndUpdates()
     {
         Mail mail = null;

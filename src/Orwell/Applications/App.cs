@@ -39,21 +39,9 @@ namespace Orwell.Applications
         public WindowTarget Window { get; protected set; }
         public AppType Type { get; protected set; }
 
-        /// <summary>
-        /// A notification that came while the app was locked shows on its icon once it is unlocked.
-        /// </summary>
         public bool IsUnlocked
         {
             get { return _isUnlocked; }
-            set
-            {
-                _isUnlocked = value;
-                if (_isUnlocked && _hasNotificationBeforeUnlocking && HasIconPresenter())
-                {
-                    _appIconPresenter.ShowNotificationIcon();
-                    _hasNotificationBeforeUnlocking = false;
-                }
-            }
         }
 
         protected void Awake()
@@ -134,16 +122,14 @@ namespace Orwell.Applications
         }
 
         /// <summary>
-        /// Notifies a new event on the tab and on the icon; a locked app keeps the icon's badge
-        /// for its unlocking.
+        /// Notifies a new event on the tab and, while the app is unlocked, on the icon.
         /// </summary>
         protected void NotifyNewEvent(int tabIndex)
         {
             PlayNewEventInTabAndIconAnimation(tabIndex);
-            if (HasIconPresenter())
+            if (HasIconPresenter() && IsUnlocked)
             {
-                if (IsUnlocked) _appIconPresenter.ShowNotificationIcon();
-                else _hasNotificationBeforeUnlocking = true;
+                _appIconPresenter.ShowNotificationIcon();
             }
         }
 
@@ -162,7 +148,6 @@ namespace Orwell.Applications
 
         public void HideAppNotificationIcon()
         {
-            _hasNotificationBeforeUnlocking = false;
             if (HasIconPresenter())
             {
                 _appIconPresenter.HideNotificationIcon();

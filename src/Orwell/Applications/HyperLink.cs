@@ -9,7 +9,8 @@ namespace Orwell.Applications
     /// <summary>
     /// A link in a document to another document, which the reader opens when it is clicked. All links
     /// to the same target form a group that is flagged visited and coloured together; the colours are
-    /// those of the online presence the link is in.
+    /// those of the online presence the link is in. A group shows as visited once one of its links
+    /// was followed, also in a restored session, or its target was visited otherwise.
     /// </summary>
     public abstract class HyperLink : MonoBehaviour, IPointerClickHandler
     {
@@ -26,6 +27,9 @@ namespace Orwell.Applications
 
         public static void UpdateColorOfLinkGroup(string documentLinkId, bool targetWasVisited = false)
         {
+            SaveGameManager manager = SaveGameManager.Instance;
+            targetWasVisited |= manager != null && manager.CurrentSession != null
+                && manager.CurrentSession.VisitedHyperLinkTargetIds.Contains(documentLinkId);
             foreach (HyperLink link in GetLinkGroup(documentLinkId))
                 link.ShowColor(link.LinkColor(link._wasVisited || targetWasVisited));
         }

@@ -18,9 +18,6 @@ namespace Orwell.Applications.Presenter
             return IsWindowShown && _currentTabIndex == tabIndex;
         }
 
-        /// <summary>
-        /// Shows the tab's content alone.
-        /// </summary>
         public virtual void ShowTabContent(int tabIndex, bool animated, bool playSound)
         {
             for (int i = 0; i < _tabs.transform.childCount; i++)
