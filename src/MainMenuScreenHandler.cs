@@ -54,6 +54,12 @@ public class MainMenuScreenHandler : MonoBehaviour
         mCreateProfileMasterButtons = CreateProfile_Master.GetComponentsInChildren<Button>(true);
     }
 
+    private void Start()
+    {
+        // The scene opens on the profile view; its listeners learn so once all have woken.
+        OpenMenu(MainMenuView.ProfileView);
+    }
+
     private void OnDestroy()
     {
         if (Instance == this)

@@ -146,7 +146,8 @@ public class MenuPopUp : MonoBehaviour
         Window.interactable = false;
         float start = Window.alpha;
         float target = fadeIn ? 1f : 0f;
-        for (float t = 0f; t < FADE_TIME; t += Time.deltaTime)
+        // Unscaled, so the dialogue also fades while the in-game menu pauses the game.
+        for (float t = 0f; t < FADE_TIME; t += Time.unscaledDeltaTime)
         {
             Window.alpha = Mathf.Lerp(start, target, t / FADE_TIME);
             yield return null;

@@ -64,7 +64,7 @@ public class UIProfileSlot : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// Counts the profile slots before this one among its siblings, hidden ones included.
+    /// Counts the shown profile slots before this one among its siblings.
     /// </summary>
     public void UpdatePorfileSlotNumber()
     {
@@ -74,7 +74,8 @@ public class UIProfileSlot : MonoBehaviour, IPointerClickHandler
         {
             for (int i = 0; i < transform.GetSiblingIndex(); i++)
             {
-                if (parent.GetChild(i).GetComponent<UIProfileSlot>() != null)
+                Transform sibling = parent.GetChild(i);
+                if (sibling.gameObject.activeSelf && sibling.GetComponent<UIProfileSlot>() != null)
                 {
                     mSlotNumber++;
                 }

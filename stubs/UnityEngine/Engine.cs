@@ -73,17 +73,17 @@ namespace UnityEngine
 
         public static void RunFor(float seconds, float deltaTime = DefaultDeltaTime)
         {
-            float end = Time.time + seconds - deltaTime * 0.5f;
-            do Frame(deltaTime); while (Time.time < end);
+            float end = Time.unscaledTime + seconds - deltaTime * 0.5f;
+            do Frame(deltaTime); while (Time.unscaledTime < end);
         }
 
-        /// <summary>Advances frames until the condition holds; false if it did not within maxSeconds.</summary>
+        /// <summary>Advances frames until the condition holds; false if it did not within maxSeconds (of unscaled time, as RunFor).</summary>
         public static bool RunUntil(Func<bool> condition, float maxSeconds = 60f, float deltaTime = DefaultDeltaTime)
         {
-            float end = Time.time + maxSeconds;
+            float end = Time.unscaledTime + maxSeconds;
             while (!condition())
             {
-                if (Time.time >= end) return false;
+                if (Time.unscaledTime >= end) return false;
                 Frame(deltaTime);
             }
             return true;

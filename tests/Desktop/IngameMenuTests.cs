@@ -37,6 +37,10 @@ public class IngameMenuTests : EngineTest
         Assert.True(_scene.Menu._additionalIngameMenuOverlay.IsActive);
         Assert.Equal(0f, Time.timeScale);
         Assert.Contains(Debug.Messages, m => m.text.Contains("clip: ingame_menu_open"));
+        _scene.Menu._quitButton.onClick.Invoke();
+        Engine.RunFor(1f);
+        ((UnityEngine.EventSystems.IPointerClickHandler)_scene.PopUp.NoButton).OnPointerClick(null);
+        Assert.False(_scene.PopUp.IsPopUpActive);
         Escape();
         Assert.False(_scene.Menu._ingameMenuUI.activeSelf);
         Assert.Equal(1f, Time.timeScale);

@@ -30,7 +30,6 @@ public class MainMenuScreenTests : EngineTest
             button = Add<Image>("SettingsButton", menu.ProfileView.transform).gameObject.AddComponent<SwitchMainMenuViewButton>();
             button.SwitchToView = MainMenuScreenHandler.MainMenuView.Settings;
         });
-        menu.OpenMenu(MainMenuScreenHandler.MainMenuView.ProfileView);
         Engine.Frame();
 
         button.OnPointerClick(null);

@@ -104,6 +104,7 @@ public class ProfileTests : EngineTest
             screen.Slots[1].OnPointerClick(null);
             Assert.True(Engine.RunUntil(() => screen.MailingList.LastInternetConnectionTestResult, 5f));
             Engine.RunFor(0.7f);
+            Assert.False(screen.Menu.ProfileView.gameObject.activeSelf);
 
             Click(p.NextStepButton);
             Assert.Equal("Please choose a profile picture." + Environment.NewLine + "Please enter a name.", error.text);
@@ -133,8 +134,9 @@ public class ProfileTests : EngineTest
             Assert.Equal("Ada Lovelace", written.PlayerName);
             Assert.Equal(2, written.PlayerPortrait);
             Assert.Equal("Ada Lovelace", screen.Slots[1].AttachedSaveGame.PlayerName);
-            Assert.True(screen.Slots[2].gameObject.activeSelf);
             Assert.Null(screen.Slots[2].AttachedSaveGame);
+            Assert.Equal("Profile 03", screen.Slots[2].ProfileNumberLabel.text);
+            Assert.True(screen.Slots[2].GetComponent<CanvasGroup>().interactable);
             Assert.Equal("ada@example.org", server.Subscriptions[0].EmailAddress);
             Assert.Contains("\"FNAME\":\"Ada\"", server.Subscriptions[0].Body);
             Assert.Contains("\"LNAME\":\"Lovelace\"", server.Subscriptions[0].Body);
@@ -155,8 +157,13 @@ public class ProfileTests : EngineTest
             ProfileScreen screen = Start(0, server.Url);
             ProfileManager p = screen.Profiles;
             screen.Slots[0].OnPointerClick(null);
+            Engine.RunFor(0.7f);
+            Click(p.CancelProfileCreationButton);
+            Assert.Equal(1f, screen.Slots[0].GetComponent<CanvasGroup>().alpha);
+            screen.Slots[0].OnPointerClick(null);
             Assert.True(Engine.RunUntil(() => screen.MailingList.LastInternetConnectionTestResult, 5f));
             Engine.RunFor(0.7f);
+            Assert.Equal(MainMenuScreenHandler.MainMenuView.CreateProfile_Step1, screen.Menu.CurrentlyOpenView);
             p.PortraitSelector.TogglePortraitDrawer();
             Click(p.PortraitSelector.PortraitDrawer.GetComponentsInChildren<UnityEngine.UI.Button>()[1]);
             p.ProfileNameInputField.text = "Tom";
@@ -305,8 +312,8 @@ public class ProfileTests : EngineTest
         Assert.False(button.gameObject.activeSelf);
         Assert.Equal(0f, image.color.a);
 
-        screen.Menu.OpenMenu(MainMenuScreenHandler.MainMenuView.ProfileView);
         Engine.RunFor(0.5f);
+        Assert.Equal(MainMenuScreenHandler.MainMenuView.ProfileView, screen.Menu.CurrentlyOpenView);
         Assert.True(button.gameObject.activeSelf);
         Assert.Equal(1f, image.color.a);
 

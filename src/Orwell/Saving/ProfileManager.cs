@@ -586,6 +586,7 @@ namespace Orwell.Saving
 
         public void CancelProfileCreation()
         {
+            mNewProfileSlot.SetActiveImmediately(true);
             mNewProfileSlot = null;
             NewlyCreatedProfile = null;
 
@@ -731,6 +732,7 @@ namespace Orwell.Saving
                     slot.gameObject.SetActive(true);
                     slot.transform.SetAsLastSibling();
                     slot.SetActiveImmediately(false);
+                    StartCoroutine(slot.FadeInAnimation(0.5f));
                     break;
                 }
             }
