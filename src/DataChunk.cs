@@ -79,7 +79,7 @@ public abstract class DataChunk : MonoBehaviour, IPointerEnterHandler, IPointerE
     public bool IsIgnored
     {
         get { return _isIgnored; }
-        set { _isIgnored = value; ChangeState(d => d.UpdateIgnoredChunkCount()); }
+        set { _isIgnored = value; ChangeState(d => { d.UpdateIgnoredChunkCount(); d.UpdateUnprocessedChunkCount(); }); }
     }
 
     public bool HasExpired

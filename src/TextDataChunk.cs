@@ -22,10 +22,9 @@ public class TextDataChunk : DataChunk
     {
         get
         {
-            // The link info is searched for only once and then cached, so the cached indices go
-            // stale if the text is later laid out again.
-            if (_linkInfo == null)
-                _linkInfo = ChunkBoxDrawing.FindLinkInfo(Id, TextComponent);
+            // The link info is searched for on each access, since the text may be laid out again
+            // (the player's name is filled in later) and older indices would then be stale.
+            _linkInfo = ChunkBoxDrawing.FindLinkInfo(Id, TextComponent);
 
             return _linkInfo;
         }

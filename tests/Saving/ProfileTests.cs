@@ -330,6 +330,13 @@ public class ProfileTests : EngineTest
             game = new DesktopScene(day);
             link = SceneParts.Add<DocumentImageButtonLink>("link", game.Header.transform);
             link._documentLinkId = "site";
+            foreach (string page in new[] { "page 1", "page 2" })
+            {
+                ImageDataChunk chunk = new GameObject(page).AddComponent<ImageDataChunk>();
+                chunk.Id = "ch_d1";
+                chunk._chunkUIUnlocked = true;
+                chunk.Initialize();
+            }
         });
         SaveGame save = Save("Winston");
         save.ExecutedStates.Add(1);
@@ -338,6 +345,7 @@ public class ProfileTests : EngineTest
         save.TickerIsActive = true;
         save.SessionBookmarks.Add("site", new BookmarkInfo { FoundDuringSession = true, WasVisited = true });
         save.VisitedHyperLinkTargetIds.Add("site");
+        save.SessionChunks.Add("ch_d1", new ChunkInfo { WasDiscovered = true, IsIgnored = true });
         ProfileScreen screen = Build();
         Engine.Build(() => new GameObject("GameSceneLoader").AddComponent<GameSceneLoader>());
         WriteProfiles(screen.Saves, save);
@@ -353,6 +361,8 @@ public class ProfileTests : EngineTest
         Assert.Equal(1f, screen.Saves.GetCurrentLoadingProgress(false));
         Assert.True(game.Reader.BookmarkPresenter.HasBookmark("site"));
         Assert.True(link.WasVisited);
+        Assert.True(Engine.RunUntil(() => Cosmos.GetInstance().GetDataChunks("ch_d1").All(c => c.IsIgnored), 5f));
+        Assert.True(screen.Saves.CurrentSession.SessionChunks["ch_d1"].IsIgnored);
         Assert.False(SceneManager.GetSceneByName("Intro").IsValid());
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using Orwell.Applications;
 using Orwell.Applications.Presenter;
 using Orwell.Documents;
@@ -34,14 +35,34 @@ public class DocumentTests : EngineTest
         _presence._documents.AddRange(new Document[] { _page, _subPage });
     }
 
+    static Reader BuildReader()
+    {
+        new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
+        Sound();
+        Reader reader = Tabbed<Reader>("Reader");
+        reader._websitePresenter = reader.gameObject.AddComponent<WebsitePresenter>();
+        reader._websitePresenter._websiteParent = (RectTransform)Child("website content", reader.transform).transform;
+        reader._websitePresenter._loadingBar = new GameObject("bar").AddComponent<AssetLoadingBar>();
+        reader._bookmarkPresenter = reader.gameObject.AddComponent<WebsiteBookmarkPresenter>();
+        reader._bookmarkPresenter._bookmarkParent = reader.transform;
+        BookmarkEntry bookmark = reader._bookmarkPresenter._bookmarkPrefab = Add<BookmarkEntry>("bookmark");
+        bookmark._label = Add<TextMeshProUGUI>("label", bookmark.transform);
+        bookmark._button = bookmark.gameObject.AddComponent<Button>();
+        bookmark._notification = Child("notification", bookmark.transform);
+        bookmark._countLabels = new[] { 0, 1, 2 }.Select(i => Add<TextMeshProUGUI>("count " + i, bookmark.transform)).ToArray();
+        return reader;
+    }
+
     [Fact]
-    public void CountsAddTheHeaderAndSubpagesAndFollowedLinksAreVisited()
+    public void OpenedPagesShowTheirHeaderCountsAddItAndSubpagesAndFollowedLinksAreVisited()
     {
         TextMeshProUGUI headerText = null, pageText = null, subText = null;
+        Reader reader = null;
         Engine.Build(() =>
         {
             WorldScene.ImportPrefabs();
             BuildPresence("shop");
+            reader = BuildReader();
             headerText = WorldScene.ImportedText(_header, "<d id='h1'>Opening hours</d>");
             pageText = WorldScene.ImportedText(_page, "The <d id='p1'>owner</d> and <l id='news'>news</l>.");
             subText = WorldScene.ImportedText(_subPage, "<d id='s1'>Staff</d>, <l id='news'>more news</l>.");
@@ -51,11 +72,13 @@ public class DocumentTests : EngineTest
             foreach (DataChunk chunk in Cosmos.GetInstance().GetDataChunks(id))
                 chunk.Unlock(ChunkState(id));
         Engine.Frame();
+        reader.AddBookmarkWithoutNotifications("shop_page");
         subText.GetComponent<TextDataChunk>().ToggleChunkIgnore();
 
         Assert.Equal(1, _header.GetUndiscoveredChunkAndUnvisitedLinkCount());
         Assert.Equal(1 + 1 + 1, _page.GetUndiscoveredChunkAndUnvisitedLinkCount());
         Assert.Equal(1, _page.GetUnprocessedChunkCount());
+        Assert.Equal("1", reader.transform.Find("shop_page").GetComponent<BookmarkEntry>()._countLabels[0].text);
         Assert.Equal(1, _page.GetIgnoredChunkCount());
 
         var click = new PointerEventData(null) { position = WorldScene.PositionOf(subText, 8) };
@@ -65,6 +88,13 @@ public class DocumentTests : EngineTest
         Assert.Equal(1, _page.GetUndiscoveredChunkAndUnvisitedLinkCount());
         Assert.Contains("<link=\"news\"><#998877>news</color>", pageText.text);
         Assert.Contains("<link=\"news\"><#998877>more news</color>", subText.text);
+
+        reader.OpenDocument("shop_page", false);
+        Engine.Frame();
+        Assert.Equal(0, _page.GetUndiscoveredChunkAndUnvisitedLinkCount());
+        _subPage.ExcludeHeader = true;
+        reader.OpenDocument("shop_sub", false);
+        Assert.False(_header.gameObject.activeSelf);
     }
 
     [Fact]
@@ -120,10 +150,7 @@ public class DocumentTests : EngineTest
         Engine.Build(() =>
         {
             BuildPresence("cafe");
-            new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
-            Reader reader = new GameObject("Reader").AddComponent<Reader>();
-            reader._websitePresenter = reader.gameObject.AddComponent<WebsitePresenter>();
-            reader._websitePresenter._loadingBar = new GameObject("bar").AddComponent<AssetLoadingBar>();
+            BuildReader();
             logo = ImageAsset(_page.transform, "logo", out _page._imageAssets);
             banner = ImageAsset(_header.transform, "banner", out _header._imageAssets);
         });

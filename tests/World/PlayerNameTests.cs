@@ -14,12 +14,12 @@ public class PlayerNameTests : EngineTest
         Engine.Build(() =>
         {
             new GameObject("SaveGameManager").AddComponent<SaveGameManager>();
+            WorldScene.ImportPrefabs();
             var presence = new GameObject("presence").AddComponent<OnlinePresence>();
             presence._header = WorldScene.Document<WebsiteHeader>("header", presence.transform);
             Website page = WorldScene.Document<Website>("page", presence.transform);
             page._onlinePresence = presence;
-            pageText = WorldScene.Text(page.transform, "txt");
-            pageText.text = "Welcome CHAR_PLAYER, your id is CHAR_PLAYER_ID.";
+            pageText = WorldScene.ImportedText(page, "Welcome CHAR_PLAYER, your id is CHAR_PLAYER_ID, the <d id='key'>harbour key</d>.");
             headerText = WorldScene.Text(presence._header.transform, "txt");
             headerText.text = "Hi CHAR_PLAYER";
             label = WorldScene.Text(null, "label");
@@ -37,13 +37,15 @@ public class PlayerNameTests : EngineTest
         SaveGameManager.Instance.CurrentSession.PlayerName = "Winston";
         SaveGameManager.Instance.CurrentSession.PlayerPortrait = 2;
         Engine.Frame();
+        pageText.GetComponent<TextDataChunk>().Unlock(SceneParts.ChunkState("key"));
+        Engine.Frame();
 
         Person player = Cosmos.GetInstance().GetPerson("CHAR_PLAYER");
         string orwellId = UIProfileSlot.GetOrwellId("Winston");
         Assert.Equal("Winston", player.DisplayName);
         Assert.Equal("2", player.GetData(Person.BaseData.Portrait)[0].Text);
         Assert.Equal(orwellId, Cosmos.GetInstance().GetPerson("CHAR_PLAYER_ID").GetKnownName());
-        Assert.Equal("Welcome Winston, your id is " + orwellId + ".", pageText.text);
+        Assert.Equal("Welcome Winston, your id is " + orwellId + ", the <link=\"key\"><color=#2FB4E9>harbour key</color></link>.", pageText.text);
         Assert.Equal("Hi Winston", headerText.text);
         Assert.Equal("Agent Winston reporting", label.text);
     }

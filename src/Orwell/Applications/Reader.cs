@@ -79,7 +79,8 @@ namespace Orwell.Applications
         }
 
         /// <summary>
-        /// Shows the website in the content tab, its images loading from their bundle;
+        /// Shows the website in the content tab, with its presence's header unless it excludes it,
+        /// its images loading from their bundle;
         /// addToHistory keeps it in the reader's history.
         /// </summary>
         public void OpenDocument(string documentId, bool addToHistory)
@@ -100,6 +101,7 @@ namespace Orwell.Applications
             Website website = document as Website;
             if (website != null)
             {
+                website._onlinePresence.ShowHeader(!website.ExcludeHeader);
                 website.OnOpen();
                 if (website.HasImagesFromAssetBundle())
                 {

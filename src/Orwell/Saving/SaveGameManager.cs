@@ -804,7 +804,7 @@ namespace Orwell.Saving {
 								chunk.HasExpired = false; //HasExpired is now saved, but data from old saves won't have the variable set
 							}
 
-							if (_chunkInfoVar.IsIgnored) {
+							if (_chunkInfoVar.IsIgnored && !chunk.IsIgnored) {
 								cosmos.ToggleIgnoreChunks(chunk, chunkID);
 							}
 						}
