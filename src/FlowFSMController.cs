@@ -215,7 +215,8 @@ public class FlowFSMController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Enters the next day's flow; asked for during a tick, once that tick is done.
+	/// Enters the next day's flow, and the date tool the next day's date; asked for during a tick,
+	/// once that tick is done.
 	/// </summary>
 	public void ContinueWithNextFlow()
 	{
@@ -231,6 +232,7 @@ public class FlowFSMController : MonoBehaviour
 		}
 
 		EnterFlow(_currentFlowIndex + 1);
+		Orwell.Applications.ApplicationManager.DateTool.IncreaseDayIndex();
 		if (!SaveGameManager.Instance.UpdatingGameFromSaveGame)
 		{
 			DisableAllChunksFromOldDays();

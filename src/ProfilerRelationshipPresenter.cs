@@ -57,6 +57,18 @@ public class ProfilerRelationshipPresenter : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the name the player knows on the person's node.
+    /// </summary>
+    public void UpdateBookmarkName(Person person)
+    {
+        ProfilerPersonNode node;
+        if (_nodes.TryGetValue(person.Id, out node))
+        {
+            node._nameLabel.text = person.GetKnownName();
+        }
+    }
+
     public void PlayNewPersonAnimation(Person person)
     {
         _nodes[person.Id]._newPersonIndicator.SetActive(true);

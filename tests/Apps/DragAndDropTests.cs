@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -125,33 +126,37 @@ public class DragAndDropTests : EngineTest
         return state;
     }
 
-    private void DropUpdate(UpdateDrop drop, long updateId)
+    /// <summary>Drags the profile entry of the given text onto the slot.</summary>
+    private void DropUpdate(UpdateDrop drop, string entry)
     {
-        UpdateDrag update = new GameObject("update").AddComponent<UpdateDrag>();
-        update.UpdateProfileStateId = updateId;
-        update.UpdateText = "Lives in Rosewood";
-        _scene.DragUpdates.BeginDrag(update, ProfilerScene.Pointer());
+        UpdateDragBox box = _scene.ProfilePresenter.GetComponentsInChildren<PersonDataEntry>(true)
+            .Single(e => e._text.text == entry).GetComponentInChildren<UpdateDragBox>(true);
+        box.OnBeginDrag(ProfilerScene.Pointer());
         Assert.True(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
         drop.OnDrop(ProfilerScene.Pointer());
-        _scene.DragUpdates.EndDrag(ProfilerScene.Pointer());
+        box.OnEndDrag(ProfilerScene.Pointer());
         Engine.RunFor(4f);
     }
 
     [Fact]
-    public void AnUpdateDroppedOnASlotIsJudgedCorrectOrWrong()
+    public void AProfileEntryDraggedOntoASlotIsJudgedCorrectOrWrong()
     {
         UpdateDrop drop = Slot("DROP_1");
         UpdateDropRepeatableState correct = DropState("DROP_1", 51);
         UpdateDropRepeatableState wrong = DropState("DROP_1", 0);
+        _scene.Profile.ApplyProfileUpdate(Update(51, "CHAR_T", Person.BaseData.Activities, "Lives in Rosewood"));
+        _scene.Profile.ApplyProfileUpdate(Update(52, "CHAR_T", Person.BaseData.Activities, "Plays chess"));
+        Engine.Frame();
 
-        DropUpdate(drop, 52);
+        DropUpdate(drop, "Plays chess");
         Assert.True(wrong.CorrectUpdateDropped);
         Assert.False(correct.CorrectUpdateDropped);
         Assert.True(ProfilerScene.Played("main_menu_error"));
         Assert.False(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
 
-        DropUpdate(drop, 51);
+        DropUpdate(drop, "Lives in Rosewood");
         Assert.True(correct.CorrectUpdateDropped);
+        Assert.EndsWith("Rosewood", drop._updateTextLabel.text);
         Assert.True(ProfilerScene.Played("drop_slot_correct"));
     }
 }

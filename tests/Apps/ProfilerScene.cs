@@ -126,6 +126,8 @@ internal class ProfilerScene
         entry._text = Add<TextMeshProUGUI>("text", entry.transform);
         entry._background = entry.gameObject.AddComponent<Image>();
         entry._newEntryIndicator = Child("new", entry.transform);
+        entry._updateDrag = entry.gameObject.AddComponent<UpdateDrag>();
+        Add<UpdateDragBox>("box", entry.transform).UpdateDrag = entry._updateDrag;
         presenter._dataEntryLabel = entry.gameObject;
     }
 

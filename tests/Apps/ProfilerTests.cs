@@ -49,6 +49,9 @@ public class ProfilerTests : EngineTest
         Assert.True(shortHair.MorePreciseDataSubmitted);
         PersonDataEntry shown = Assert.Single(_scene.ProfilePresenter.GetComponentsInChildren<PersonDataEntry>(true));
         Assert.Equal("long hair", shown._text.text);
+        _scene.Profile.ApplyProfileUpdate(Update(13, "CHAR_A", Person.BaseData.Name, "Alice Ek"));
+        Assert.Equal("Alice Ek", _scene.ProfilePresenter._nameLabel.text);
+        Assert.Equal("Alice Ek", Node("CHAR_A")._nameLabel.text);
 
         _scene.Profile.SetTargetPerson(alice);
         Engine.RunFor(2.5f);

@@ -22,7 +22,11 @@ public class EndOfGameTests : EngineTest
         SceneManager.RegisterScene("MainMenu", () => new GameObject("ProfileScreen"));
         SceneManager.LoadScene("Game");
         new GameObject("MainMenuSceneLoader").AddComponent<MainMenuSceneLoader>();
-        var scene = new DesktopScene(Day(0, State<TestState>(1)));
+        TestState start = State<TestState>(1);
+        start.Conditions = false;
+        EndOfGameState endOfGame = State<EndOfGameState>(2);
+        Connect(start, endOfGame);
+        var scene = new DesktopScene(Day(0, start, endOfGame));
         EndOfGameAnimation end = scene.End;
         GameObject pages = new GameObject("Pages");
         Engine.Build(() =>
@@ -33,7 +37,7 @@ public class EndOfGameTests : EngineTest
                 Website website = SceneParts.Add<Website>("end" + i, pages.transform);
                 website._id = "end" + i;
                 website._onlinePresence = presence;
-                end.AddWebsiteToSequence("end" + i);
+                endOfGame._websites.Add("end" + i);
             }
         });
         pages.SetActive(false);
@@ -46,7 +50,8 @@ public class EndOfGameTests : EngineTest
 
         try
         {
-            end.LaunchEndGameAnimation();
+            start.Conditions = true;
+            scene.Flow.Tick();
             Assert.True(EndOfGameAnimation.AnimationIsRunning);
             Assert.False(end._eventSystem.enabled);
             Engine.RunFor(1f);
@@ -71,12 +76,9 @@ public class EndOfGameTests : EngineTest
             {
                 Assert.True(Vector3.Distance(background[i], after[i]) < 0.01f);
             }
-            Assert.True(end._eventSystem.enabled);
-            Assert.True(Cursor.visible);
             Assert.False(end.TransparentOverlay.IsActive);
             Assert.True(EndOfGameAnimation.AnimationIsRunning);
 
-            end.LaunchCreditAnimation();
             Assert.True(Engine.RunUntil(() => end.Credits.activeSelf, 60f, 0.05f));
             Assert.False(Cursor.visible);
             Assert.False(end.UIParent.activeSelf);

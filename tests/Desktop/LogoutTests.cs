@@ -71,6 +71,8 @@ public class LogoutTests : EngineTest
         Assert.True(logout._logoutTransitionOverlay.IsActive);
         Engine.RunFor(3.8f);
         Assert.Equal(1, scene.Flow.CurrentFlowIndex);
+        Assert.Equal("April 14, 2017", scene.Date._dateLabel.text);
+        Assert.Equal("Apr 14\n2017", scene.Menu._dateLabel.text);
         Assert.False(logout._debriefingUI.activeSelf);
         Assert.True(scene.Header.activeSelf);
         Assert.True(logout.FadingToNextDay);

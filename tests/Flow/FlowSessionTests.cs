@@ -124,6 +124,14 @@ public class FlowSessionTests : EngineTest
             logout._toMainMenuButton = Add<Button>("MainMenu");
             logout._episodeLabelTop = Add<TextMeshProUGUI>("Top");
             logout._episodeLabelBottom = Add<TextMeshProUGUI>("Bottom");
+            IngameMenuTool menu = Add<IngameMenuTool>("IngameMenu");
+            menu._ingameMenuUI = Child("menu", menu.transform);
+            menu._dateLabel = Add<TextMeshProUGUI>("date", menu.transform);
+            menu._toggleLogButton = menu._toggleLogButtonOrwellLogo = menu._toggleLogButtonOrwellLogoIngameMenu = menu._quitButton = Add<Button>("buttons", menu.transform);
+            menu._toMainMenuButtonGO = Child("to main menu", menu.transform);
+            DateTool date = Add<DateTool>("Date");
+            date._dateLabel = Add<TextMeshProUGUI>("date", date.transform);
+            date._dateLabel.text = "April 13, 2017";
             new GameObject("Apps").AddComponent<ApplicationManager>()._gameHeaderUI = new GameObject("Header");
         });
     }
@@ -131,8 +139,10 @@ public class FlowSessionTests : EngineTest
     [Fact]
     public void ASaveIsReplayedDayByDayUntilLoadingEnds()
     {
-        TestState start = State<TestState>(1), next = State<TestState>(3), open = State<TestState>(4);
+        TestState start = State<TestState>(1), open = State<TestState>(4);
         LevelCompleteState end = State<LevelCompleteState>(2);
+        // the end of the game is not played again while a save is replayed
+        EndOfGameState next = State<EndOfGameState>(3);
         NewDataChunkState chunkState = State<NewDataChunkState>(5);
         chunkState._chunkId = "c1";
         open.Conditions = false;
@@ -153,6 +163,8 @@ public class FlowSessionTests : EngineTest
         FlowFSMController controller = Build(session, Day(0, start, end, chunkState), Day(1, next, open));
 
         Assert.Equal(1, controller.CurrentFlowIndex);
+        Assert.Equal("April 14, 2017", ApplicationManager.DateTool._dateLabel.text);
+        Assert.Equal("Apr 14\n2017", ApplicationManager.IngameMenu._dateLabel.text);
         Assert.True(open.WasExecuted);
         Assert.True(_saveGameManager.UpdatingGameFromSaveGame);
         Assert.True(Engine.RunUntil(() => !_saveGameManager.UpdatingGameFromSaveGame, 5f));

@@ -409,6 +409,12 @@ namespace Orwell.Applications
                         }
                     }
                     
+                    // update name in bookmark
+                    if (category == Person.BaseData.Name)
+                    {
+                        RelationshipPresenter.UpdateBookmarkName(person);
+                    }
+
                     // Contacts and Relationship entries define edges in the relationship graph, so
                     // any change to either rebuilds this person's edges.
                     if(category == Person.BaseData.Contacts || category == Person.BaseData.Relationship){
