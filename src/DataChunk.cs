@@ -274,12 +274,36 @@ public abstract class DataChunk : MonoBehaviour, IPointerEnterHandler, IPointerE
     }
 
     /// <summary>
-    /// No state of the flow adds bookmarks for a submitted chunk, so none follow its submission.
+    /// Counts the bookmark states that the chunk's state leads to: all that follow it, and those
+    /// that run as soon as it is submitted, reached through states that don't wait for the player.
     /// </summary>
     public void GetNumberOfUnlockingBookmarks(ref int followingBookmarkCount, ref int bookmarksUnlockedImmediately)
     {
-        followingBookmarkCount = 0;
-        bookmarksUnlockedImmediately = 0;
+        followingBookmarkCount = CountFollowingBookmarkStates(_chunkState, false, new HashSet<FlowState>());
+        bookmarksUnlockedImmediately = CountFollowingBookmarkStates(_chunkState, true, new HashSet<FlowState>());
+    }
+
+    /// <summary>
+    /// The bookmark states not yet run after the state, along its connections as the flow follows
+    /// them: an emerging one goes on with its parent's next states.
+    /// </summary>
+    static int CountFollowingBookmarkStates(FlowState state, bool immediately, HashSet<FlowState> visited)
+    {
+        if (state == null || !state.HasConnectionsOut())
+            return 0;
+        int count = 0;
+        IEnumerable<FlowState> next = state.ConnectionsOut.SelectMany(c => c.Direction == FlowStateConnection.DirectionType.Emerge
+            ? c.Target.ConnectionsOut.Where(p => p.Direction != FlowStateConnection.DirectionType.Submerge).Select(p => p.Target)
+            : new[] { c.Target });
+        foreach (FlowState following in next)
+        {
+            if (!visited.Add(following) || immediately && following.WaitsForUserInteraction())
+                continue;
+            if (following is NewBookmarkState && !following.WasExecuted)
+                count++;
+            count += CountFollowingBookmarkStates(following, immediately, visited);
+        }
+        return count;
     }
 
     bool CanBeUsed()

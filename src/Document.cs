@@ -72,9 +72,18 @@ public abstract class Document : MonoBehaviour
 
     public abstract void UpdateIgnoredChunkCount();
 
-    public abstract int GetUndiscoveredChunkAndUnvisitedLinkCount();
+    public virtual int GetUndiscoveredChunkAndUnvisitedLinkCount()
+    {
+        return UndiscoveredChunkCount + UnvisitedLinkCount;
+    }
 
-    public abstract int GetUnprocessedChunkCount();
+    public virtual int GetUnprocessedChunkCount()
+    {
+        return UnprocessedChunkCount;
+    }
 
-    public abstract int GetIgnoredChunkCount();
+    public virtual int GetIgnoredChunkCount()
+    {
+        return IgnoredChunkCount;
+    }
 }

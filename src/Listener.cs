@@ -29,6 +29,27 @@ public class Listener : App
         Type = AppType.Listener;
     }
 
+    /// <summary>
+    /// The mail's bookmark opens it; a new one is notified, unless notify is false.
+    /// </summary>
+    public void AddBookmark(Mail mail, bool notify)
+    {
+        if (!_chatBookmarkPresenter.AddBookmark(mail._id, mail.DisplayName, mail.OpenMessage))
+        {
+            return;
+        }
+        mail.BookmarkCreated = true;
+        UpdateUnprocessedChunkCount(mail.MailId);
+        UpdateActiveChunkCount(mail.MailId);
+        UpdateIgnoredChunkCount(mail.MailId);
+        if (notify)
+        {
+            AudioPlayer.PlaySoundForEvent(AudioEvent.ListenerNewMail);
+            _chatBookmarkPresenter.PlayBookmarkNotificationAnimation(mail._id);
+            NotifyNewEvent((int)Tab.Bookmarks);
+        }
+    }
+
     public void OpenMail(Mail mail)
     {
         _mailPresenter.ShowMail(mail);

@@ -145,6 +145,25 @@ public static class SceneParts
         return app.AddComponent<T>();
     }
 
+    /// <summary>The reader app with its bookmarks and its sound, found by the app manager.</summary>
+    public static Reader Reader()
+    {
+        new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
+        Sound();
+        Reader reader = Tabbed<Reader>("Reader");
+        reader._websitePresenter = reader.gameObject.AddComponent<WebsitePresenter>();
+        reader._websitePresenter._websiteParent = (RectTransform)Child("website content", reader.transform).transform;
+        reader._websitePresenter._loadingBar = new GameObject("bar").AddComponent<AssetLoadingBar>();
+        reader._bookmarkPresenter = reader.gameObject.AddComponent<WebsiteBookmarkPresenter>();
+        reader._bookmarkPresenter._bookmarkParent = reader.transform;
+        BookmarkEntry bookmark = reader._bookmarkPresenter._bookmarkPrefab = Add<BookmarkEntry>("bookmark");
+        bookmark._label = Add<TextMeshProUGUI>("label", bookmark.transform);
+        bookmark._button = bookmark.gameObject.AddComponent<Button>();
+        bookmark._notification = Child("notification", bookmark.transform);
+        bookmark._countLabels = new[] { 0, 1, 2 }.Select(i => Add<TextMeshProUGUI>("count " + i, bookmark.transform)).ToArray();
+        return reader;
+    }
+
     public static Person Person(string id, string name, string knownName, bool isTarget = false)
     {
         Person person = new Person(id, name, knownName, "F-" + id, "", "", "", "", "", isTarget);

@@ -26,10 +26,24 @@ public class ChunkToProfileTests : EngineTest
         update._parentChunkState = chunkState;
         chunkState._profileUpdates.Add(update);
         Connect(chunkState, update);
+        // two documents follow the submission at once; a third waits behind another chunk
+        NewBookmarkState first = State<NewBookmarkState>(3), second = State<NewBookmarkState>(4), later = State<NewBookmarkState>(6);
+        NewDataChunkState waiting = State<NewDataChunkState>(5);
+        first._documentId = "page 1";
+        second._documentId = "page 2";
+        later._documentId = "page 3";
+        Connect(update, first);
+        Connect(first, second);
+        Connect(update, waiting);
+        Connect(waiting, later);
 
         // the scene's controller runs an empty flow: one running the day's flow takes its place
         Object.DestroyImmediate(FlowFSMController.GetInstance().gameObject);
-        Engine.Build(() => new GameObject("Flow").AddComponent<FlowFSMController>()._flows.Add(Day(0, chunkState, update)));
+        Engine.Build(() =>
+        {
+            new GameObject("Flow").AddComponent<FlowFSMController>()._flows.Add(Day(0, chunkState, update, first, second, waiting, later));
+            SceneParts.Reader();
+        });
         Engine.RunFor(2f);
         Assert.Same(chunkState, chunk.ChunkState);
         Assert.True(chunk.WasDiscovered);
@@ -44,6 +58,8 @@ public class ChunkToProfileTests : EngineTest
         Assert.True(chunkState.ConditionsMet);
         Assert.Equal("Agent", target.GetData(Person.BaseData.Occupation)[0].Text);
         Assert.Equal("Agent", scene.ProfilePresenter._occupationLabel.text);
+        Assert.True(Engine.RunUntil(() => scene.Evaluation._resultNumberLabel.text == "2", 5f));
+        Assert.True(ApplicationManager.Reader.BookmarkPresenter.HasBookmark("page 2"));
         Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
     }
 }

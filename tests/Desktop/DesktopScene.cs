@@ -26,6 +26,7 @@ internal class DesktopScene
     public EndOfGameAnimation End;
     public Reader Reader;
     public Listener Listener;
+    public Insider Insider;
     public GameObject Header;
     public Transform Prefabs;
 
@@ -59,8 +60,11 @@ internal class DesktopScene
             Reader._websitePresenter._websiteParent = (RectTransform)Child("website content", Reader.GetComponent<WindowPresenter>()._window.transform).transform;
             Reader._bookmarkPresenter = Bookmarks<WebsiteBookmarkPresenter>(Reader);
             Listener = Tabbed<Listener>("Listener", ui.transform);
-            Insider insider = Tabbed<Insider>("Insider", ui.transform);
-            insider._bookmarkPresenter = Bookmarks<InsiderDocumentBookmarkPresenter>(insider);
+            Listener._chatBookmarkPresenter = Bookmarks<ChatBookmarkPresenter>(Listener);
+            Insider = Tabbed<Insider>("Insider", ui.transform);
+            Insider._bookmarkPresenter = Bookmarks<InsiderDocumentBookmarkPresenter>(Insider);
+            Insider._documentPresenter = Insider.gameObject.AddComponent<WebsitePresenter>();
+            Insider._documentPresenter._websiteParent = (RectTransform)Child("insider content", Insider.GetComponent<WindowPresenter>()._window.transform).transform;
             BuildMenu(ui.transform);
             BuildLogout(ui.transform);
             Teaser = Add<TeaserScreenTool>("Teaser", canvas.transform);

@@ -1,8 +1,13 @@
 using System.Linq;
+using Orwell.Applications;
+using Orwell.Applications.Presenter;
+using Orwell.Documents;
 using Orwell.Saving;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityEngine.Video;
 using static SceneParts;
 
 /// <summary>
@@ -18,6 +23,8 @@ public class ProfileScreen
     public MailChimpSubscriber MailingList;
     public ProfileOptionsWindow Options;
     public UIProfileSlot[] Slots;
+    public FadeInOutAnimator[] TestSteps = new FadeInOutAnimator[8];
+    public Website[] TestDocuments = new Website[8];
 
     private static TMP_InputField InputField(string name, Transform parent)
     {
@@ -55,6 +62,8 @@ public class ProfileScreen
             screen.Menu.CreateProfile_Complete.AddComponent<FadeInOutAnimator>();
 
             screen.PopUp = SceneParts.PopUp(canvas);
+            Add<RawImage>("Logo", canvas).gameObject.AddComponent<VideoPlayer>().gameObject.AddComponent<LogoAnimationPlayer>().StaticLogo = Add<Image>("StaticLogo", canvas);
+            Add<RecruiterSelectionWindow>("RecruiterSelection", canvas)._confirmRecruiterSelectionButton = Add<Button>("Confirm", canvas);
 
             ProfileOptionsWindow options = screen.Options = Add<ProfileOptionsWindow>("ProfileOptions", canvas);
             for (int i = 0; i < 5; i++)
@@ -124,7 +133,40 @@ public class ProfileScreen
                 Add<Image>("Portrait" + i, p.PortraitSelector.PortraitDrawer.transform).gameObject.AddComponent<Button>();
             }
         });
+        SceneManager.RegisterScene("AptitueTest", () => screen.BuildAptitudeTest());
         return screen;
+    }
+
+    /// <summary>
+    /// The aptitude test's scene: the test with its eight steps, the documents of its pages and the
+    /// flow that bookmarks them, and the applicant person.
+    /// </summary>
+    private void BuildAptitudeTest()
+    {
+        AptitudeTestScreenHandler test = Tabbed<AptitudeTestScreenHandler>("AptitudeTest");
+        test._websitePresenter = test.gameObject.AddComponent<WebsitePresenter>();
+        test._websitePresenter._websiteParent = Add<RectTransform>("Viewport");
+        test.Profile = View("Profile", test.transform);
+        OnlinePresence presence = new GameObject("AptitudeTestPages").AddComponent<OnlinePresence>();
+        NewBookmarkState[] bookmarks = new NewBookmarkState[8];
+        for (int i = 0; i < 8; i++)
+        {
+            TestSteps[i] = View("Step" + (i + 1), test.transform);
+            Set(test, "AptitudeTest_Step" + (i + 1), TestSteps[i]);
+            TestDocuments[i] = Add<Website>("apt" + i, presence.transform);
+            TestDocuments[i]._id = "apt" + i;
+            TestDocuments[i]._onlinePresence = presence;
+            bookmarks[i] = FlowBuilder.State<NewBookmarkState>(100 + i);
+            bookmarks[i]._documentId = "apt" + i;
+            if (i > 0) FlowBuilder.Connect(bookmarks[i - 1], bookmarks[i]);
+        }
+        foreach (FadeInOutAnimator view in TestSteps.Append(test.Profile))
+        {
+            view.GetComponent<CanvasGroup>().alpha = 0f;
+        }
+        new GameObject("Flow").AddComponent<FlowFSMController>()._flows.Add(FlowBuilder.Day(0, bookmarks));
+        new GameObject("Applications").AddComponent<ApplicationManager>();
+        Person("CHAR_TASK", "Applicant", "Applicant");
     }
 
     /// <summary>A save of the given player, played up to the given day.</summary>

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using MailChimp;
 using Orwell.Applications;
+using Orwell.Applications.Presenter;
 using Orwell.Saving;
 using Steamworks;
 using TMPro;
@@ -91,6 +92,63 @@ public class ProfileTests : EngineTest
         Engine.RunFor(0.7f);
     }
 
+    /// <summary>Chooses a portrait and a name in the wizard's first step, then an e-mail in its second.</summary>
+    private static void FillFirstSteps(ProfileManager p)
+    {
+        p.PortraitSelector.TogglePortraitDrawer();
+        Click(p.PortraitSelector.PortraitDrawer.GetComponentsInChildren<UnityEngine.UI.Button>()[1]);
+        p.ProfileNameInputField.text = "Tom";
+        Click(p.NextStepButton);
+        p.ProfileEMailInputField.text = "tom@example.org";
+    }
+
+    /// <summary>Steps through the aptitude test that the wizard's second step hands on to.</summary>
+    private static void PassAptitudeTest(ProfileManager p)
+    {
+        for (int step = 0; step < 8; step++)
+        {
+            Engine.RunFor(0.3f);
+            Click(p.NextStepButton);
+        }
+    }
+
+    [Fact]
+    public void TheAptitudeTestLoadsFromTheWizardStepsThroughItsDocumentsAndHandsBack()
+    {
+        ProfileScreen screen = Start(1);
+        ProfileManager p = screen.Profiles;
+        screen.Slots[1].OnPointerClick(null);
+        Engine.RunFor(0.7f);
+        FillFirstSteps(p);
+        Click(p.NextStepButton);
+        Assert.True(SceneManager.GetSceneByName("AptitueTest").isLoaded);
+        Assert.False(screen.Menu.CreateProfile_Step2.gameObject.activeSelf);
+
+        Person applicant = Cosmos.GetInstance().GetPerson("CHAR_TASK");
+        AptitudeTestScreenHandler test = AptitudeTestScreenHandler.Instance;
+        for (int step = 0; step < 8; step++)
+        {
+            Engine.RunFor(0.3f);
+            Assert.Same(screen.TestDocuments[step], test.WebsitePresenter.CurrentDocument);
+            Assert.Equal(1f, screen.TestSteps[step].GetComponent<CanvasGroup>().alpha);
+            Assert.Equal(step > 0, test.Profile.GetComponent<CanvasGroup>().alpha == 1f);
+            Click(p.NextStepButton);
+        }
+        Assert.Equal("tom@example.org", applicant.GetData(Person.BaseData.DateOfBirth)[0].Text);
+        Assert.Equal("N/A", applicant.GetData(Person.BaseData.Residence)[0].Text);
+        Assert.Equal(MainMenuScreenHandler.MainMenuView.CreateProfile_Step3, screen.Menu.CurrentlyOpenView);
+        Assert.False(SceneManager.GetSceneByName("AptitueTest").IsValid());
+
+        Click(p.PreviousStepButton);
+        Click(p.NextStepButton);
+        Engine.RunFor(0.3f);
+        Assert.Same(screen.TestDocuments[0], AptitudeTestScreenHandler.Instance.WebsitePresenter.CurrentDocument);
+        Click(p.CancelProfileCreationButton);
+        Assert.False(SceneManager.GetSceneByName("AptitueTest").IsValid());
+        Assert.Equal(MainMenuScreenHandler.MainMenuView.ProfileView, screen.Menu.CurrentlyOpenView);
+        Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
+    }
+
     [Fact]
     public void TheWizardNamesEachMistakeThenWritesTheProfileAndSubscribes()
     {
@@ -122,6 +180,7 @@ public class ProfileTests : EngineTest
             p.ProfileEMailInputField.text = "ada@example.org";
             Assert.True(p.IsUnder16YearsToggle.gameObject.activeSelf);
             Click(p.NextStepButton);
+            PassAptitudeTest(p);
             Click(p.NextStepButton);
             Assert.Equal("You must agree to the stated terms.", error.text);
             Assert.False(File.Exists(Path.Combine(_saves, "profile2.osg")));
@@ -136,7 +195,7 @@ public class ProfileTests : EngineTest
             Assert.Equal("Ada Lovelace", screen.Slots[1].AttachedSaveGame.PlayerName);
             Assert.Null(screen.Slots[2].AttachedSaveGame);
             Assert.Equal("Profile 03", screen.Slots[2].ProfileNumberLabel.text);
-            Assert.True(screen.Slots[2].GetComponent<CanvasGroup>().interactable);
+            Assert.Equal((1f, true), (screen.Slots[2].GetComponent<CanvasGroup>().alpha, screen.Slots[2].GetComponent<CanvasGroup>().interactable));
             Assert.Equal("ada@example.org", server.Subscriptions[0].EmailAddress);
             Assert.Contains("\"FNAME\":\"Ada\"", server.Subscriptions[0].Body);
             Assert.Contains("\"LNAME\":\"Lovelace\"", server.Subscriptions[0].Body);
@@ -164,13 +223,10 @@ public class ProfileTests : EngineTest
             Assert.True(Engine.RunUntil(() => screen.MailingList.LastInternetConnectionTestResult, 5f));
             Engine.RunFor(0.7f);
             Assert.Equal(MainMenuScreenHandler.MainMenuView.CreateProfile_Step1, screen.Menu.CurrentlyOpenView);
-            p.PortraitSelector.TogglePortraitDrawer();
-            Click(p.PortraitSelector.PortraitDrawer.GetComponentsInChildren<UnityEngine.UI.Button>()[1]);
-            p.ProfileNameInputField.text = "Tom";
-            Click(p.NextStepButton);
-            p.ProfileEMailInputField.text = "tom@example.org";
+            FillFirstSteps(p);
             Click(p.IsUnder16YearsToggle);
             Click(p.NextStepButton);
+            PassAptitudeTest(p);
             Click(p.TermsOfConditionToggle);
             Click(p.NextStepButton);
 
@@ -328,7 +384,9 @@ public class ProfileTests : EngineTest
     [Fact]
     public void LoadingAProfileActivatesTheGameSceneAndRestoresTheSave()
     {
-        FlowData day = FlowBuilder.Day(0, FlowBuilder.State<TestState>(1));
+        NewBookmarkState bookmark = FlowBuilder.State<NewBookmarkState>(1);
+        bookmark._documentId = "page";
+        FlowData day = FlowBuilder.Day(0, bookmark);
         DesktopScene game = null;
         DocumentImageButtonLink link = null;
         SceneManager.RegisterScene("Intro", () => { });
@@ -367,6 +425,7 @@ public class ProfileTests : EngineTest
         Assert.Equal("Winston", screen.Saves.GetProfilePlayerName());
         Assert.Equal(1f, screen.Saves.GetCurrentLoadingProgress(false));
         Assert.True(game.Reader.BookmarkPresenter.HasBookmark("site"));
+        Assert.False(game.Reader.BookmarkPresenter._bookmarkParent.Find("page").GetComponent<BookmarkEntry>()._notification.activeSelf);
         Assert.True(link.WasVisited);
         Assert.True(Engine.RunUntil(() => Cosmos.GetInstance().GetDataChunks("ch_d1").All(c => c.IsIgnored), 5f));
         Assert.True(screen.Saves.CurrentSession.SessionChunks["ch_d1"].IsIgnored);

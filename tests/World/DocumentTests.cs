@@ -35,24 +35,6 @@ public class DocumentTests : EngineTest
         _presence._documents.AddRange(new Document[] { _page, _subPage });
     }
 
-    static Reader BuildReader()
-    {
-        new GameObject("ApplicationManager").AddComponent<ApplicationManager>();
-        Sound();
-        Reader reader = Tabbed<Reader>("Reader");
-        reader._websitePresenter = reader.gameObject.AddComponent<WebsitePresenter>();
-        reader._websitePresenter._websiteParent = (RectTransform)Child("website content", reader.transform).transform;
-        reader._websitePresenter._loadingBar = new GameObject("bar").AddComponent<AssetLoadingBar>();
-        reader._bookmarkPresenter = reader.gameObject.AddComponent<WebsiteBookmarkPresenter>();
-        reader._bookmarkPresenter._bookmarkParent = reader.transform;
-        BookmarkEntry bookmark = reader._bookmarkPresenter._bookmarkPrefab = Add<BookmarkEntry>("bookmark");
-        bookmark._label = Add<TextMeshProUGUI>("label", bookmark.transform);
-        bookmark._button = bookmark.gameObject.AddComponent<Button>();
-        bookmark._notification = Child("notification", bookmark.transform);
-        bookmark._countLabels = new[] { 0, 1, 2 }.Select(i => Add<TextMeshProUGUI>("count " + i, bookmark.transform)).ToArray();
-        return reader;
-    }
-
     [Fact]
     public void OpenedPagesShowTheirHeaderCountsAddItAndSubpagesAndFollowedLinksAreVisited()
     {
@@ -62,7 +44,7 @@ public class DocumentTests : EngineTest
         {
             WorldScene.ImportPrefabs();
             BuildPresence("shop");
-            reader = BuildReader();
+            reader = Reader();
             headerText = WorldScene.ImportedText(_header, "<d id='h1'>Opening hours</d>");
             pageText = WorldScene.ImportedText(_page, "The <d id='p1'>owner</d> and <l id='news'>news</l>.");
             subText = WorldScene.ImportedText(_subPage, "<d id='s1'>Staff</d>, <l id='news'>more news</l>.");
@@ -150,7 +132,7 @@ public class DocumentTests : EngineTest
         Engine.Build(() =>
         {
             BuildPresence("cafe");
-            BuildReader();
+            Reader();
             logo = ImageAsset(_page.transform, "logo", out _page._imageAssets);
             banner = ImageAsset(_header.transform, "banner", out _header._imageAssets);
         });

@@ -69,7 +69,8 @@ namespace Orwell.Applications
 
         /// <summary>
         /// Follows the link: its group is flagged visited, the visit kept in the session, and the
-        /// target opened in the reader.
+        /// target opened in the reader; a target without a bookmark gets one there, kept in the
+        /// session as found during the game.
         /// </summary>
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -78,10 +79,19 @@ namespace Orwell.Applications
 
             FlagAllLinksToTargetAsVisited();
             SaveGameManager manager = SaveGameManager.Instance;
-            if (manager != null && manager.CurrentSession != null)
+            bool recording = manager != null && manager.CurrentSession != null;
+            if (recording)
                 manager.AddVisitedHyperLinkIdToSession(_documentLinkId);
-            if (ApplicationManager.Reader != null)
-                ApplicationManager.Reader.OpenDocument(_documentLinkId, true);
+            Reader reader = ApplicationManager.Reader;
+            if (reader == null)
+                return;
+            if (!reader.BookmarkPresenter.HasBookmark(_documentLinkId))
+            {
+                reader.AddBookmarkWithoutNotifications(_documentLinkId);
+                if (recording)
+                    manager.AddBookmarkFoundDuringGameToSaveGame(_documentLinkId, App.AppType.Reader);
+            }
+            reader.OpenDocument(_documentLinkId, true);
         }
     }
 }

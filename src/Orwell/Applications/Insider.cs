@@ -27,12 +27,12 @@ namespace Orwell.Applications
         }
 
         /// <summary>
-        /// A new bookmark is notified until it is seen.
+        /// A new bookmark is notified until it is seen, unless notify is false.
         /// </summary>
-        public void AddBookmark(string documentId)
+        public void AddBookmark(string documentId, bool notify = true)
         {
             Document document = Cosmos.GetInstance().GetDocument(documentId, true);
-            if (!_bookmarkPresenter.AddBookmark(documentId, document != null ? document.DisplayName : documentId, () => OpenBookmark(documentId)))
+            if (!_bookmarkPresenter.AddBookmark(documentId, document != null ? document.DisplayName : documentId, () => OpenBookmark(documentId)) || !notify)
             {
                 return;
             }

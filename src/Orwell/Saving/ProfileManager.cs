@@ -185,6 +185,7 @@ namespace Orwell.Saving
             IsUnder16YearsToggle.onValueChanged.AddListener(UpdateMailInputField);
             ProfileEMailInputField.onValueChanged.AddListener(EvaluateEmailInput);
             CancelProfileCreationButton.onClick.AddListener(CancelProfileCreation);
+            CancelProfileCreationButton.onClick.AddListener(CancelAptitudeTest);
 
         }
 
@@ -568,7 +569,7 @@ namespace Orwell.Saving
                 || string.IsNullOrEmpty(ProfileEMailInputField.text) || IsUnder16YearsToggle.isOn)
             {
                 AudioPlayer.PlaySoundForEvent(AudioEvent.MainMenuNextStep);
-                OpenProfileCreationStep3(true);
+                StartCoroutine(LaunchAptitudeTest());
             }
             else
             {
@@ -600,6 +601,46 @@ namespace Orwell.Saving
                 (MainMenuScreenHandler.MainMenuView.ProfileView);
 
             AudioPlayer.PlaySoundForEvent(AudioEvent.MainMenuCancel);
+        }
+
+        /// <summary>
+        /// Loads the aptitude test beside the main menu, now that the applicant's e-mail and
+        /// recruiter are known. Its flow hands in the test's documents; once they are in, its first
+        /// step opens, the Next button steps on, and its end hands back to the wizard's last step.
+        /// </summary>
+        private IEnumerator LaunchAptitudeTest()
+        {
+            MainMenuScreenHandler.Instance.OpenMenu(MainMenuScreenHandler.MainMenuView.None, false, true);
+            PreviousStepButton.gameObject.SetActive(false);
+            yield return SceneManager.LoadSceneAsync(GameSceneManager.GetSceneName(GameSceneManager.GameScenes.AptitueTest), LoadSceneMode.Additive);
+
+            AptitudeTestScreenHandler test = AptitudeTestScreenHandler.Instance;
+            while (!test.CanOpenNextScreen())
+            {
+                yield return null;
+            }
+            test.OnMainMenuFirstStartEnded.AddListener(() =>
+            {
+                ResetAllElementsUsedDuringAptitudeTest();
+                OpenProfileCreationStep3(true);
+            });
+            NextStepButton.onClick.RemoveAllListeners();
+            NextStepButton.onClick.AddListener(OpenNextAptitudeTestStep);
+            test.OpenMenu(AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step1, true, true);
+        }
+
+        private void OpenNextAptitudeTestStep()
+        {
+            AptitudeTestScreenHandler test = AptitudeTestScreenHandler.Instance;
+            AudioPlayer.PlaySoundForEvent(AudioEvent.MainMenuNextStep);
+            if (test.CanOpenNextScreen())
+            {
+                test.OpenMenu(test.CurrentlyOpenView + 1, true, true);
+            }
+            else
+            {
+                test.OnMainMenuFirstStartEnded.Invoke();
+            }
         }
 
         public void CancelAptitudeTest()
@@ -731,8 +772,7 @@ namespace Orwell.Saving
                 {
                     slot.gameObject.SetActive(true);
                     slot.transform.SetAsLastSibling();
-                    slot.SetActiveImmediately(false);
-                    StartCoroutine(slot.FadeInAnimation(0.5f));
+                    slot.SetActiveImmediately(true);
                     break;
                 }
             }
