@@ -24,9 +24,7 @@ public class TextDataChunk : DataChunk
         {
             // The link info is searched for on each access, since the text may be laid out again
             // (the player's name is filled in later) and older indices would then be stale.
-            _linkInfo = ChunkBoxDrawing.FindLinkInfo(Id, TextComponent);
-
-            return _linkInfo;
+            return ChunkBoxDrawing.FindLinkInfo(Id, TextComponent);
         }
     }
 
@@ -302,7 +300,8 @@ public class TextDataChunk : DataChunk
     void SetTextColor(string colorHex)
     {
         // Improve efficiency by accessing link info at most once.
-        if (LinkInfo != null)
+        Nullable<TMP_LinkInfo> linkInfo = LinkInfo;
+        if (linkInfo != null)
         {
             // In order to edit text, the vertices array (containing the displayed text) needs to change and the updated mesh
             // needs to be purposefully flaggedas changed via TextMeshPro.UpdateVertexData().
@@ -315,7 +314,7 @@ public class TextDataChunk : DataChunk
             // 1 = length of \"
             // 10 = length i.e. value of "<#"
             // index start where the actual hex is located within the text. 
-            int startValueIndex = LinkInfo.Value.linkIdFirstCharacterIndex + LinkInfo.Value.linkIdLength + 1 + 1 + 1 + 1 + 6;
+            int startValueIndex = linkInfo.Value.linkIdFirstCharacterIndex + linkInfo.Value.linkIdLength + 1 + 1 + 1 + 1 + 6;
 
             string modifiableText = TextComponent.text; // workaround, because TMP does not seem to like text changes during runtime. 
             // Exactly six characters are replaced, so colorHex must be six hex digits without
@@ -598,11 +597,6 @@ public class TextDataChunk : DataChunk
 
         }
     }
-
-    /// <summary>
-    /// Various indices in TextMeshPro components where links are located.
-    /// </summary>
-    Nullable<TMP_LinkInfo> _linkInfo;
 
     /// <summary>
     /// The textmeshpro component.

@@ -1,7 +1,5 @@
 using System.Linq;
 using Orwell.Applications;
-using Orwell.Applications.Presenter;
-using Orwell.Documents;
 using Orwell.Saving;
 using TMPro;
 using UnityEngine;
