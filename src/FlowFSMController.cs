@@ -293,7 +293,7 @@ public class FlowFSMController : MonoBehaviour
 
 	/// <summary>
 	/// While a save is replayed, a state runs only when it is the next one the save executed, unless
-	/// it ignores the loading order or the save has no executed states left.
+	/// it ignores the loading order; a state the save never executed waits until the replay ends.
 	/// </summary>
 	bool IsInSaveGameOrder(FlowState state)
 	{
@@ -310,7 +310,7 @@ public class FlowFSMController : MonoBehaviour
 			saveGameManager.IncreaseLoadingExecutedStateCount();
 			nextId = saveGameManager.GetNextExecutedStateId();
 		}
-		return nextId == -1 || nextId == state._objectId;
+		return nextId == state._objectId;
 	}
 
 	void ExecuteState(FlowState state)

@@ -20,11 +20,20 @@ public class BookmarkTests : EngineTest
         return presenter._bookmarkParent.Find(id).GetComponent<BookmarkEntry>();
     }
 
-    private static void Page(string id, OnlinePresence presence)
+    private static Website Page(string id, OnlinePresence presence, Website masterPage = null)
     {
         Website page = WorldScene.Document<Website>(id, presence.transform);
         page._onlinePresence = presence;
         page.ExcludeHeader = true;
+        page.MasterPage = masterPage;
+        return page;
+    }
+
+    private static DocumentImageButtonLink Link(string target, OnlinePresence presence)
+    {
+        DocumentImageButtonLink link = SceneParts.Add<DocumentImageButtonLink>("link " + target, presence.transform);
+        link._documentLinkId = target;
+        return link;
     }
 
     [Fact]
@@ -36,17 +45,18 @@ public class BookmarkTests : EngineTest
         DesktopScene scene = null;
         Mail message = null;
         InsiderDocument document = null;
-        DocumentImageButtonLink link = null;
+        DocumentImageButtonLink link = null, sameSite = null, missing = null;
         Engine.Build(() =>
         {
             scene = new DesktopScene(Day(0, site, mail, file));
             OnlinePresence presence = new GameObject("presence").AddComponent<OnlinePresence>();
-            Page("site", presence);
-            Page("news", presence);
+            Page("site_staff", presence, Page("site", presence));
+            Page("news_staff", presence, Page("news", presence));
             message = WorldScene.Document<Mail>("mail");
             document = WorldScene.Document<InsiderDocument>("file");
-            link = SceneParts.Add<DocumentImageButtonLink>("link", presence.transform);
-            link._documentLinkId = "news";
+            link = Link("news_staff", presence);
+            sameSite = Link("site_staff", presence);
+            missing = Link("gone", presence);
         });
         Engine.Frame();
 
@@ -57,8 +67,15 @@ public class BookmarkTests : EngineTest
         Entry(scene.Insider.BookmarkPresenter, "file")._button.onClick.Invoke();
         Assert.Same(document, scene.Insider.DocumentPresenter.CurrentDocument);
 
+        // a followed link bookmarks its target's site once; a missing target gets no bookmark
         link.OnPointerClick(null);
+        sameSite.OnPointerClick(null);
+        missing.OnPointerClick(null);
         Assert.True(scene.Reader.BookmarkPresenter.HasBookmark("news"));
+        Assert.False(scene.Reader.BookmarkPresenter.HasBookmark("news_staff"));
+        Assert.False(scene.Reader.BookmarkPresenter.HasBookmark("site_staff"));
+        Assert.False(scene.Reader.BookmarkPresenter.HasBookmark("gone"));
+        Assert.Contains(Debug.Messages, m => m.type == LogType.Error && m.text.Contains("'gone'"));
         SaveGame session = SaveGameManager.Instance.CurrentSession;
         Assert.Equal(new[] { "news" }, session.GetAllBookmarksFoundDuringSessionByAppType(App.AppType.Reader));
 

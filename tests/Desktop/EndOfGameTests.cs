@@ -1,4 +1,5 @@
 using Orwell.Documents;
+using Orwell.Saving;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,21 +14,30 @@ public class EndOfGameTests : EngineTest
         return corners;
     }
 
-    [Fact]
-    public void TheLastDaysPassOnTheReaderThenTheCreditsRunIntoTheMainMenu()
+    /// <summary>
+    /// The last day: its first state, then the end of the game with four websites, then one more
+    /// state; a save given is replayed.
+    /// </summary>
+    private static DesktopScene LastDay(TestState start, SaveGame save = null)
     {
         AudioListener.pause = false;
-        Screen.SetResolution(1920, 1080, false);
         SceneManager.RegisterScene("Game", () => { });
         SceneManager.RegisterScene("MainMenu", () => new GameObject("ProfileScreen"));
         SceneManager.LoadScene("Game");
         new GameObject("MainMenuSceneLoader").AddComponent<MainMenuSceneLoader>();
-        TestState start = State<TestState>(1);
-        start.Conditions = false;
         EndOfGameState endOfGame = State<EndOfGameState>(2);
+        TestState after = State<TestState>(3);
         Connect(start, endOfGame);
-        var scene = new DesktopScene(Day(0, start, endOfGame));
-        EndOfGameAnimation end = scene.End;
+        Connect(endOfGame, after);
+        if (save != null)
+        {
+            SaveGameManager saves = new GameObject("Saves").AddComponent<SaveGameManager>();
+            saves.gameObject.AddComponent<SaveGameChanges>();
+            saves.DontSaveGame = true;
+            Engine.Frame();
+            saves.UpdateGame(save);
+        }
+        var scene = new DesktopScene(Day(0, start, endOfGame, after));
         GameObject pages = new GameObject("Pages");
         Engine.Build(() =>
         {
@@ -42,6 +52,17 @@ public class EndOfGameTests : EngineTest
         });
         pages.SetActive(false);
         Engine.Frame();
+        return scene;
+    }
+
+    [Fact]
+    public void TheLastDaysPassOnTheReaderThenTheCreditsRunIntoTheMainMenu()
+    {
+        Screen.SetResolution(1920, 1080, false);
+        TestState start = State<TestState>(1);
+        start.Conditions = false;
+        var scene = LastDay(start);
+        EndOfGameAnimation end = scene.End;
         RectTransform content = scene.Reader._websitePresenter._websiteParent;
         content.pivot = new Vector2(0f, 1f);
         Transform contentParent = content.parent;
@@ -86,6 +107,30 @@ public class EndOfGameTests : EngineTest
             Assert.False(EndOfGameAnimation.AnimationIsRunning);
             Assert.True(Cursor.visible);
             Assert.True(Engine.RunUntil(() => !SceneManager.GetSceneByName("Game").IsValid(), 5f));
+            Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
+        }
+        finally
+        {
+            EndOfGameAnimation.AnimationIsRunning = false;
+        }
+    }
+
+    [Fact]
+    public void ASaveWrittenBeforeTheEndOfTheGameStartsItOnceLoaded()
+    {
+        SaveGame save = new SaveGame { TickerIsActive = true };
+        save.ExecutedStates.Add(1);
+        save.SessionStates.Add(1, new StateInfo { IfElseOutcome = -1 });
+        save.DayConditionMetCounts[0] = 1;
+        DesktopScene scene = LastDay(State<TestState>(1), save);
+
+        try
+        {
+            Assert.True(Engine.RunUntil(() => EndOfGameAnimation.AnimationIsRunning, 5f));
+            Assert.False(SaveGameManager.Instance.UpdatingGameFromSaveGame);
+            Assert.True(Engine.RunUntil(() => EndOfGameAnimation.EndSequenceDone, 60f, 0.05f));
+            Assert.Equal("end4", scene.Reader._websitePresenter.CurrentDocument._id);
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 120f, 0.05f));
             Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
         }
         finally

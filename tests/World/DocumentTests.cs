@@ -77,6 +77,14 @@ public class DocumentTests : EngineTest
         _subPage.ExcludeHeader = true;
         reader.OpenDocument("shop_sub", false);
         Assert.False(_header.gameObject.activeSelf);
+
+        // a page of another presence hides the header of the one shown before
+        reader.OpenDocument("shop_page", false);
+        WebsiteHeader shopHeader = _header;
+        Engine.Build(() => BuildPresence("blog"));
+        reader.OpenDocument("blog_page", false);
+        Assert.False(shopHeader.gameObject.activeSelf);
+        Assert.True(_header.gameObject.activeSelf);
     }
 
     [Fact]

@@ -69,8 +69,8 @@ namespace Orwell.Applications
 
         /// <summary>
         /// Follows the link: its group is flagged visited, the visit kept in the session, and the
-        /// target opened in the reader; a target without a bookmark gets one there, kept in the
-        /// session as found during the game.
+        /// target opened in the reader; an existing target whose site (its master page, else the
+        /// page itself) has no bookmark gets one there, kept in the session as found during the game.
         /// </summary>
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -85,11 +85,15 @@ namespace Orwell.Applications
             Reader reader = ApplicationManager.Reader;
             if (reader == null)
                 return;
-            if (!reader.BookmarkPresenter.HasBookmark(_documentLinkId))
+            Document site = Cosmos.GetInstance().GetDocument(_documentLinkId, false);
+            Website website = site as Website;
+            if (website != null && website.HasMasterPage())
+                site = website.MasterPage;
+            if (site != null && !reader.BookmarkPresenter.HasBookmark(site._id))
             {
-                reader.AddBookmarkWithoutNotifications(_documentLinkId);
+                reader.AddBookmarkWithoutNotifications(site._id);
                 if (recording)
-                    manager.AddBookmarkFoundDuringGameToSaveGame(_documentLinkId, App.AppType.Reader);
+                    manager.AddBookmarkFoundDuringGameToSaveGame(site._id, App.AppType.Reader);
             }
             reader.OpenDocument(_documentLinkId, true);
         }

@@ -20,6 +20,7 @@ namespace Orwell.Applications
         public WebsitePresenter _websitePresenter;
 
         private readonly List<string> _history = new List<string>();
+        private OnlinePresence _shownPresence;
 
         public WebsiteBookmarkPresenter BookmarkPresenter { get { return _bookmarkPresenter; } }
         public WebsitePresenter WebsitePresenter { get { return _websitePresenter; } }
@@ -79,8 +80,8 @@ namespace Orwell.Applications
         }
 
         /// <summary>
-        /// Shows the website in the content tab, with its presence's header unless it excludes it,
-        /// its images loading from their bundle;
+        /// Shows the website in the content tab, with its presence's header unless it excludes it
+        /// and the header of the presence shown before hidden, its images loading from their bundle;
         /// addToHistory keeps it in the reader's history.
         /// </summary>
         public void OpenDocument(string documentId, bool addToHistory)
@@ -101,6 +102,11 @@ namespace Orwell.Applications
             Website website = document as Website;
             if (website != null)
             {
+                if (_shownPresence != null && _shownPresence != website._onlinePresence)
+                {
+                    _shownPresence.ShowHeader(false);
+                }
+                _shownPresence = website._onlinePresence;
                 website._onlinePresence.ShowHeader(!website.ExcludeHeader);
                 website.OnOpen();
                 if (website.HasImagesFromAssetBundle())
