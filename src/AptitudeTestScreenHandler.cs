@@ -279,6 +279,10 @@ public class AptitudeTestScreenHandler : Reader
                 MainMenuScreenHandler.Instance.CreateProfile_Master.SetActive(true);
                 break;
         }
+
+        // Without a fade-in no callback turns the master buttons back on, so it is done here.
+        if (!animate)
+            MainMenuScreenHandler.Instance.ActivateAllCreateProfileMasterButtons(true);
     }
 
 

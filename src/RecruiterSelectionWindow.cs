@@ -86,8 +86,8 @@ public class RecruiterSelectionWindow : MonoBehaviour
             }
         }
 
-        // Shows the no-recruiter slot just after the last save and hides every slot after it, so
-        // the option sits at index numSaveGames.
+        // Shows the no-recruiter slot just after the last shown save and hides every slot after
+        // it, so the option sits at index numSaveGames, or numSlots when the saves fill the rest.
         if(numSaveGames >= numSlots) {
             _recruiterSlots[numSlots].gameObject.SetActive(true);
         } else {
@@ -101,9 +101,8 @@ public class RecruiterSelectionWindow : MonoBehaviour
         _isRecruiterSavegameAvailable = numSaveGames > 0;
         _savegamesInitialized = true;
 
-        // Depends on slot count, not save count, so the available label shows even when no saves
-        // were found.
-        bool isAnyRecruiterAvailable = numSlots > 0;
+        // A recruiter is available when a save was found and a slot can show it.
+        bool isAnyRecruiterAvailable = _isRecruiterSavegameAvailable && numSlots > 0;
         _noRecruiterAvailableLabel.SetActive(!isAnyRecruiterAvailable);
         _recruiterAvailableLabel.SetActive(isAnyRecruiterAvailable);
     }
@@ -147,13 +146,13 @@ public class RecruiterSelectionWindow : MonoBehaviour
     }
 
     bool HasRecruiterSelected() {
-        // Indexes below the save count point to real saves; the index equal to the count is the
-        // anonymous slot.
-        return SelectedRecruiter != null && SelectedRecruiter.EpisodeIndex < _recruiterSaveGames.Count;
+        // Indexes below the count of shown saves point to real saves; the index equal to that
+        // count is the anonymous slot.
+        return SelectedRecruiter != null && SelectedRecruiter.EpisodeIndex < Mathf.Min(_recruiterSaveGames.Count, _recruiterSlots.Length - 1);
     }
 
     bool HasAnonymousRecruiterSelected() {
-        return SelectedRecruiter != null && SelectedRecruiter.EpisodeIndex == _recruiterSaveGames.Count;
+        return SelectedRecruiter != null && SelectedRecruiter.EpisodeIndex == Mathf.Min(_recruiterSaveGames.Count, _recruiterSlots.Length - 1);
     }
 
     public void OnOpened()

@@ -95,6 +95,11 @@ public class FlowSessionTests : EngineTest
         Assert.False(old.IgnoreSaveGameLoadingOrder);
         Assert.Equal(1, session.LevelFlowVersionNumbers[0]);
 
+        // a save of the newest version, loaded next in the same run, replays in its own order
+        SaveGameChanges.Instance.AssertSaveGameCompatibility(0, 2, new SaveGame());
+        Assert.False(newEdge.IgnoreTraversalWhenLoading);
+        Assert.False(added.IgnoreSaveGameLoadingOrder);
+
         Assert.False(session.IsIncompatibleDueToNewerVersionThanCurrentBuild());
         session.LevelFlowVersionNumbers[0] = 3;
         Assert.True(session.IsIncompatibleDueToNewerVersionThanCurrentBuild());

@@ -62,7 +62,7 @@ public class MainMenuScreenTests : EngineTest
 
         RecruiterSelectionWindow window = null;
         UIEpisodeSlot[] slots = new UIEpisodeSlot[4];
-        Engine.Build(() =>
+        System.Action build = () =>
         {
             var go = new GameObject("RecruiterSelection");
             for (int i = 0; i < slots.Length; i++)
@@ -78,7 +78,8 @@ public class MainMenuScreenTests : EngineTest
             window._noRecruiterAvailableLabel = new GameObject("NoneAvailable");
             window._confirmRecruiterSelectionButton = Add<Button>("Confirm");
             window._noRecruiterSelectedWarning = new GameObject("Warning");
-        });
+        };
+        Engine.Build(build);
         RecruiterSelectionWindow.ResetAllElementsUsedDuringProfileCreation();
 
         window.OnOpened();
@@ -100,6 +101,28 @@ public class MainMenuScreenTests : EngineTest
         Assert.True(window._noRecruiterSelectedWarning.activeSelf);
         Assert.Null(window.GetSelectedRecruiterSaveGame());
         Assert.Equal(string.Empty, window.GetSelectedRecruiterName());
+
+        // more saves than slots: the last slot still leaves the recruiter anonymous
+        ProductManager.CurrentProduct = ProductManager.KEEPING_AN_EYE;
+        try
+        {
+            for (int i = 2; i <= 4; i++)
+            {
+                saves.SavingSaveGameName = "profile" + i;
+                saves.SaveSessionToFile(false, new SaveGame { PlayerName = "Recruiter " + i }, true);
+            }
+        }
+        finally
+        {
+            ProductManager.CurrentProduct = ProductManager.BASE_GAME;
+        }
+        Engine.Build(build);
+        RecruiterSelectionWindow.ResetAllElementsUsedDuringProfileCreation();
+        window.OnOpened();
+        Assert.All(slots, s => Assert.True(s.gameObject.activeSelf));
+        slots[3].OnPointerClick(null);
+        Assert.Null(window.GetSelectedRecruiterSaveGame());
+        Assert.True(window._noRecruiterSelectedWarning.activeSelf);
     }
 
     [Fact]

@@ -143,6 +143,11 @@ public class ProfileTests : EngineTest
         Click(p.NextStepButton);
         Engine.RunFor(0.3f);
         Assert.Same(screen.TestDocuments[0], AptitudeTestScreenHandler.Instance.WebsitePresenter.CurrentDocument);
+        // a step opened without its fade hands the buttons back at once
+        Engine.RunFor(1f);
+        AptitudeTestScreenHandler.Instance.OpenMenu(AptitudeTestScreenHandler.AptitudeTestView.AptitudeTest_Step2);
+        Engine.RunFor(1f);
+        Assert.True(p.NextStepButton.interactable);
         Click(p.CancelProfileCreationButton);
         Assert.False(SceneManager.GetSceneByName("AptitueTest").IsValid());
         Assert.Equal(MainMenuScreenHandler.MainMenuView.ProfileView, screen.Menu.CurrentlyOpenView);

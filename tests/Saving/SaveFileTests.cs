@@ -102,6 +102,10 @@ public class SaveFileTests : EngineTest
 
         Assert.True(File.Exists(Path.Combine(_saves, "profile1.osg")));
         AssertSameSession(save, _manager.GetAllSaveGamesWithPath().Single());
+
+        // a file holding any other type than a save's own is refused before that type is built
+        byte[] other = SteamCloudReadWrite.ObjectToByteArray(new System.Collections.ArrayList { "Ada Lovelace" });
+        Assert.Throws<SerializationException>(() => SteamCloudReadWrite.ByteArrayToObject(other));
     }
 
     [Fact]

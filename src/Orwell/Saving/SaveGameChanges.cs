@@ -31,8 +31,9 @@ namespace Orwell.Saving
         
         
         /// <summary>
-        /// For one day, marks everything added after the save's version. Edges go first, then
-        /// states; each step reads only flow data, so the order does not change the result.
+        /// For one day, marks everything added after the save's version and unmarks what the save's
+        /// version already held. Edges go first, then states; each step reads only flow data, so the
+        /// order does not change the result.
         /// </summary>
         public void AssertSaveGameCompatibility(int flowIndex, int savegameVersion, SaveGame session)
         {
@@ -45,10 +46,12 @@ namespace Orwell.Saving
             if (states != null) {
                 // Applies every change set from the save's version up to the newest. For example,
                 // version 2 with 4 change sets applies sets 2 and 3; a version at or above the
-                // count applies nothing.
-                for (int version = savegameVersion; version < states._flowChangesReferences.Count; ++version) {
-                    Debug.LogWarning("PerformNewEdgesChanges for one newer version for flow with index: " + version);
-                    IgnoreConnectionWhenLoading(flowIndex, states._flowChangesReferences[version].EdgeChanges.AddedEdges);
+                // count applies nothing. The flag sits on the shared connection and outlives a
+                // load, so the sets before the save's version are cleared of an earlier load's flag.
+                for (int version = 0; version < states._flowChangesReferences.Count; ++version) {
+                    if (version >= savegameVersion)
+                        Debug.LogWarning("PerformNewEdgesChanges for one newer version for flow with index: " + version);
+                    IgnoreConnectionWhenLoading(flowIndex, states._flowChangesReferences[version].EdgeChanges.AddedEdges, version >= savegameVersion);
                 }
             }
         }
@@ -56,23 +59,22 @@ namespace Orwell.Saving
         private void PerformNewStatesChanges(int flowIndex, int savegameVersion, SaveGame session) {
             var states = FlowData.GetFlowStateCollectionObject(flowIndex);
             if (states != null) {
-                for (int version = savegameVersion; version < states._flowChangesReferences.Count; ++version) {
+                for (int version = 0; version < states._flowChangesReferences.Count; ++version) {
                     for (int i = 0; i < states._flowChangesReferences[version].AddedStates.Length; ++i) {
                         StateReference stateReference = states._flowChangesReferences[version].AddedStates[i];
-                        Debug.LogWarning("PerformNewStateChanges for one newer version: " + stateReference.State._objectId + " for flow with index: " + version);
-                        // States the player has already executed keep their normal loading order;
-                        // only states added but never run are skipped.
-                        if (!session.ExecutedStates.Contains(stateReference.StateID)) {
-                            // This flag sits on the shared flow state object, not on the save, so
-                            // it stays set for later loads in the same run.
-                            stateReference.State.IgnoreSaveGameLoadingOrder = true;
-                        }
+                        if (version >= savegameVersion)
+                            Debug.LogWarning("PerformNewStateChanges for one newer version: " + stateReference.State._objectId + " for flow with index: " + version);
+                        // States the save's version already held and states the player has already
+                        // executed keep their normal loading order; only states added after it but
+                        // never run are skipped. This flag sits on the shared flow state object, not
+                        // on the save, so it is set anew for each load in the same run.
+                        stateReference.State.IgnoreSaveGameLoadingOrder = version >= savegameVersion && !session.ExecutedStates.Contains(stateReference.StateID);
                     }
                 }
             }
         }
 
-        private void IgnoreConnectionWhenLoading(int flow, List<FlowEdge> added) {
+        private void IgnoreConnectionWhenLoading(int flow, List<FlowEdge> added, bool ignore) {
             if (added == null) { 
                 return;
             }
@@ -82,8 +84,9 @@ namespace Orwell.Saving
                 // message.
                 var fsc = FlowData.GetFlowStateConnection(flow, fe.FromState, fe.ToState);
                 if (fsc != null) {
-                    Debug.LogWarning("setting a connection to be ignored when loading: " + fsc);
-                    fsc.IgnoreTraversalWhenLoading = true;
+                    if (ignore)
+                        Debug.LogWarning("setting a connection to be ignored when loading: " + fsc);
+                    fsc.IgnoreTraversalWhenLoading = ignore;
                 }
             }
         }

@@ -121,7 +121,7 @@ namespace Orwell.Saving {
 			try {
 				OnBeforeSavingSession();
 
-				if (DontSaveGame) {
+				if (DontSaveGame && !forceSaving) {
 					return;
 				}
 
@@ -180,9 +180,13 @@ namespace Orwell.Saving {
 
 			Debug.LogFormat("Writing savegame '{0}' to disk" , fullPath);
 
-			session.OnBeforeSerialize();
-			formatter.Serialize(stream,session);
-			stream.Close();
+			try {
+				session.OnBeforeSerialize();
+				formatter.Serialize(stream,session);
+			}
+			finally {
+				stream.Close();
+			}
 		}
 
 		public void DeleteLocalSaveGame(String savegameName) {
@@ -727,7 +731,9 @@ namespace Orwell.Saving {
 
 		public ushort RequestIfElseOutcomeFromSession(long stateId) {
 			StateInfo _stateInfoVar;
-			CurrentSession.SessionStates.TryGetValue(stateId, out _stateInfoVar);
+			if (!CurrentSession.SessionStates.TryGetValue(stateId, out _stateInfoVar)) {
+				_stateInfoVar.IfElseOutcome = -1;
+			}
 
 			if (_stateInfoVar.IfElseOutcome == -1) {
 				Debug.LogErrorFormat("Requested IfElseState '{0}' is not saved in the currently loaded session!", stateId);
@@ -883,10 +889,14 @@ namespace Orwell.Saving {
 			BinaryFormatter formatter = new BinaryFormatter();
 			formatter.Binder = new VersionDeserializationBinder();
 
-			save.OnBeforeSerialize();
+			try {
+				save.OnBeforeSerialize();
 
-			formatter.Serialize(stream, save);
-			stream.Close();
+				formatter.Serialize(stream, save);
+			}
+			finally {
+				stream.Close();
+			}
 
 			Debug.Log("JSON file successfully imported to \"" + path.Substring(path.LastIndexOf("\\") + 1) + "\"!");
 		}

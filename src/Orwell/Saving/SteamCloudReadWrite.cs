@@ -288,10 +288,14 @@ namespace Orwell.Saving
 
 
     /// <summary>
-    /// special class so serialization can be independent of code version changes
+    /// special class so serialization can be independent of code version changes;
+    /// it binds only the types a savegame holds and refuses any other type a file names
     /// </summary>
     public sealed class VersionDeserializationBinder : SerializationBinder
     {
+        private static readonly Type[] SavegameTypes = { typeof(SaveGame), typeof(BookmarkInfo), typeof(ChunkInfo),
+                                                         typeof(StateInfo), typeof(List<string>), typeof(List<long>) };
+
         public override Type BindToType(string assemblyName, string typeName)
         {
             if (!string.IsNullOrEmpty(assemblyName) && !string.IsNullOrEmpty(typeName))
@@ -299,12 +303,13 @@ namespace Orwell.Saving
                 Type typeToDeserialize = null;
                 assemblyName = System.Reflection.Assembly.GetExecutingAssembly().FullName;
 
-                // The following line of code returns the type.
-                typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
-                return typeToDeserialize; 
+                // The following line of code returns the type; the savegame's lists come from the runtime.
+                typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName)) ?? Type.GetType(typeName);
+                if (Array.IndexOf(SavegameTypes, typeToDeserialize) >= 0)
+                    return typeToDeserialize;
             }
 
-            return null;
+            throw new SerializationException("Not a savegame type: " + typeName);
         }
     }
 }
