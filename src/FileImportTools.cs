@@ -65,6 +65,8 @@ public static class FileImportTools {
             // An image tag or an unknown tag gives no part, and logs a warning.
             switch (node.NodeType) {
             case XmlNodeType.Text:
+            case XmlNodeType.Whitespace:
+            case XmlNodeType.SignificantWhitespace:
             case XmlNodeType.Comment:
             case XmlNodeType.CDATA:
                 fileConatent = UnescapeAmpersand(node.InnerText);
@@ -232,20 +234,20 @@ public static class FileImportTools {
         float low = 0.0f;
         float lowCandidate = 0.0f;
 
-        // Each child's localPosition is relative to its own parent, so nested objects are mixed
-        // into one comparison as if they shared a frame.
+        // Each position is taken in t's frame, so nested objects compare with direct children.
         GameObject[] objects = t.gameObject.GetDescendants().ToArray();
 
         Text text;
 
         foreach (GameObject go in objects) {
 
-            lowCandidate = go.transform.localPosition.y - (go.transform as RectTransform).sizeDelta.y * (go.transform as RectTransform).pivot.y;
+            float y = t.InverseTransformPoint(go.transform.position).y;
+            lowCandidate = y - (go.transform as RectTransform).sizeDelta.y * (go.transform as RectTransform).pivot.y;
             text = go.GetComponent<Text>();
             if (text != null) {
-                lowCandidate = go.transform.localPosition.y - text.textBounds.size.y * (go.transform as RectTransform).pivot.y;
+                lowCandidate = y - text.textBounds.size.y * (go.transform as RectTransform).pivot.y;
             } else {
-                lowCandidate = go.transform.localPosition.y - (go.transform as RectTransform).sizeDelta.y * (go.transform as RectTransform).pivot.y;
+                lowCandidate = y - (go.transform as RectTransform).sizeDelta.y * (go.transform as RectTransform).pivot.y;
             }
 
             if (lowCandidate < low) {

@@ -288,6 +288,9 @@ public class IngameMenuTool : MonoBehaviour
         if (activeEntry == null)
         {
             Debug.LogError("SetObjectiveCompleted: you are trying to mark an objective as completed, but it was destroyed beforehand");
+            // Its stale id is dropped, and no solved entry is made from the destroyed one.
+            _activeObjectives.Remove(id);
+            return;
         }
         // The portrait is carried over only when it was visible on the open entry.
         Sprite importantPersonPortrait = activeEntry != null && activeEntry._portrait.gameObject.activeSelf ? activeEntry._portrait.sprite : null;

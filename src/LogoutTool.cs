@@ -95,6 +95,13 @@ public class LogoutTool : MonoBehaviour
 
 	private void ShowLogoutAcknowledgePopUp()
 	{
+		// Logging out is blocked while commentary is pending or active, and the pulsing goes on.
+		if (!CanLogout())
+		{
+			Debug.LogWarning("Can't logout due to pending or active commentary");
+			return;
+		}
+		
 		// Stops the pulsing animation while the popup is open. It is relaunched only from the
 		// popup's last callback.
 		if (_logoutAnimationInstance != null)
@@ -102,13 +109,6 @@ public class LogoutTool : MonoBehaviour
 			_logoutAnimationInstance.StopAnimation();
 		}
 
-		// Logging out is blocked while commentary is pending or active.
-		if (!CanLogout())
-		{
-			Debug.LogWarning("Can't logout due to pending or active commentary");
-			return;
-		}
-		
 		MenuPopUp.PopUpStrings strings = new MenuPopUp.PopUpStrings {
 			TitleText="FINISH WORK?",
 			DialogueRow1Text="Are you sure you want to finish your work for today? All unprocessed Datachunks will expire.",

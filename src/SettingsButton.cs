@@ -27,9 +27,10 @@ public class SettingsButton : MonoBehaviour, IPointerClickHandler
         if (view == MainMenuScreenHandler.MainMenuView.ProfileView)
         {
             // The active check stops a repeated view change from starting a second fade over a
-            // running one.
-            if (!gameObject.activeSelf)
+            // running fade-in; a running fade-out (clicks already off) is stopped and turned back.
+            if (!gameObject.activeSelf || !mImage.raycastTarget)
             {
+                StopAllCoroutines();
                 gameObject.SetActive(true);
                 mImage.raycastTarget = true;
                 StartCoroutine(FadeButton(true, 0.3f));

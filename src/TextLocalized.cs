@@ -33,9 +33,8 @@ public class TextLocalized
     /// <param name="language">Language.</param>
     public string GetText(GameLanguage.Type language) 
     {
-        // This throws if SetText was never called, because the array only exists after the first
-        // set.
-        return _text[(int)language];
+        // The array only exists after the first set, so before it there is no text.
+        return _text == null ? null : _text[(int)language];
     }
 
     /// <summary>

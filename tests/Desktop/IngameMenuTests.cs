@@ -75,6 +75,13 @@ public class IngameMenuTests : EngineTest
         ObjectiveIngameMenuEntry solved = done.GetChild(2).GetComponent<ObjectiveIngameMenuEntry>();
         Assert.True(solved._portrait.gameObject.activeSelf);
         Assert.Same(PortraitManager.GetPortrait("anna"), solved._portrait.sprite);
+
+        // an objective whose entry was cleared away is not solved from the destroyed entry
+        _scene.Menu.RemoveAllObjectiveEntries();
+        Engine.Frame();
+        _scene.Menu.SetObjectiveCompleted(8, "");
+        Engine.Frame();
+        Assert.Equal(1, done.childCount);
         Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
     }
 

@@ -115,6 +115,24 @@ public class CommentaryTests : EngineTest
     }
 
     [Fact]
+    public void BlockingCompletesTheQueuedCommentariesSoTheFlowGoesOn()
+    {
+        TestState start = State<TestState>(1), after = State<TestState>(2);
+        NewCommentaryState shown = Commentary(3, 0, "first"), queued = Commentary(4, 1, "second");
+        Connect(start, shown);
+        Connect(start, queued);
+        Connect(queued, after);
+        BuildScene(start, shown, queued, after);
+
+        Engine.RunFor(1.5f);
+        Assert.Equal("first", _presenter._modalTextLabel.text);
+        _tool.BlockCommentaries(true);
+        Assert.True(queued.WereAllCommentsShown);
+        Assert.True(after.WasExecuted);
+        Assert.False(_tool.IsCommentaryPending());
+    }
+
+    [Fact]
     public void BlockedCommentariesCompleteWaitingLinesTurnNonModalAndObjectivesWaitForTheirClick()
     {
         TestState start = State<TestState>(1), task = State<TestState>(2), afterBlocked = State<TestState>(3);

@@ -155,6 +155,12 @@ public class DocumentTests : EngineTest
 
         Assert.True(Engine.RunUntil(() => logo.sprite != null && banner.sprite != null, 5f));
         Assert.True(_header._imagesPopulated);
+
+        // after all bundles are unloaded, opening the page again fills its images again
+        Website.UnloadAllAssetBundles();
+        Assert.True(logo.sprite == null && banner.sprite == null);
+        _page.StartCoroutine(_page.LoadImages());
+        Assert.True(Engine.RunUntil(() => logo.sprite != null && banner.sprite != null, 5f));
     }
 
     static Image ImageAsset(Transform parent, string assetName, out ImageAsset[] assets)

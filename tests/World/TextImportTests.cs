@@ -85,6 +85,10 @@ public class TextImportTests : EngineTest
         var paragraph = new TextParagraph();
         paragraph.AddTextContents(parts);
         Assert.Equal(new[] { "c1", "c2" }, paragraph.GetChunkIds());
+
+        var spaced = new TextParagraph();
+        spaced.AddTextContents(FileImportTools.ParseXmlTextContents("<l id='d1'>b</l> <d id='c1'>c</d><i id='img'/>"));
+        Assert.Equal("b c", spaced.RawText);
     }
 
     [Fact]

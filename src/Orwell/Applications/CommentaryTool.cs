@@ -66,9 +66,12 @@ namespace Orwell.Applications
             _blockNewComments = b;
             if (b)
             {
-                // Blocking drops every queued commentary; those still in their delay are
-                // auto-completed on arrival.
+                // Blocking drops every queued commentary, marking it shown and ticking the FSM as
+                // a blocked arrival does; those still in their delay are auto-completed on arrival.
+                foreach (NewCommentaryState queued in _commentarySequences)
+                    queued.WereAllCommentsShown = true;
                 _commentarySequences.Clear();
+                FlowFSMController.GetInstance().Tick();
             }
         }
 

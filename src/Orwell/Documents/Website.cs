@@ -361,7 +361,8 @@ namespace Orwell.Documents
 
         /// <summary>
         /// Keys and values are copied first because the loop removes entries. Unload(true) also
-        /// destroys the sprites already shown.
+        /// destroys the sprites already shown, so every page and header fills its images again on
+        /// its next LoadImages.
         /// </summary>
         public static void UnloadAllAssetBundles()
         {
@@ -373,6 +374,10 @@ namespace Orwell.Documents
                 bundles[i].Unload(true);
                 _assetBundles.Remove(keys[i]);
             }
+            foreach (Website page in Resources.FindObjectsOfTypeAll<Website>())
+                page._imagesPopulated = false;
+            foreach (WebsiteHeader header in Resources.FindObjectsOfTypeAll<WebsiteHeader>())
+                header._imagesPopulated = false;
         }
     }
 }
