@@ -33,7 +33,10 @@ public class ChunkFlashAnimation : MonoBehaviour
 	void OnDisable()
 	{
 		PerformingLerp = false;
-		// Leaves the item at its normal brightness if it is disabled mid-flash.
+		_i = 0f;
+		_toFlashDone = false;
+		// Leaves the item at its normal brightness if it is disabled mid-flash, and the next flash
+		// starts from its beginning.
 		SetSelectableColorMultiplier(NORMAL_MULTIPLIER);
 	}
 	

@@ -44,7 +44,7 @@ public class DataChunkEvaluationToolPresenter : MonoBehaviour
 	}
 	public bool IsOverlayShown
 	{
-		get { return _submitDataOverlay.IsActive; }
+		get { return _informationEvaluationScreen.IsActive || _searchingForDocumentsOverlay.IsActive || _resultingDocumentsOverlay.IsActive || _noResultingDocumentsOverlay.IsActive || _submitDataOverlay.IsActive; }
 	}
 
 	public float ShowSearchingDocumentsScreen(int bookmarksUnlockedImmediately)

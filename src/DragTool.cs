@@ -63,7 +63,7 @@ public abstract class DragTool : MonoBehaviour
         _currentDragInstance = this;
         _manuallyStoppedDragging = false;
         AudioPlayer.PlaySoundForEvent(AudioEvent.SystemDatachunkPickup);
-        AudioPlayer.PlaySoundForEvent(AudioEvent.SystemDatachunkHold, true);
+        AudioPlayer.PlaySoundForEvent(_audioLoopWhileDragging, true);
 
         ApplicationManager.ChunkInfoWindowTool.StopOpenRequests();
 

@@ -37,6 +37,10 @@ public class DragUpdateTool : DragTool, IDataChunkDragHandler
 
 	public void OnEndDataChunkDrag (bool dragWasAborted)
 	{
+		// An aborted drag is over, so the release that follows finds no dragged update.
+		if (dragWasAborted) {
+			_updateDragged = null;
+		}
 		ShowDropUI (false);
 
 		if (DroppedOntoSlot) {
@@ -48,10 +52,10 @@ public class DragUpdateTool : DragTool, IDataChunkDragHandler
 
 	public void BeginDrag (UpdateDrag update, PointerEventData eventData)
 	{
-		_updateDragged = update;
 		if (eventData.button != PointerEventData.InputButton.Left) {
 			return;
 		}
+		_updateDragged = update;
 
 		IDataChunkDragHandler handler = GetDragHandler ();
 		if (!handler.CanBeginDrag ()) {

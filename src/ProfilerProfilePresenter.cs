@@ -30,6 +30,7 @@ public class ProfilerProfilePresenter : MonoBehaviour
 	private GameObject _profileImageManagerBG;
 	private bool _isProfilImageManagerOpen;
 	private TweenRunner<FloatTween> _floatTweenRunnerSpacing;
+	private TweenRunner<FloatTween> _lineTweenRunner;
 
 	
 	[Header ("Categories")]
@@ -328,10 +329,11 @@ public class ProfilerProfilePresenter : MonoBehaviour
 
 	private void AnimateCategoryLine ()
 	{
-		// Each call makes a new runner, so quick category switches can run overlapping tweens on
-		// the same line.
-		var tweenRunner = new TweenRunner<FloatTween> ();
-		tweenRunner.Init (this);
+		// One runner for the line, so a quick category switch stops the tween still running.
+		if (_lineTweenRunner == null) {
+			_lineTweenRunner = new TweenRunner<FloatTween> ();
+			_lineTweenRunner.Init (this);
+		}
 
 		var floatTween = new FloatTween {
 			duration = 0.3f,
@@ -340,7 +342,7 @@ public class ProfilerProfilePresenter : MonoBehaviour
 		};
 		floatTween.AddOnChangedCallback (SetLineHeight);
 		floatTween.ignoreTimeScale = true;
-		tweenRunner.StartTween (floatTween);	
+		_lineTweenRunner.StartTween (floatTween);	
 	}
 
 	private void SetLineHeight (float value)
@@ -450,10 +452,9 @@ public class ProfilerProfilePresenter : MonoBehaviour
 			break;
 
 		default:
-			// Name has its own case above, so this condition is always true here. Header-only
-			// fields such as FileNumber would reach CreateEntriesForCategory too, where
-			// GetCategroyParent returns null for them.
-			if (category != Person.BaseData.Name) {
+			// Only the multi-entry categories have a parent for entries; any other field, such as
+			// Empty, builds none.
+			if (CategoryCanHaveSeveralEntries (category)) {
 				CreateEntriesForCategory (personId, category, fieldData, isCurrentlyDisplayedPerson);
 			}
 			break;
@@ -518,9 +519,11 @@ public class ProfilerProfilePresenter : MonoBehaviour
 
 			Debug.LogWarning ("setting entry to seen: " + entry.Text);
 
-			// Any entry turned into a label counts as seen, even when its person is not the one
+			// An entry counts as seen once it is turned into a label while its person is the one
 			// currently shown.
-			entry.WasSeen = true;
+			if (isCurrentlyDisplayedPerson) {
+				entry.WasSeen = true;
+			}
 		}
 		Debug.LogWarning ("Recreated profile data entries for category '" + field + "'");
 		// Only ever enables, since categoryData is non-empty once UpdateDataFields lets it

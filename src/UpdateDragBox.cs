@@ -30,7 +30,7 @@ public class UpdateDragBox : Selectable, IBeginDragHandler, IEndDragHandler, IPo
     private void Awake()
     {
         base.Awake();
-        Debug.LogError("UpdateDragBox.Awake. UpdateDrop.IsAnyDropVisible(): " + UpdateDrop.IsAnyDropVisible());
+        Debug.Log("UpdateDragBox.Awake. UpdateDrop.IsAnyDropVisible(): " + UpdateDrop.IsAnyDropVisible());
         // A box created while drops are already visible shows its drag's boxes at once, without
         // animating.
         if (UpdateDrop.IsAnyDropVisible()) // all other drops are visible

@@ -56,6 +56,10 @@ public class UpdateDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
 	/// Shared by all slots, so only one drop is evaluated at a time across the whole game.
 	/// </summary>
 	static bool _isDropProcessing = false;
+	/// <summary>
+	/// True while this slot's drop holds _isDropProcessing, so hiding the slot can release it.
+	/// </summary>
+	bool _isProcessingOwnDrop = false;
 	
 	/// <summary>
 	/// Looked up by name on first use and cached for all instances. This returns null if no object
@@ -131,20 +135,33 @@ public class UpdateDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
 
     /// <summary>
     /// Keeps VisibleDrops in step when the object is hidden without Update seeing it become
-    /// invisible.
+    /// invisible. Only a slot that added its id removes one, so a visible sibling keeps its entry.
     /// </summary>
     void OnDisable()
     {
+        // Hiding the slot stops its drop coroutine before it can release the shared flag.
+        if (_isProcessingOwnDrop)
+        {
+            _isDropProcessing = _isProcessingOwnDrop = false;
+        }
+        if (_becameVisible)
+        {
+            VisibleDrops.Remove(_dropId);
+        }
         _becameVisible = false;
-        VisibleDrops.Remove(_dropId);
     }
 
     /// <summary>
-    /// Removes the whole list for this id, which includes sibling slots that are still alive.
+    /// Removes only this slot, so sibling slots that are still alive keep theirs; the id goes with
+    /// its last slot.
     /// </summary>
     void OnDestroy()
     {
-        Instances.Remove(_dropId);
+        List<UpdateDrop> drops = GetUpdateDrop(_dropId);
+        if (drops != null && drops.Remove(this) && drops.Count == 0)
+        {
+            Instances.Remove(_dropId);
+        }
     }
 
     /// <summary>
@@ -327,7 +344,7 @@ public class UpdateDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
 			yield break;
 		}
 
-		_isDropProcessing = true;
+		_isDropProcessing = _isProcessingOwnDrop = true;
 
 		// The state is resolved now, while UpdateDragged is still set. Later waits span several
 		// seconds, and the drag may have ended by then.
@@ -371,9 +388,9 @@ public class UpdateDrop : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
             Debug.LogError(this + ": There is no else case registered handling dropping a wrong update.");
         }
 
-        // This is skipped if the coroutine is stopped part way, for example when the object is
-        // disabled, and that leaves every slot locked.
-        _isDropProcessing = false;
+        // Skipped if the coroutine is stopped part way, for example when the object is disabled;
+        // OnDisable releases the flag then.
+        _isDropProcessing = _isProcessingOwnDrop = false;
     }
 
 	/// <summary>

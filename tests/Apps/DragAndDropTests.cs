@@ -1,4 +1,6 @@
 using System.Linq;
+using Orwell.Applications;
+using Orwell.Documents;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -101,12 +103,12 @@ public class DragAndDropTests : EngineTest
         Assert.False(chunk.WasSubmitted);
     }
 
-    private UpdateDrop Slot(string dropId)
+    private UpdateDrop Slot(string dropId, Document document = null)
     {
         UpdateDrop drop = null;
         Engine.Build(() =>
         {
-            drop = new GameObject("slot").AddComponent<UpdateDrop>();
+            drop = Add<UpdateDrop>("slot", document?.transform);
             drop.gameObject.AddComponent<Image>();
             drop._dropId = dropId;
             drop._updateTextLabel = Add<TextMeshProUGUI>("text", drop.transform);
@@ -114,6 +116,7 @@ public class DragAndDropTests : EngineTest
             drop._loadingAnimation._image = drop._loadingAnimation.gameObject.AddComponent<Image>();
         });
         Engine.Frame();
+        if (document != null) drop.SetDocument();
         return drop;
     }
 
@@ -127,7 +130,7 @@ public class DragAndDropTests : EngineTest
     }
 
     /// <summary>Drags the profile entry of the given text onto the slot.</summary>
-    private void DropUpdate(UpdateDrop drop, string entry)
+    private void DropUpdate(UpdateDrop drop, string entry, float seconds = 4f)
     {
         UpdateDragBox box = _scene.ProfilePresenter.GetComponentsInChildren<PersonDataEntry>(true)
             .Single(e => e._text.text == entry).GetComponentInChildren<UpdateDragBox>(true);
@@ -135,7 +138,7 @@ public class DragAndDropTests : EngineTest
         Assert.True(_scene.GreyOut._overlayConntrollerAllButEvaluation.IsActive);
         drop.OnDrop(ProfilerScene.Pointer());
         box.OnEndDrag(ProfilerScene.Pointer());
-        Engine.RunFor(4f);
+        Engine.RunFor(seconds);
     }
 
     [Fact]
@@ -158,5 +161,47 @@ public class DragAndDropTests : EngineTest
         Assert.True(correct.CorrectUpdateDropped);
         Assert.EndsWith("Rosewood", drop._updateTextLabel.text);
         Assert.True(ProfilerScene.Played("drop_slot_correct"));
+    }
+
+    [Fact]
+    public void ASlotHiddenWhileItTakesADropLeavesLaterDropsTaken()
+    {
+        UpdateDrop drop = Slot("DROP_1");
+        UpdateDropRepeatableState correct = DropState("DROP_1", 51);
+        _scene.Profile.ApplyProfileUpdate(Update(51, "CHAR_T", Person.BaseData.Activities, "Lives in Rosewood"));
+        Engine.Frame();
+
+        DropUpdate(drop, "Lives in Rosewood", 0.3f);
+        drop.gameObject.SetActive(false);
+        drop.gameObject.SetActive(true);
+        DropUpdate(drop, "Lives in Rosewood");
+        Assert.True(correct.CorrectUpdateDropped);
+    }
+
+    [Fact]
+    public void SlotsSharingAnIdKeepTheirStatesAndVisibilityWhenAnotherGoes()
+    {
+        Reader reader = null;
+        Website page = null;
+        Engine.Build(() =>
+        {
+            reader = Reader();
+            page = WorldScene.Document<Website>("page");
+            Add<ToolTip>("tooltip");
+        });
+        reader.WebsitePresenter._websiteParent.sizeDelta = new Vector2(1000f, 1000f);
+        UpdateDrop shown = Slot("DROP_1", page), hidden = Slot("DROP_1"), gone = Slot("DROP_1");
+        reader.Open();
+        reader.WebsitePresenter.ShowDocument(page);
+        reader.OpenTab(App.Tab.Content);
+        Engine.Frame();
+        Assert.True(UpdateDrop.IsAnyDropVisible());
+
+        hidden.gameObject.SetActive(false);
+        Assert.True(UpdateDrop.IsAnyDropVisible());
+        Object.Destroy(gone.gameObject);
+        Engine.Frame();
+        UpdateDropRepeatableState correct = DropState("DROP_1", 51);
+        Assert.Contains(correct, shown.CorrectDropStates);
     }
 }

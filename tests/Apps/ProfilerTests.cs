@@ -117,4 +117,17 @@ public class ProfilerTests : EngineTest
         Assert.Equal(3, _scene.Graph._scrollRect.content.childCount);
         Assert.NotNull(Node("CHAR_C"));
     }
+
+    [Fact]
+    public void DataOfAFieldWithoutACategoryLeavesTheOthersShown()
+    {
+        Person alice = _scene.AddPerson("CHAR_A", "Alice");
+        _scene.Profile.UnlockPersonInstant(alice);
+        _scene.Profile.OpenProfile(alice);
+        alice.AddData(Person.BaseData.Empty, "F-CHAR_A");
+        alice.AddData(Person.BaseData.Aliases, "Ally");
+
+        _scene.Profile.UpdateProfile(alice);
+        Assert.Equal("Ally", Assert.Single(_scene.ProfilePresenter.GetComponentsInChildren<PersonDataEntry>(true))._text.text);
+    }
 }
