@@ -102,6 +102,11 @@ public class AtmoController : MonoBehaviour
             _atmoSources[0] == null ||
             _atmoSources[1] == null)
         {
+            if (_atmoSources.Length < 2)
+            {
+                _atmoSources = new AudioSource[2];
+            }
+
             // create audio sources for atmo usage
             for (; i < 2; i++)
             {
@@ -385,11 +390,12 @@ public class AtmoController : MonoBehaviour
         {
             Debug.Log("Update, playing atmo: " + _musicClipsStingerAndAtmos[_currentAtmo]);
             _atmoSources[flip].clip = _musicClipsStingerAndAtmos[_currentAtmo];
-            _atmoSources[flip].Play();
             _atmoSources[flip].PlayScheduled(_nextEventTime);
 
             flip = 1 - flip;
-            _nextEventTime = AudioSettings.dspTime + _atmoRestartTimings[_currentAtmo];
+            // the next loop follows the one just scheduled, or now if that start has passed while a
+            // stinger or document music played
+            _nextEventTime = System.Math.Max(_nextEventTime, AudioSettings.dspTime) + _atmoRestartTimings[_currentAtmo];
         }
     }
 

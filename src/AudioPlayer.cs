@@ -241,7 +241,7 @@ public class AudioPlayer : MonoBehaviour
 
             if (clip != null)
             {
-                _audioSource.PlayOneShot(clip, GetCurrentSoundVolume());
+                _audioSource.PlayOneShot(clip, 1f);
                 Debug.Log("Playing oneshot audio: " + eventname + ", clip: " + clip.name + ", vol: " + GetCurrentSoundVolume());
             }
             else
@@ -253,7 +253,7 @@ public class AudioPlayer : MonoBehaviour
 
     /// <summary>
     /// Each repetition waits for the clip to end, then pauses 0.8 seconds, so three times takes
-    /// three clip lengths plus 2.4 seconds. The created source is never removed.
+    /// three clip lengths plus 2.4 seconds. The created source is removed afterwards.
     /// </summary>
     private IEnumerator PlaySoundForTimes(AudioEvent eventname, int times)
     {
@@ -271,6 +271,8 @@ public class AudioPlayer : MonoBehaviour
             createdSource.Stop();
             yield return new WaitForSeconds(0.8f);
         }
+
+        Destroy(createdSource);
     }
 
     /// <summary>
@@ -333,6 +335,12 @@ public class AudioPlayer : MonoBehaviour
                 return main_menu_next_step;
             case AudioEvent.MainMenuStepBack:
                 return main_menu_step_back;
+            case AudioEvent.ProfilerChangeActiveProfile:
+                return Profiler_change_active_profile;
+            case AudioEvent.ProfilerChangeProfile:
+                return Profiler_change_profile;
+            case AudioEvent.ProfilerChangeStatus:
+                return profiler_change_status;
             case AudioEvent.ProfilerDatachunkInvalid:
                 return profiler_datachunk_invalid;
             case AudioEvent.ProfilerTargetHover:
@@ -388,7 +396,7 @@ public class AudioPlayer : MonoBehaviour
             // Drop slot errors reuse the main menu error clip.
             case AudioEvent.DropSlotError:
                 return main_menu_error;
-            // Events with no case here, including the profile change ones, return null.
+            // Events with no case here return null.
             default:
                 return null;
         }
@@ -439,7 +447,7 @@ public class AudioPlayer : MonoBehaviour
         if (_currentCallVoiceOver != null)
         {
             Debug.Log("Playing: " + _currentCallVoiceOver);
-            _audioSource.PlayOneShot(_currentCallVoiceOver, GetCurrentSoundVolume());
+            _audioSource.PlayOneShot(_currentCallVoiceOver, 1f);
         }
     }
 
@@ -488,8 +496,7 @@ public class AudioPlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// One-shots pass this as their volume scale, and it multiplies with the source's own volume,
-    /// which SetVolume also sets to this value.
+    /// The volume SetVolume gives each source; one-shots play at it, with a volume scale of 1.
     /// </summary>
     public float GetCurrentSoundVolume()
     {

@@ -112,6 +112,12 @@ public class IntroPlayer : MonoBehaviour
 	private void StopMovieAndLoadGame(VideoPlayer v)
 	{
 		Debug.LogError("end of video reached");
+		// ESC may have started the stop routine already while the video played on to its end.
+		if (_stopped)
+		{
+			return;
+		}
+
 		StartCoroutine(StopMovieAndLoadGameRoutine());
 	}
 
@@ -192,8 +198,16 @@ public class IntroPlayer : MonoBehaviour
 		Debug.LogWarning("ShowLoadingScreenAndActivateGameScene");
 
 		// The game scene is activated before the loading screen tracks its load operation; the
-		// intro scene is unloaded only in the completion callback.
+		// intro scene is unloaded only in the completion callback, or once the game scene is loaded
+		// when there is no loading screen.
 		GameSceneLoader.Instance.ActivateGameScene();
+
+		if (FullscreenLoadingScreen.Instance == null)
+		{
+			yield return GameSceneLoader.LoadingGameSceneOperation;
+			GameSceneManager.UnloadScene(GameSceneManager.GameScenes.Intro);
+			yield break;
+		}
 
 		FullscreenLoadingScreen.Instance.Show(1.5f, GameSceneLoader.LoadingGameSceneOperation, delegate()
 		{

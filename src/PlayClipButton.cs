@@ -89,8 +89,11 @@ public class PlayClipButton : MonoBehaviour, IPointerEnterHandler, IPointerExitH
 	public void ResetButton()
 	{
 		ActivateButton(true);
-		// Expects a stop button; null here throws.
-		_stopButton.ActivateButton(false);
+		// The stop button is optional, as in StartMusic.
+		if(_stopButton != null)
+		{
+			_stopButton.ActivateButton(false);
+		}
 	}
 
 	void StartMusic()

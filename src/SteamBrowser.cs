@@ -40,6 +40,7 @@ public class SteamBrowser
     private const uint INVALID_HTMLBROWSER = 0;
 
     private float _lastPaint = 0.0f;
+    private Texture2D _texture;
     private Vector3 _mousePositionDelta;
 
     private bool _browserReady = false;
@@ -143,6 +144,7 @@ public class SteamBrowser
 
         if (_doWishlistingRequest)
         {
+            _doWishlistingRequest = false;
             PerformWishlisting();
         }
     }
@@ -161,9 +163,15 @@ public class SteamBrowser
         // Repaints are throttled to one every 0.3 seconds; frames arriving sooner are dropped.
         if (Time.time > _lastPaint + 0.3f)
         {
-            // A new texture is made per accepted frame and the previous one is only replaced on
-            // the canvas.
-            Texture2D tex = new Texture2D(width, height, TextureFormat.ARGB32, false, true);
+            // The texture is made once and drawn into again on each accepted frame; a new size
+            // replaces it.
+            if (_texture == null || _texture.width != width || _texture.height != height)
+            {
+                if (_texture != null)
+                    Object.Destroy(_texture);
+                _texture = new Texture2D(width, height, TextureFormat.BGRA32, false, true);
+            }
+            Texture2D tex = _texture;
 
             // Four bytes per pixel for BGRA, so 1280 x 900 gives 4,608,000 bytes.
             int bufferSize = ((int)callback.unWide * (int)callback.unTall) * 4;
@@ -191,6 +199,7 @@ public class SteamBrowser
             return;
 
         Debug.Log("OnJSAlert");
+        SteamHTMLSurface.JSDialogResponse(m_unBrowserHandle, true);
     }
 
     void OnJSConfirm(HTML_JSConfirm_t callback)
@@ -199,6 +208,7 @@ public class SteamBrowser
             return;
 
         Debug.Log("OnJSConfirm");
+        SteamHTMLSurface.JSDialogResponse(m_unBrowserHandle, true);
     }
 
     void OnFileOpenDialog(HTML_FileOpenDialog_t callback)

@@ -291,6 +291,9 @@ public class TelephoneCallAnimation : MonoBehaviour
         AddPieceToContent(Dots1.GetComponent<Image>(), 0.0f);
         yield return new WaitForSeconds(NORMAL_WAIT_TIME);
         // Add second frequency piece
+        AddPieceToContent(Dots1.GetComponent<Image>(), 0.0f);
+        yield return new WaitForSeconds(NORMAL_WAIT_TIME);
+        // Add connection ended piece
         AddPieceToContent(ConEnded, 0.0f);
         // notify audio manager
         AudioPlayer.PlaySoundForEvent(AudioEvent.ListenerCallShutdown, false, 1);

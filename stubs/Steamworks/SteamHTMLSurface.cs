@@ -188,6 +188,11 @@ namespace Steamworks
         {
         }
 
+        /// <summary>Answers a script's alert or confirm dialog; none arises here.</summary>
+        public static void JSDialogResponse(HHTMLBrowser unBrowserHandle, bool bResult)
+        {
+        }
+
         /// <summary>Counts the case-insensitive matches in the page's visible text; HTML_SearchResults_t answers.</summary>
         public static void Find(HHTMLBrowser unBrowserHandle, string pchSearchStr, bool bCurrentlyInFind, bool bReverse)
         {

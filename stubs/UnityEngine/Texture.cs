@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, BGRA32 = 14 }
 
     public class Texture : Object
     {
@@ -59,6 +59,8 @@ namespace UnityEngine
                 int o = i * 4;
                 _pixels[i] = _format == TextureFormat.ARGB32
                     ? new Color32(data[o + 1], data[o + 2], data[o + 3], data[o])
+                    : _format == TextureFormat.BGRA32
+                    ? new Color32(data[o + 2], data[o + 1], data[o], data[o + 3])
                     : new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]);
             }
         }

@@ -67,7 +67,7 @@ public class TelephoneCallAnimationTests : EngineTest
         call.StopAndLaunchEndAnimations();
         Assert.True(Engine.RunUntil(() => call.ScrollView.horizontal, 120f, 0.05f));
         Assert.Same(call.ContentParent.transform, call.Marker.transform.parent);
-        Engine.RunFor(1.5f);
+        Engine.RunFor(2f);
         Transform content = call.ContentParent.transform;
         Assert.StartsWith("ended", content.GetChild(content.childCount - 1).name);
         Assert.Equal(0f, call.Marker.alpha);

@@ -105,6 +105,34 @@ public class SoundTests : EngineTest
     }
 
     [Fact]
+    public void AtmoMakesItsTwoSourcesItselfAndStartsEachLoopAtItsRestartTiming()
+    {
+        AudioListener.pause = false;
+        var clips = new AudioClip[12];
+        clips[1] = Clip("day one", 10f);
+        AtmoController atmo = null;
+        Engine.Build(() =>
+        {
+            new GameObject("SaveGameManager").AddComponent<SaveGameManager>();
+            atmo = Atmo(clips);
+            atmo._atmoSources = new AudioSource[0];
+        });
+        Engine.Frame();
+        Assert.Equal(2, atmo._atmoSources.Length);
+        AudioSource first = atmo._atmoSources[0];
+        Assert.NotNull(first);
+
+        // after the 2.5 s fade-out a loop starts every 8 s, the two sources taking turns: the
+        // first at 2.5 and 18.5, the second at 10.5
+        atmo.PlayMusicPiece(AtmoController.MusicPiece.AtmoDayOne);
+        Engine.RunFor(17f);
+        Assert.False(first.isPlaying);
+        Engine.RunFor(1f);
+        Assert.True(first.isPlaying);
+        Assert.DoesNotContain(Debug.Messages, m => m.type == LogType.Exception);
+    }
+
+    [Fact]
     public void MainThemeStarterFadesTheAtmoOutAndTheThemeIn()
     {
         AudioListener.pause = false;

@@ -31,6 +31,15 @@ public class SteamBrowserTests : EngineTest
         Assert.Equal((int)SteamBrowser.RENDER_HEIGHT, canvas.texture.height);
         Assert.Contains(Debug.Messages, m => m.text.StartsWith("Executing js: AddToWishlist("));
 
+        // a repaint draws into the texture already shown
+        Texture painted = canvas.texture;
+        Engine.RunFor(0.5f);
+        Debug.Messages.Clear();
+        browser.Reload();
+        Assert.True(Engine.RunUntil(() => Debug.Messages.Exists(m => m.text.StartsWith("OnPageLoadedCallback: target: " + store)), 5f));
+        Engine.Frame();
+        Assert.Same(painted, canvas.texture);
+
         browser.SearchOnCurrentPage("wishlist", true);
         Engine.Frame();
         Engine.Frame();

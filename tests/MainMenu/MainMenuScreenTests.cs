@@ -133,8 +133,10 @@ public class MainMenuScreenTests : EngineTest
         Assert.Equal(0f, image.color.a);
     }
 
-    [Fact]
-    public void IntroPlaysInItsSceneAndEscapeHandsOnToTheGameScene()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void IntroPlaysInItsSceneAndEscapeHandsOnToTheGameScene(bool withLoadingScreen)
     {
         Cursor.visible = true;
         VideoPlayer video = null;
@@ -142,7 +144,7 @@ public class MainMenuScreenTests : EngineTest
         SceneManager.RegisterScene("MainMenu", () =>
         {
             new GameObject("GameSceneLoader").AddComponent<GameSceneLoader>();
-            new GameObject("LoadingScreen").AddComponent<FullscreenLoadingScreen>();
+            if (withLoadingScreen) new GameObject("LoadingScreen").AddComponent<FullscreenLoadingScreen>();
         });
         SceneManager.RegisterScene("Intro", () =>
         {
@@ -179,6 +181,7 @@ public class MainMenuScreenTests : EngineTest
         Assert.False(SceneManager.GetSceneByName("Intro").IsValid());
         Assert.True(Cursor.visible);
         Assert.True(Time.time > 1.8f);
+        if (!withLoadingScreen) return;
 
         CanvasGroup loadingScreen = FullscreenLoadingScreen.Instance.GetComponent<CanvasGroup>();
         Assert.True(loadingScreen.alpha > 0.9f);
